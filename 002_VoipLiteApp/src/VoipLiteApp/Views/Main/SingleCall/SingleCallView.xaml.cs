@@ -1,0 +1,5 @@
+namespace VoipLiteApp.Views.Main.SingleCall;
+
+public sealed partial class SingleCallView : VoipViewBase
+{
+}
