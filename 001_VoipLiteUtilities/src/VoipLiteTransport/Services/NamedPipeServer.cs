@@ -141,7 +141,7 @@ namespace VoipLiteTransport.Services
 
                     // Decrypting and dispatching are queued so the next client can connect sooner;
                     // the shared queue also keeps the messages apart from this loop.
-                    Service.TaskQueue.GetInstance("VoipMessageQueue").EnqueueTask(async () =>
+                    VoipLiteUtilities.Service.TaskQueue.GetInstance("VoipMessageQueue").EnqueueTask(async () =>
 					{
 						await System.Threading.Tasks.Task.Run(() =>
 						{

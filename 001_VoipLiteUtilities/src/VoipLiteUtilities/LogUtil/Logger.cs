@@ -189,6 +189,7 @@ namespace VoipLiteUtilities.LogUtil
 
 			// 로컬 로거 Init
 			_neloHelper.EnabledLocalLogger(LogPath);
+			_isUseNelo = true;
 		}
 
 		public static void UpdateNelo(UserInfo userInfo, string uuid, string ticketId)

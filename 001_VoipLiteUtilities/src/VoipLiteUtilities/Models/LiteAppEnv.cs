@@ -35,7 +35,7 @@ namespace VoipLiteUtilities.Models
         /// </summary>
         public static void InitLiteEnv(AppInfo appInfo, Hosts hosts)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.INFO, "InitLiteEnv svc: " + appInfo.Target + ", env: " + hosts.ServerType, NeLo2API.ENeloErrorCode.NELO_EC_NROMAL);
+            LogUtil.Logger.Write(LogUtil.LogLevel.INFO, "InitLiteEnv svc: " + appInfo.Target + ", env: " + hosts.ServerType, NeLo2API.ENeloErrorCode.ErrCode_None);
             switch (appInfo.Target)
             {
                 case "naverworks":

@@ -30,7 +30,7 @@ namespace VoipLiteUtilities.Service
             {
                 if (queueName == null) 
                 {
-                    Write(LogLevel.ERROR, $"queueName is null, will use default name", ENeloErrorCode.NELO_EC_NROMAL);
+                    Write(LogLevel.ERROR, $"queueName is null, will use default name", ENeloErrorCode.ErrCode_None);
                     // A null name shares the queue with the empty-string name.
                     queueName = ""; // default str
                 }
@@ -48,7 +48,7 @@ namespace VoipLiteUtilities.Service
         {
             if (taskFunc == null)
             {
-                Write(LogLevel.ERROR, "EnqueueTask with null function", ENeloErrorCode.NELO_EC_NROMAL);
+                Write(LogLevel.ERROR, "EnqueueTask with null function", ENeloErrorCode.ErrCode_None);
                 return;
             }
 
@@ -99,7 +99,7 @@ namespace VoipLiteUtilities.Service
                 catch (Exception ex)
                 {
                     // 에러 로깅 또는 에러 핸들링
-                    Write(LogLevel.ERROR, $"Error while processing task: {ex.Message}", ENeloErrorCode.NELO_EC_NROMAL);
+                    Write(LogLevel.ERROR, $"Error while processing task: {ex.Message}", ENeloErrorCode.ErrCode_None);
                 }
             }
         }

@@ -81,11 +81,10 @@ namespace VoipLiteUtilities.Models.Network
                             // AsStream wraps the buffer anew on each attempt, so a retry copies
                             // from the start of the data.
                             result.AsStream().CopyTo(fs);
-                            // Invoked inside the using block, so the success delegate runs before
-                            // the file handle is closed.
-                            _responseDelegate?.Invoke(head.SaveFilePath);
-                            return;
                         }
+                        // Invoked after the using block, so the file is closed and complete.
+                        _responseDelegate?.Invoke(head.SaveFilePath);
+                        return;
                     }
                     catch (IOException ioEx)
                     {
@@ -149,9 +148,9 @@ namespace VoipLiteUtilities.Models.Network
                             // The stream is not rewound between attempts, so a retry after a
                             // partial copy writes only the bytes that remain.
                             result.CopyTo(fs);
-                            _responseDelegate?.Invoke(head.SaveFilePath);
-                            return;
                         }
+                        _responseDelegate?.Invoke(head.SaveFilePath);
+                        return;
                     }
                     catch (IOException ioEx)
                     {

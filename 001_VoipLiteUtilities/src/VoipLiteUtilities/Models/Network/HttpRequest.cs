@@ -16,7 +16,6 @@ using System.Text.Json;
 using Windows.Web.Http.Filters;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities.LogUtil;
-using static VoipLiteUtilities.WmeetAdapter;
 
 namespace VoipLiteUtilities.Models.Network
 {

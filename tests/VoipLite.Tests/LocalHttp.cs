@@ -1,0 +1,65 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+
+namespace VoipLite.Tests
+{
+    /// <summary>
+    /// A one-shot HTTP server on 127.0.0.1 for tests: answers each request with the body that
+    /// <paramref name="respond"/> gives for the request line, and records the request lines.
+    /// </summary>
+    public sealed class LocalHttp : IDisposable
+    {
+        private readonly TcpListener _listener = new(IPAddress.Loopback, 0);
+        private readonly Func<string, (int status, byte[] body)> _respond;
+        public List<string> RequestLines { get; } = new();
+        public int Port => ((IPEndPoint)_listener.LocalEndpoint).Port;
+        public string Url => $"http://127.0.0.1:{Port}";
+
+        public LocalHttp(Func<string, (int, byte[])> respond)
+        {
+            _respond = respond;
+            _listener.Start();
+            _ = Task.Run(AcceptLoop);
+        }
+
+        public static LocalHttp Json(string json) => new(_ => (200, Encoding.UTF8.GetBytes(json)));
+
+        private async Task AcceptLoop()
+        {
+            while (true)
+            {
+                TcpClient client;
+                try { client = await _listener.AcceptTcpClientAsync(); }
+                catch { return; }
+                _ = Task.Run(() => Serve(client));
+            }
+        }
+
+        private void Serve(TcpClient client)
+        {
+            using (client)
+            using (var stream = client.GetStream())
+            {
+                var reader = new StreamReader(stream, Encoding.ASCII);
+                string requestLine = reader.ReadLine() ?? "";
+                int contentLength = 0;
+                string line;
+                while (!string.IsNullOrEmpty(line = reader.ReadLine()))
+                    if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                        contentLength = int.Parse(line[15..].Trim());
+                var body = new char[contentLength];
+                for (int read = 0; read < contentLength;)
+                    read += reader.Read(body, read, contentLength - read);
+                lock (RequestLines)
+                    RequestLines.Add(requestLine + (contentLength > 0 ? "\n" + new string(body) : ""));
+                var (status, bytes) = _respond(requestLine);
+                var head = Encoding.ASCII.GetBytes($"HTTP/1.1 {status} X\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n");
+                stream.Write(head);
+                stream.Write(bytes);
+            }
+        }
+
+        public void Dispose() => _listener.Stop();
+    }
+}
