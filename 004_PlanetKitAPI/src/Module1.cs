@@ -6,7 +6,7 @@ using System.Security;
 
 internal unsafe partial class Module1
 {
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("PlanetKitAPI", EntryPoint = "operator_delete", CallingConvention = CallingConvention.Cdecl)]
 	[System.Security.SuppressUnmanagedCodeSecurity()]
 	internal static extern void delete(void* p0, ulong p1);
 

@@ -1,5 +1,6 @@
 using System.Runtime.InteropServices;
 using PlanetKit;
+using String = System.String;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -841,7 +842,7 @@ namespace PlanetKitAPI
             m_isHDResolution = enable;
             // Only cameras already listed get the new preference. Devices added later are not
             // updated by this call.
-            ECameraResolution camResolution = enable ? (ECameraResolution.ECAMERARESOLUTION_1280x720) : (ECameraResolution.ECAMERARESOLUTION_640x360);
+            ECameraResolution camResolution = enable ? (ECameraResolution.PLNK_CAMERA_RESOLUTION_HD) : (ECameraResolution.PLNK_CAMERA_RESOLUTION_VGA_16_9);
             for (int i = 0; i < m_cameraInfoList.Count; ++i)
             {
                 m_cameraInfoList[i].SetPreferredResolution(camResolution);

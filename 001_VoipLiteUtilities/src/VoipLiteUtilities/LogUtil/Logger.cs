@@ -119,6 +119,12 @@ namespace VoipLiteUtilities.LogUtil
 			});
 		}
 
+		static Logger()
+		{
+			// The media wrapper (PlanetKitAPI) logs through this logger.
+			WLoggerBase.WriteEvent += WrapperLogger_WriteEvent;
+		}
+
 		private static void WrapperLogger_WriteEvent(int level, string msg)
 		{
 			Write((LogLevel)level, "[W] " + msg);
