@@ -4,7 +4,7 @@ using System.Security;
 
 internal static unsafe partial class Module1
 {
-	[global::System.Runtime.CompilerServices.MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[DllImport("DBAPI", EntryPoint = "operator_delete", CallingConvention = CallingConvention.Cdecl)]
 	[global::System.Security.SuppressUnmanagedCodeSecurity]
 	internal static extern void delete(void* p0, uint p1);
 
