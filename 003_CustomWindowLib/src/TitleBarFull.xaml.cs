@@ -300,6 +300,13 @@ namespace CustomWindowLib
             OnSizeChange();
         }
 
+        private void TitleBarFull_Unloaded(object sender, RoutedEventArgs e)
+        {
+            // Undoes the subscription Initialize made, so an unloaded bar no longer follows the host.
+            if (hostWindow?.AppWindow != null)
+                hostWindow.AppWindow.Changed -= TitleBarFull_Changed;
+        }
+
         private void TitleBarFull_Changed(AppWindow sender, AppWindowChangedEventArgs args)
         {
             // Null ref bug

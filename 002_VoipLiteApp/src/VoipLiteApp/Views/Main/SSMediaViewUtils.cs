@@ -101,7 +101,7 @@ namespace VoipLiteApp.Views.Main
             GridLayoutClicked();
 
             TitleBarFull titleBar = WindowViewUtil.FindUIControl<TitleBarFull>(wnd, "TitleBar");
-            titleBar.CaptionButtonsStyle = TitleBarFull.CaptionButtonsType.Full;
+            titleBar.CaptionButtonsStyle = TitleBarFull.CaptionButtonsType.CloseMinMax;
             titleBar.ClearExclusiveRectsList();
             titleBar.ForceUpdate();
 
@@ -182,7 +182,7 @@ namespace VoipLiteApp.Views.Main
             CButton btnTSpeaker = WindowViewUtil.FindUIControl<CButton>(wnd, "btnTSpeaker");
             CButton btnTMin = WindowViewUtil.FindUIControl<CButton>(wnd, "btnTMin");
 
-            titleBar.CaptionButtonsStyle = TitleBarFull.CaptionButtonsType.LayoutOnly;
+            titleBar.CaptionButtonsStyle = TitleBarFull.CaptionButtonsType.None;
             titleBar.ClearExclusiveRectsList();
 
             // x accumulates across calls; the order Grid, List, Speaker, Min must match the visual
