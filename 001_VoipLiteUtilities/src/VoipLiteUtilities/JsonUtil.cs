@@ -117,7 +117,7 @@ namespace VoipLiteUtilities
         /// <param name="value">파싱 대상</param>
         /// <param name="key">Json Root 객체에서 파싱을 원하는 객체에 대한 키 값</param>
         /// <param name="output">파싱해서 설정하고자 하는 딕셔너리 객체</param>
-        public static void ParserI18Dictionary(JsonElement value, string key, ref Dictionary<string, string> output)
+        public static void ParserI18Dictionary(this JsonElement value, string key, ref Dictionary<string, string> output)
         {
             // A missing key or a non-object value leaves output unchanged.
             if (value.TryGetProperty(key, out var jsonValue0)
@@ -138,6 +138,13 @@ namespace VoipLiteUtilities
                 }
              }
         }
+
+        /// <summary>The same readers, called on the element: root.GetValue(init, name).</summary>
+        public static long GetValue(this JsonElement root, long init, string name, Action<bool, long> onResult = null) => GetValue(init, ref root, name, onResult);
+
+        public static bool GetValue(this JsonElement root, bool init, string name, Action<bool, bool> onResult = null) => GetValue(init, ref root, name, onResult);
+
+        public static string GetValue(this JsonElement root, string init, string name, Action<bool, string> onResult = null) => GetValue(init, ref root, name, onResult);
 
         /// <summary>
         /// The Try Parse

@@ -1,14 +1,10 @@
 using System.Text.Json;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using DBAPI;
-using LogHelperAPI;
 using NeLo2API;
-using VoipLiteApp.Controls;
 using VoipLiteApp.Models;
-using VoipLiteApp.Models.ChatBoard;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
-using VoipLiteTransport.Models;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
@@ -59,7 +55,7 @@ namespace VoipAppUtilities
             long UserId = 0;
             if (!long.TryParse(UserNo, out UserId))
             {
-                Logger.Write(LogLevel.ERR, $"ShowPersonalProfile UserNo is invalid: {UserNo}", ENeloErrorCode.APP_ASSERT);
+                Logger.Write(LogLevel.ERROR, $"ShowPersonalProfile UserNo is invalid: {UserNo}", ENeloErrorCode.APP_ASSERT);
                 return;
             }
 
@@ -79,7 +75,7 @@ namespace VoipAppUtilities
             }
 
             // IncludeFields is required so public fields of ProfileInfo are serialized too.
-            string postJsonMsg = JsonSerializer.Serialize(profileInfo, new()
+            string postJsonMsg = JsonSerializer.Serialize(profileInfo, new JsonSerializerOptions()
             {
                 IncludeFields = true
             });
@@ -137,7 +133,7 @@ namespace VoipAppUtilities
             // negative size would throw.
             if (depth <= 0)
             {
-                Logger.Write(LogLevel.ERR, "CompareVersionEx invalid depth: " + depth, ENeloErrorCode.APP_ASSERT);
+                Logger.Write(LogLevel.ERROR, "CompareVersionEx invalid depth: " + depth, ENeloErrorCode.APP_ASSERT);
                 return 0;
             }
 
@@ -187,7 +183,7 @@ namespace VoipAppUtilities
             bool isConvertOk = long.TryParse(userId, out userNo);
             if (!isConvertOk)
             {
-                Logger.Write(LogLevel.ERR, "GetDeviceUUID: Invalid UserId = " + userId, ENeloErrorCode.APP_ASSERT);
+                Logger.Write(LogLevel.ERROR, "GetDeviceUUID: Invalid UserId = " + userId, ENeloErrorCode.APP_ASSERT);
                 // A user ID that is not a number gets a fresh random UUID each call, and nothing
                 // is stored for it.
                 return Guid.NewGuid().ToString();
@@ -231,6 +227,12 @@ namespace VoipAppUtilities
             // Example: AppKey "k" and uuid "abc" give "win_k_abc".
             return $"win_{ServerConfig.AppKey}_" + uuid;
         }
+
+        /// <summary>
+        /// Whether video conferences are always on: in this version they are, so a conference is
+        /// joined even without a microphone.
+        /// </summary>
+        public static bool IsVideoConferenceForceOn() => true;
 
         public static bool Webview2IsSupported()
         {

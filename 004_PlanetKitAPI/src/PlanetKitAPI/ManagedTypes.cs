@@ -85,18 +85,18 @@ namespace PlanetKitAPI
         private readonly EUserEquipmentType m_equipmentType;
         private readonly string m_sipLocalIP;
         private readonly bool m_isAudioMuted;
-        private readonly string m_customUserType;
+        private readonly uint m_customUserType;
         private readonly string m_planetKitUserType;
 
         public VideoStatusResult videoStatusResult = new VideoStatusResult();
 
         public Peer(UserId userId)
-            : this(userId, "", EMediaType.PLNK_MEDIA_TYPE_AUDIO, EUserEquipmentType.PLNK_UE_TYPE_WINDOWS, "", false, "", "")
+            : this(userId, "", EMediaType.PLNK_MEDIA_TYPE_AUDIO, EUserEquipmentType.PLNK_UE_TYPE_WINDOWS, "", false, 0, "")
         {
         }
 
         public Peer(UserId userId, string displayName, EMediaType mediaType, EUserEquipmentType equipmentType,
-            string sipLocalIP, bool isAudioMuted, string customUserType, string planetKitUserType)
+            string sipLocalIP, bool isAudioMuted, uint customUserType, string planetKitUserType)
         {
             m_userId = userId;
             m_displayName = displayName;
@@ -114,7 +114,7 @@ namespace PlanetKitAPI
         public EUserEquipmentType GetUserEquipmentType() => m_equipmentType;
         public string GetSipLocalIP() => m_sipLocalIP;
         public bool IsAudioMuted() => m_isAudioMuted;
-        public string CustomUserType() => m_customUserType;
+        public uint CustomUserType() => m_customUserType;
         public string PlanetKitUserType() => m_planetKitUserType;
     }
 

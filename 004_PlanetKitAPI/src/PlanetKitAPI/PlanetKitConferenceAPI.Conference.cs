@@ -125,7 +125,7 @@ namespace PlanetKitAPI
             var peer = new Peer(UserId.Create(id, isMe ? m_joinParam.GetUserServiceId() : m_joinParam.GetRoomServiceId()),
                 isMe ? m_joinParam.DisplayName : "",
                 video ? EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO : EMediaType.PLNK_MEDIA_TYPE_AUDIO,
-                EUserEquipmentType.PLNK_UE_TYPE_WINDOWS, "", isMe && m_isMyAudioMuted, "", "");
+                EUserEquipmentType.PLNK_UE_TYPE_WINDOWS, "", isMe && m_isMyAudioMuted, 0, "");
             peer.videoStatusResult.videoStatus.eVideoState = !video ? EVideoState.PLNK_VIDEO_STATE_DISABLED
                 : m_isMyVideoPaused ? EVideoState.PLNK_VIDEO_STATE_PAUSED : EVideoState.PLNK_VIDEO_STATE_ENABLED;
             return peer;

@@ -59,7 +59,7 @@ public class VoipLiteMonitor : IConnectionMonitor
             _isLastNetworkStatus = true;
 
             MessageManager.Send(new MainViewMessage(MainViewActionType.ReceiveNetworkWorking));
-            Logger.Write(LogLevel.Release, "VoipLiteMonitor: Network resume", LogError.Success);
+            Logger.Write(LogLevel.INFO, "VoipLiteMonitor: Network resume", NeLo2API.ENeloErrorCode.ErrCode_None);
         }
     }
 
@@ -74,7 +74,7 @@ public class VoipLiteMonitor : IConnectionMonitor
             _isLastNetworkStatus = false;
 
             MessageManager.Send(new MainViewMessage(MainViewActionType.ReceiveNetworkError));
-            Logger.Write(LogLevel.Release, "VoipLiteMonitor: Network is broken", LogError.Success);
+            Logger.Write(LogLevel.INFO, "VoipLiteMonitor: Network is broken", NeLo2API.ENeloErrorCode.ErrCode_None);
         }
     }
 

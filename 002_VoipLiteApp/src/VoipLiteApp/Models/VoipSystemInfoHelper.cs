@@ -33,7 +33,7 @@ public static class VoipSystemInfoHelper
                                                     out NativeHelper.FileTime userTime);
         if (!result)
         {
-            Logger.Write(LogLevel.Debug, "GetCpuUsageRatio GetProcessTimes failed", LogError.Success);
+            Logger.Write(LogLevel.DEBUG, "GetCpuUsageRatio GetProcessTimes failed", NeLo2API.ENeloErrorCode.ErrCode_None);
             return 0f;
         }
 
@@ -54,7 +54,7 @@ public static class VoipSystemInfoHelper
 
         if (timeDelta == 0)
         {
-            Logger.Write(LogLevel.Debug, "GetCpuUsageRatio time_delta is 0, error", LogError.Success);
+            Logger.Write(LogLevel.DEBUG, "GetCpuUsageRatio time_delta is 0, error", NeLo2API.ENeloErrorCode.ErrCode_None);
             return 0f;
         }
 

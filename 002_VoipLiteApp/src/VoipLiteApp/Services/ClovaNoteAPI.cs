@@ -36,7 +36,7 @@ public class ClovaNoteAPI
             return;
         }
 
-        httpHead.VerbType = HttpHead.VerbTypes.GET;
+        httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
 
         // The request id header reuses the HttpHead's own RequestID so client and server logs can
         // be matched.
@@ -84,7 +84,7 @@ public class ClovaNoteAPI
             return;
         }
 
-        httpHead.VerbType = HttpHead.VerbTypes.POST;
+        httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
 
         httpHead.AppendHeaders = new List<Tuple<string, string>>
         {

@@ -84,7 +84,7 @@ public static class FreezeMonitor
                     // Delete local dump file, because it still survives from process-killing
                     DumpHelper.DeleteLocalFreezeDump();
 
-                    Logger.Write(LogUtil.LogLevel.INFORMATION, "!!! UI thread back to normal!");
+                    Logger.Write(LogUtil.LogLevel.INFO, "!!! UI thread back to normal!");
                     return true;
                 }
             case WaitHandle.WaitTimeout:
@@ -107,7 +107,7 @@ public static class FreezeMonitor
                         // Delete local dump file, because it still survives from process-killing
                         DumpHelper.DeleteLocalFreezeDump();
 
-                        Logger.Write(LogUtil.LogLevel.INFORMATION, "!!! UI thread back to normal!");
+                        Logger.Write(LogUtil.LogLevel.INFO, "!!! UI thread back to normal!");
                     }
                 }
                 break;

@@ -3,7 +3,6 @@ using Microsoft.UI;
 using System;
 using VoipLiteApp.Models;
 using System.Runtime.InteropServices;
-using VoipLiteApp.Models.Win32;
 using VoipLiteUtilities.LogUtil;
 
 using static VoipLiteApp.Models.NativeHelper;

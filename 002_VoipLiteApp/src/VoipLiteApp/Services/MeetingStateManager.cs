@@ -50,11 +50,11 @@ namespace VoipLiteApp.Services
         {
             if (_voipInfo.IsVideo)
             {
-                _mediaType = EMediaType.EMediaType_Video;
+                _mediaType = EMediaType.PLNK_MEDIA_TYPE_VIDEO;
             }
             else
             {
-                _mediaType = EMediaType.EMediaType_Audio;
+                _mediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIO;
             }
         }
 
@@ -99,7 +99,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.VideoCall;
             _actionVoip = VoipInfo.ActionTypes.Dialing;
-            _mediaType = EMediaType.EMediaType_Video;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_VIDEO;
 
             SendMeetingState();
         }
@@ -108,7 +108,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.VideoCall;
             _actionVoip = VoipInfo.ActionTypes.CareInCall;
-            _mediaType = EMediaType.EMediaType_Video;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_VIDEO;
 
             SendMeetingState();
         }
@@ -117,7 +117,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.AudioCall;
             _actionVoip = VoipInfo.ActionTypes.Dialing;
-            _mediaType = EMediaType.EMediaType_Audio;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIO;
 
             SendMeetingState();
         }
@@ -126,7 +126,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.AudioCall;
             _actionVoip = VoipInfo.ActionTypes.CareInCall;
-            _mediaType = EMediaType.EMediaType_Audio;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIO;
 
             SendMeetingState();
         }
@@ -135,7 +135,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.VideoCall;
             _actionVoip = VoipInfo.ActionTypes.Pickup;
-            _mediaType = EMediaType.EMediaType_Video;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_VIDEO;
 
             SendMeetingState();
         }
@@ -144,7 +144,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.AudioCall;
             _actionVoip = VoipInfo.ActionTypes.Pickup;
-            _mediaType = EMediaType.EMediaType_Audio;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIO;
 
             SendMeetingState();
         }
@@ -167,7 +167,7 @@ namespace VoipLiteApp.Services
         {
             _stateType = VoipInfo.CallTypes.None;
             _actionVoip = VoipInfo.ActionTypes.None;
-            _mediaType = EMediaType.EMediaType_None;
+            _mediaType = EMediaType.PLNK_MEDIA_TYPE_UNKNOWN;
 
             SendMeetingState();
         }

@@ -123,7 +123,7 @@ namespace VoipLiteApp.Services
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.WARNING, $"Exception: ResourceJSONLoader::Load; Content: {ex.ToString()}");
+                Logger.Write(LogLevel.WARN, $"Exception: ResourceJSONLoader::Load; Content: {ex.ToString()}");
             }
         }
         /// <summary>
@@ -399,10 +399,10 @@ namespace VoipLiteApp.Services
 
             string appname = LiteAppEnv.SvcType switch
             {
-                ServiceReleaseType.Work => "WORKS",
-                ServiceReleaseType.Dev => "WORKS",
-                ServiceReleaseType.Line => "LINE WORKS",
-                ServiceReleaseType.Quarevan => "WORKS(Gov)",
+                ServiceReleaseType.ServiceTypeNCS => "WORKS",
+                ServiceReleaseType.ServiceTypeRenlarenWORKS => "WORKS",
+                ServiceReleaseType.ServiceTypeEvraRo => "LINE WORKS",
+                ServiceReleaseType.ServiceTypePublicRenlarenWORKS => "WORKS(Gov)",
                 _ => ""
             };
 

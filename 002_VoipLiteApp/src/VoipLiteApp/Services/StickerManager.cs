@@ -38,7 +38,7 @@ namespace VoipLiteApp.Services
 
                     _isInit = true;
 
-                    Logger.Write(LogLevel.Info, $"StickerManager initialized");
+                    Logger.Write(LogLevel.INFO, $"StickerManager initialized");
                 }
                 // Upgrade runs on every Init call, not only the first, so each later call
                 // refreshes the catalogue.
@@ -75,15 +75,15 @@ namespace VoipLiteApp.Services
             HttpHead httpHead = new HttpHead();
             if (!httpHead.TryCreateUri(MessageApi.StickerCategoryInfoAPIv7))
             {
-                Logger.Write(LogLevel.Error, "Invalid uri StickerCategoryInfoAPIv7=" + MessageApi.StickerCategoryInfoAPIv7);
+                Logger.Write(LogLevel.ERROR, "Invalid uri StickerCategoryInfoAPIv7=" + MessageApi.StickerCategoryInfoAPIv7);
                 // This return leaves _isUpgrading true, so later Upgrade calls return at the guard
                 // above.
                 return;
             }
-            httpHead.VerbType = HttpHead.VerbTypes.Get;
+            httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
             Action<string> success = (result) =>
                 {
-                    Logger.Write(LogLevel.Info, $"StickerCategoryInfoAPIv7 request success!");
+                    Logger.Write(LogLevel.INFO, $"StickerCategoryInfoAPIv7 request success!");
                     try
                     {
                         var value = System.Text.Json.Nodes.JsonNode.Parse(result).AsObject();
@@ -92,7 +92,7 @@ namespace VoipLiteApp.Services
 
                         // The loop starts at 1, which skips the value 0 of StickerPackageType, and
                         // stops before Total_Package_Size.
-                        for (int i = 1; i < (int)StickerPackageType.Total_Package_Size; i++)
+                        for (int i = 1; i < (int)StickerPackageType.End_Package; i++)
                         {
                             UpdateStickerCategoryMetaData(value, (StickerPackageType)i);
                         }
@@ -107,13 +107,13 @@ namespace VoipLiteApp.Services
                     }
                     catch (Exception ex)
                     {
-                        Logger.Write(LogLevel.Error, $"Parse result exception: {ex}");
+                        Logger.Write(LogLevel.ERROR, $"Parse result exception: {ex}");
                         OnUpgradeDone(false);
                     }
                 };
             Action<HttpHead.RequestStatus, string> error = (status, result) =>
                 {
-                    Logger.Write(LogLevel.Error, $"StickerCategoryInfoAPIv7 request fail!");
+                    Logger.Write(LogLevel.ERROR, $"StickerCategoryInfoAPIv7 request fail!");
                     OnUpgradeDone(false);
                 };
 
@@ -213,10 +213,10 @@ namespace VoipLiteApp.Services
             HttpHead httpHead = new HttpHead();
             if (!httpHead.TryCreateUri(url))
             {
-                Logger.Write(LogLevel.Error, "Invalid meta url=" + url);
+                Logger.Write(LogLevel.ERROR, "Invalid meta url=" + url);
                 return;
             }
-            httpHead.VerbType = HttpHead.VerbTypes.Get;
+            httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
             Action<string> success = (result) =>
                 {
                     try
@@ -226,7 +226,7 @@ namespace VoipLiteApp.Services
                         // category is requested again on the next upgrade.
                         if (!cat.Parse(value))
                         {
-                            Logger.Write(LogLevel.Warn, "UpdateStickerCategory fail, url=" + url);
+                            Logger.Write(LogLevel.WARN, "UpdateStickerCategory fail, url=" + url);
                             return;
                         }
                         cat.NeedUpdate = false;
@@ -252,7 +252,7 @@ namespace VoipLiteApp.Services
                     }
                     catch (Exception ex)
                     {
-                        Logger.Write(LogLevel.Error, $"RequestStickerCategory url={url}, parse result exception: {ex}");
+                        Logger.Write(LogLevel.ERROR, $"RequestStickerCategory url={url}, parse result exception: {ex}");
                     }
                 };
             HttpRequest.SendApiRequestAsync(httpHead, new MessageApiHandler(success,
@@ -300,7 +300,7 @@ namespace VoipLiteApp.Services
             //load proxies
             if (!Int64.TryParse(_voipInfo.UserId, out var userId))
             {
-                Logger.Write(LogLevel.Error, "LoadLocalCategory failed: invalid userId=" + _voipInfo.UserId);
+                Logger.Write(LogLevel.ERROR, "LoadLocalCategory failed: invalid userId=" + _voipInfo.UserId);
                 return;
             }
             // The proxies are stored per user under the key "sticker_proxies", the same key that
@@ -432,11 +432,11 @@ namespace VoipLiteApp.Services
                 {
                     // The slot has already been claimed by StartDownloadFile at this point and is
                     // not released on this return.
-                    Logger.Write(LogLevel.Error, "DownloadFile invalid url=" + url);
+                    Logger.Write(LogLevel.ERROR, "DownloadFile invalid url=" + url);
                     onError?.Invoke();
                     return;
                 }
-                httpHead.VerbType = HttpHead.VerbTypes.Get;
+                httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
                 httpHead.SaveFilePath = path;
                 Action<string> success = (savedPath) =>
                     {
@@ -447,7 +447,7 @@ namespace VoipLiteApp.Services
                     };
                 Action<HttpHead.RequestStatus, string> error = (status, result) =>
                     {
-                        Logger.Write(LogLevel.Warn, $"DownloadFile failed!");
+                        Logger.Write(LogLevel.WARN, $"DownloadFile failed!");
                         onError?.Invoke();
                         _downloadInfoCache.OnFileDownloadDone(path, url);
                     };
@@ -456,7 +456,7 @@ namespace VoipLiteApp.Services
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, "DownloadFile Exception! " + ex.Message);
+                Logger.Write(LogLevel.ERROR, "DownloadFile Exception! " + ex.Message);
             }
         }
 
@@ -475,7 +475,7 @@ namespace VoipLiteApp.Services
                 var json = System.Text.Json.JsonSerializer.Serialize(info, new System.Text.Json.JsonSerializerOptions() { IncludeFields = true });
                 if (!Int64.TryParse(_voipInfo.UserId, out var userId))
                 {
-                    Logger.Write(LogLevel.Error, "SaveProxies failed: invalid userId=" + _voipInfo.UserId);
+                    Logger.Write(LogLevel.ERROR, "SaveProxies failed: invalid userId=" + _voipInfo.UserId);
                     return;
                 }
                 StoreHelperAdapter.SetUserMeta(userId, key, json);
@@ -524,7 +524,7 @@ namespace VoipLiteApp.Services
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, "Sticker SetDataPath exception: " + ex.Message);
+                Logger.Write(LogLevel.ERROR, "Sticker SetDataPath exception: " + ex.Message);
             }
         }
 
@@ -532,7 +532,7 @@ namespace VoipLiteApp.Services
         {
             // Values at or past Total_Package_Size would index past the extension and type-name
             // tables.
-            if (sticker.PackageType >= StickerPackageType.Total_Package_Size) { return ""; }
+            if (sticker.PackageType >= StickerPackageType.End_Package) { return ""; }
 
             StringBuilder innerPath = new StringBuilder();
             string ext = GetStickerExt(false, sticker.PackageType);

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using VoipLiteApp.Models.Participant;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using System.Timers;
+using WinUIEx;
 using VoipLiteApp.Views.Main;
 using VoipLiteApp.Models;
 using VoipLiteApp.Services.EventCenter;

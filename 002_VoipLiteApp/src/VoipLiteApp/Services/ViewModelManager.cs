@@ -1,4 +1,3 @@
-using VoipLiteApp.ViewModels.Main;
 
 namespace VoipLiteApp.Services;
 

@@ -116,6 +116,25 @@ namespace VoipLiteApp.Services
         /// </summary>
         /// <typeparam name="TWindow">Type of window</typeparam>
         /// <returns>TWindow element</returns>
+        /// <summary>Closes the window when it is open, else opens and activates it; true when it opened.</summary>
+        public bool ToggleWindow<TWindow>() where TWindow : WindowBase,new()
+        {
+            if (GetWindow<TWindow>() != null)
+            {
+                Close<TWindow>();
+                return false;
+            }
+            ActiveWindow<TWindow>();
+            return true;
+        }
+
+        /// <summary>The system cursors a window can show over its content.</summary>
+        public enum WindowCursorType
+        {
+            Arrow,
+            SizeWestEast,
+        }
+
         public TWindow GetWindow<TWindow>() where TWindow : WindowBase,new()
         {
             return _cacheManager.GetCacheObject<TWindow>();

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using PlanetKitAPI;
-using VoipLiteApp.Models.Convention;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Voip;

@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using VoipAppUtilities;
 using VoipLiteApp.Services;
 using VoipLiteUtilities;
+using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 using VoipLiteUtilities.Models.Network;
 using static VoipLiteUtilities.Models.Network.HttpHead;
@@ -114,15 +115,15 @@ namespace VoipLiteApp.ViewModels
             };
             Action<RequestStatus, string> failCallback = (status, result) =>
             {
-                Logger.Write(LogUtil.LogLevel.ESound, "DownloadThumbnail: download thumbnail failed !!!");
+                Logger.Write(LogUtil.LogLevel.ERROR, "DownloadThumbnail: download thumbnail failed !!!");
             };
             var request = new HttpHead();
             if (!request.TryCreateUri(ThumbnailImageUrl))
             {
-                Logger.Write(LogUtil.LogLevel.EWarning, "DownloadThumbnail: invalid uri " + ThumbnailImageUrl);
+                Logger.Write(LogUtil.LogLevel.WARN, "DownloadThumbnail: invalid uri " + ThumbnailImageUrl);
                 return;
             }
-            request.VerbType = VerbTypes.EGet;
+            request.VerbType = VerbTypes.VERB_TYPE_GET;
             request.SaveFilePath = thumbnailPath;
             // Runs asynchronously; the callbacks may fire on another thread, hence the UI-thread
             // hop.
@@ -150,15 +151,15 @@ namespace VoipLiteApp.ViewModels
             // tile.
             Action<RequestStatus, string> failCallback = (status, result) =>
             {
-                Logger.Write(LogUtil.LogLevel.ESound, "DownloadOriginal: download original failed !!!");
+                Logger.Write(LogUtil.LogLevel.ERROR, "DownloadOriginal: download original failed !!!");
             };
             var request = new HttpHead();
             if (!request.TryCreateUri(OriginImageUrl))
             {
-                Logger.Write(LogUtil.LogLevel.EWarning, "DownloadOriginal: invalid uri " + OriginImageUrl);
+                Logger.Write(LogUtil.LogLevel.WARN, "DownloadOriginal: invalid uri " + OriginImageUrl);
                 return;
             }
-            request.VerbType = VerbTypes.EGet;
+            request.VerbType = VerbTypes.VERB_TYPE_GET;
             request.SaveFilePath = originalPath;
             HttpRequest.SendApiRequestAsync(request, new DownloadHandler(successCallback, failCallback), 5, 10000);
         }
@@ -200,7 +201,7 @@ namespace VoipLiteApp.ViewModels
                 }
             }
 
-            Logger.Write(LogUtil.LogLevel.EDebug, "Init: OriginImagePath " + OriginImagePath + " strOrigin " + strOrigin);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "Init: OriginImagePath " + OriginImagePath + " strOrigin " + strOrigin);
             // OriginImagePath may also have been set by a completed download, so this checks the
             // path itself, not strOrigin.
             if (File.Exists(OriginImagePath))
@@ -324,7 +325,7 @@ namespace VoipLiteApp.ViewModels
         {
             if(image == null) 
             {
-                Logger.Write(LogUtil.LogLevel.EWarning, "CropImage invalid image id: " + _id);
+                Logger.Write(LogUtil.LogLevel.WARN, "CropImage invalid image id: " + _id);
                 return;
             }
 
@@ -375,7 +376,7 @@ namespace VoipLiteApp.ViewModels
             }
             catch(Exception ex)
             {
-                Logger.Write(LogUtil.LogLevel.EWarning, $"ScaleImage image {_id} {_name} - exception: {ex.Message}");
+                Logger.Write(LogUtil.LogLevel.WARN, $"ScaleImage image {_id} {_name} - exception: {ex.Message}");
             }
         }
 
@@ -438,7 +439,7 @@ namespace VoipLiteApp.ViewModels
             }
             catch(Exception ex)
             {
-                Logger.Write(LogUtil.LogLevel.EWarning, $"ScaleImage {_id} {_name} - exception : {ex.Message}");
+                Logger.Write(LogUtil.LogLevel.WARN, $"ScaleImage {_id} {_name} - exception : {ex.Message}");
                 return false;
             }
         }

@@ -23,9 +23,7 @@ using VoipLiteUtilities.Models.Network;
 using VoipLiteUtilities;
 using VoipLiteApp.Views.Main;
 using BackgroundSettingConfig = VoipLiteUtilities.Models.BackgroundSettingConfig;
-using VoipLiteApp.Views.Tools;
 using Windows.UI.Popups;
-using VoipLiteApp.ViewModels.Main;
 using WinRT.Interop;
 
 namespace VoipLiteApp.ViewModels
@@ -118,14 +116,14 @@ namespace VoipLiteApp.ViewModels
 
         public string GetSystemMetaFileName()
         {
-            Logger.Write(LogLevel.DBG, "GetSystemMetaFileName channel id " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "GetSystemMetaFileName channel id " + _voipInfo.ChannelId);
             // The same name is used for the local cache file and for the download URL. Each
             // environment therefore keeps its own cached copy.
-            if (LiteAppEnv.EnvType == EnviromentType.Stage)
+            if (LiteAppEnv.EnvType == EnviromentType.EnvTypeStage)
             {
                 return "metaInfo_stage_1.json";
             }
-            else if (LiteAppEnv.EnvType == EnviromentType.Dev)
+            else if (LiteAppEnv.EnvType == EnviromentType.EnvTypeAlpha)
             {
                 return "metaInfo_dev_1.json";
             }
@@ -301,7 +299,7 @@ namespace VoipLiteApp.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.ERR, $"LoadLocalMeta exception: {ex}");
+                Logger.Write(LogLevel.ERROR, $"LoadLocalMeta exception: {ex}");
                 metaValue = new JsonObject();
                 return false;
             }
@@ -322,7 +320,7 @@ namespace VoipLiteApp.ViewModels
         }
         bool ImagesAreAvailable(JsonObject metaValue)
         {
-            Logger.Write(LogLevel.DBG, "ImagesAreAvailable " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "ImagesAreAvailable " + _voipInfo.ChannelId);
             // A missing key, a value that is not an array, or an empty array all mean there are no
             // images to list.
             if (!metaValue.ContainsKey("images") || metaValue["images"] is not JsonArray || (metaValue["images"] as JsonArray).Count <= 0)
@@ -335,7 +333,7 @@ namespace VoipLiteApp.ViewModels
 
         bool FilterAreAvailable(JsonObject metaValue)
         {
-            Logger.Write(LogLevel.DBG, "FilterAreAvailable " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "FilterAreAvailable " + _voipInfo.ChannelId);
             if (!metaValue.ContainsKey("filters") || metaValue["filters"] is not JsonArray || (metaValue["filters"] as JsonArray).Count <= 0)
             {
                 return false;
@@ -443,14 +441,14 @@ namespace VoipLiteApp.ViewModels
 
         void SaveMetaFile(string metaFile, string meta)
         {
-            Logger.Write(LogLevel.DBG, "SaveMetaFile " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "SaveMetaFile " + _voipInfo.ChannelId);
             try
             {
                 File.WriteAllText(metaFile, meta);
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.ERR, "SaveMetaFile fail: " + ex.Message);
+                Logger.Write(LogLevel.ERROR, "SaveMetaFile fail: " + ex.Message);
             }
         }
 
@@ -459,11 +457,11 @@ namespace VoipLiteApp.ViewModels
             HttpHead imageRequest = new HttpHead();
             if (!imageRequest.TryCreateUri("https://cdn.example/static/wm/voip_bg/" + GetSystemMetaFileName()))
             {
-                Logger.Write(LogLevel.ERR, "RequestSystemMetaFile: invalid uri https://cdn.example/static/wm/");
+                Logger.Write(LogLevel.ERROR, "RequestSystemMetaFile: invalid uri https://cdn.example/static/wm/");
                 return;
             }
 
-            imageRequest.VerbType = HttpHead.VerbTypes.GET;
+            imageRequest.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
 
             Action<string> success = new Action<string>((string result) => {
                 Logger.Write(LogLevel.INFO, "StickerDownloadAPIv3 success");
@@ -475,7 +473,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogLevel.ERR, $"RequestSystemMetaFile exception: {ex}");
+                    Logger.Write(LogLevel.ERROR, $"RequestSystemMetaFile exception: {ex}");
                 }
                 // Only changed content is written to the cache and re-parsed. A parse failure
                 // leaves value null and skips this step.
@@ -499,7 +497,7 @@ namespace VoipLiteApp.ViewModels
             });
 
             Action<HttpHead.RequestStatus, string> fail = new Action<HttpHead.RequestStatus, string>((status, result) => {
-                Logger.Write(LogLevel.ERR, "StickerDownloadAPIv3 fail!");
+                Logger.Write(LogLevel.ERROR, "StickerDownloadAPIv3 fail!");
             });
             HttpRequest.SendApiRequestAsync(imageRequest, new MessageApiHandler(success, fail), 5, 10000);
         }
@@ -508,12 +506,12 @@ namespace VoipLiteApp.ViewModels
         {
             switch(filterStyle)
             {
-                case FilterStyle.NONE:
+                case FilterStyle.FL_Default:
                 {
                     this.FilterItemSelected(FiltersCollection[0]);
                 }
                 break;
-                case FilterStyle.PICTURE:
+                case FilterStyle.Filter:
                 {
                     foreach (var item in FiltersCollection)
                     {
@@ -531,16 +529,16 @@ namespace VoipLiteApp.ViewModels
         {
             switch(backgroundStyle)
             {
-                case BackgroundVirtualStyle.BLUR:
+                case BackgroundVirtualStyle.Blur:
                     // Index 0 is the DefaultBackgroundImage and index 1 the BlurBackgroundImage,
                     // in DefaultBackgroundInit order. This matches how BackgroundItemSelected and
                     // SaveSetting map those types.
                     this.BackgroundItemSelected(BackgroundCollection[0]);
                     break;
-                case BackgroundVirtualStyle.GREENSCREEN:
+                case BackgroundVirtualStyle.GreenScreen:
                     this.BackgroundItemSelected(BackgroundCollection[1]);
                     break;
-                case BackgroundVirtualStyle.PICTURE:
+                case BackgroundVirtualStyle.Img_Blur:
                     {
                         // If no entry's path matches the saved path, for example because the image
                         // is gone, nothing gets selected.
@@ -569,19 +567,19 @@ namespace VoipLiteApp.ViewModels
                 return;
             }
             else if (selectedBackground is SystemBackgroundImage && ! ((SystemBackgroundImage)selectedBackground).NeedDownload) {
-                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.PICTURE);
+                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.Img_Blur);
             }
             else if (selectedBackground is UserBackgroundImage) 
             {
-                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.PICTURE);
+                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.Img_Blur);
             }
             else if (selectedBackground is DefaultBackgroundImage) 
             {
-                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.BLUR);
+                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.Blur);
             }
             else if (selectedBackground is BlurBackgroundImage)
             {
-                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.GREENSCREEN);
+                BackgroundUpdated(selectedBackground, BackgroundVirtualStyle.GreenScreen);
             }
         }
         public void FilterItemSelected(BackgroundImage selectedBackground)
@@ -591,11 +589,11 @@ namespace VoipLiteApp.ViewModels
                 return;
             }
             if (selectedBackground is SystemBackgroundImage && ! ((SystemBackgroundImage)selectedBackground).NeedDownload) {
-                FilterUpdated(selectedBackground, FilterStyle.PICTURE);
+                FilterUpdated(selectedBackground, FilterStyle.Filter);
             }
             else if (selectedBackground is DefaultBackgroundImage2)
             {
-               FilterUpdated(selectedBackground, FilterStyle.NONE);
+               FilterUpdated(selectedBackground, FilterStyle.FL_Default);
             }
         }
 
@@ -650,28 +648,28 @@ namespace VoipLiteApp.ViewModels
             }
             if (_currentBackGroundSelectedItem is BlurBackgroundImage)
             {
-                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.GREENSCREEN;
+                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.GreenScreen;
             }
             else if (_currentBackGroundSelectedItem is DefaultBackgroundImage)
             {
-                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.BLUR;
+                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.Blur;
             }
             else
             {
                 // With no selection, the null-conditional stores a null path, and the type is
                 // still set to PICTURE.
                 _voipInfo.BackgroundSetting.BackgroundImagePath = _currentBackGroundSelectedItem?.OriginImagePath;
-                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.PICTURE;
+                _voipInfo.BackgroundSetting.BackgroundType = BackgroundVirtualStyle.Img_Blur;
             }
 
             if (_currentFilterSelectedItem is DefaultBackgroundImage2)
             {
-                _voipInfo.BackgroundSetting.FilterType = FilterStyle.NONE;
+                _voipInfo.BackgroundSetting.FilterType = FilterStyle.FL_Default;
             }
             else
             {
                 _voipInfo.BackgroundSetting.FilterPath = _currentFilterSelectedItem?.OriginImagePath;
-                _voipInfo.BackgroundSetting.FilterType = FilterStyle.PICTURE;
+                _voipInfo.BackgroundSetting.FilterType = FilterStyle.Filter;
 
             }
 
@@ -812,18 +810,18 @@ namespace VoipLiteApp.ViewModels
             if (_currentBackGroundSelectedItem == item)
             {
                 var result = await DeleteBackdropAlertHandler(true);
-                if (result != DialogResult.OK)
+                if (result != DialogResult.Confirm)
                 {
                     return;
                 }
                 // Removing the selected image first moves the selection back to the default entry,
                 // so the selection never points at a deleted item.
-                BackgroundItemSelectedByStyle(BackgroundVirtualStyle.BLUR);
+                BackgroundItemSelectedByStyle(BackgroundVirtualStyle.Blur);
             }
             else
             {
                 var result = await DeleteBackdropAlertHandler(false);
-                if (result != DialogResult.OK)
+                if (result != DialogResult.Confirm)
                 {
                     return;
                 }

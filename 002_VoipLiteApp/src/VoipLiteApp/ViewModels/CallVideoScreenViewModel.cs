@@ -1,5 +1,6 @@
 namespace VoipLiteApp.ViewModels;
 
+using VoipAppUtilities;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -8,7 +9,6 @@ using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services.Messages;
 using CommunityToolkit.Mvvm.DependencyInjection;
 
-using VoipAppUtilities = VoipLiteApp.Utilities.AppUtilities;
 using VoipLiteUtilities.Models;
 using VoipLiteUtilities;
 using VoipLiteApp.ViewModels.Media;
@@ -104,7 +104,7 @@ public class CallVideoScreenViewModel : VideoScreenViewModel
     private void UpdateStatus()
     {
         IsCNoteBot = UserDataVM.IsCNoteBot;
-        var isMe = UserId == VoipAppUtilities.GetWriterNo();
+        var isMe = UserId == AppUtilities.GetWriterNo();
 
         IsVideoOn = isMe ? voipInfo.IsVideoOn : UserDataVM.IsVideoOn;
         IsMicOn = isMe ? voipInfo.IsMicOn : UserDataVM.IsMicOn;
@@ -153,7 +153,7 @@ public class CallVideoScreenViewModel : VideoScreenViewModel
     /// </summary>
     private void OnMoreMenuStateChanged(MoreMenuViewModel.EState state)
     {
-        if (state == MoreMenuViewModel.EState.Open)
+        if (state == MoreMenuViewModel.EState.Opened)
         {
             MoreMuteButtonsVisibility = Visibility.Visible;
             _isMoreMenuOpened = true;

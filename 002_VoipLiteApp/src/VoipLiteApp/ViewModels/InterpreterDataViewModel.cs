@@ -4,7 +4,6 @@ using Microsoft.UI.Xaml;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
-using VoipLiteApp.Services.Alert;
 using VoipLiteApp.ViewModels;
 
 namespace VoipLiteApp.ViewModels

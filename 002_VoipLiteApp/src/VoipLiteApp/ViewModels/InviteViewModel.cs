@@ -19,7 +19,6 @@ using VoipLiteApp.Services.Messages;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
-using VoipLiteUtilities.Views;
 using NeLo2API;
 
 namespace VoipLiteApp.ViewModels
@@ -148,7 +147,7 @@ namespace VoipLiteApp.ViewModels
             // Also returns when nothing is selected, even though the warning text only mentions a
             // null channel.
             if (_channelInfo == null || InviteDict.Count == 0) {
-                Logger.Write(LogLevel.Warn, "SendInvite _channelInfo null!!!", ENeloErrorCode.StartApp_InitControllers);
+                Logger.Write(LogLevel.WARN, "SendInvite _channelInfo null!!!", ENeloErrorCode.StartApp_InitControllers);
                 return;
             }
                 
@@ -172,7 +171,7 @@ namespace VoipLiteApp.ViewModels
             };
             var value = JsonSerializer.Serialize(data, new JsonSerializerOptions{IncludeFields = true});
             this._transportClient.PostMessage(value, "send_group_call_message");
-            Logger.Write(LogLevel.Info, "SendInvite", ENeloErrorCode.StartApp_InitControllers);
+            Logger.Write(LogLevel.INFO, "SendInvite", ENeloErrorCode.StartApp_InitControllers);
         }
 
         private string GetInviteMode()
@@ -180,9 +179,9 @@ namespace VoipLiteApp.ViewModels
             // The mode is "a" for voice or "v" for video, with "s" appended while sharing. For
             // example, video plus sharing gives "vs". Any other media type gives "" or "s".
             var mode = "";
-            if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.VOICE)
+            if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.PLNK_MEDIA_TYPE_AUDIO)
                 mode = "a";
-            else if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.VIDEO)
+            else if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO)
                 mode = "v";
             if (this._meetingStateMgr.IsSharing)
                 mode += "s";
@@ -262,7 +261,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 else
                 {
-                    Logger.Write(LogLevel.Warn, "ParticipantsOut:  User isn't exist in Channel!!!", ENeloErrorCode.StartApp_InitControllers);
+                    Logger.Write(LogLevel.WARN, "ParticipantsOut:  User isn't exist in Channel!!!", ENeloErrorCode.StartApp_InitControllers);
                 }
             }
         }
@@ -315,7 +314,7 @@ namespace VoipLiteApp.ViewModels
 
         public void ShowPersonalProfile(string UserNo, IntPtr Hwnd)
         {
-            Logger.Write(LogLevel.Debug, "ShowPersonalProfile:  " + this._voipInfo.ChannelId + " " + UserNo, ENeloErrorCode.StartApp_InitControllers);
+            Logger.Write(LogLevel.DEBUG, "ShowPersonalProfile:  " + this._voipInfo.ChannelId + " " + UserNo, ENeloErrorCode.StartApp_InitControllers);
             AppUtilities.ShowPersonalProfile(UserNo, Hwnd);
         }
         

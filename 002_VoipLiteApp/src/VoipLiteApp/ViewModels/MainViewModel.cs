@@ -21,6 +21,7 @@ using VoipLiteApp.Services.Messages;
 using VoipLiteApp.Services.Voip;
 using PlanetKitAPI;
 using VoipAppUtilities;
+using WmeetAdapter;
 using VoipLiteUtilities.Models.Network;
 using static VoipLiteUtilities.Models.VoipInfo;
 using VoipLiteApp.Services;
@@ -71,29 +72,29 @@ namespace VoipLiteApp.ViewModels
 
         public MainViewModel()
         {
-            Logger.Write(LogLevel.Debug, "MainViewModel init");
+            Logger.Write(LogLevel.DEBUG, "MainViewModel init");
             _voipInfo.VideoDisplayMode = VideoAspectRatioMode.Origin;
-            Logger.Write(LogLevel.Debug, "MainViewModel start monitor network");
+            Logger.Write(LogLevel.DEBUG, "MainViewModel start monitor network");
             _voipLiteMonitor.StartNetworkEvent();
 
             //Wmeet init
 
-            Logger.Write(LogLevel.Debug, "MainViewModel wmeet init");
+            Logger.Write(LogLevel.DEBUG, "MainViewModel wmeet init");
             // Maps the service type to a statistics brand. LiteAppEnv.SvcType must be one of these
             // four keys, or the indexer below throws.
             Dictionary<ServiceReleaseType, Wmeet_Statistics_Brand_Adt> stasticSvcTypes =
             new Dictionary<ServiceReleaseType, Wmeet_Statistics_Brand_Adt>()
             {
-                { ServiceReleaseType.VoipWorks, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_WORKS },
-                { ServiceReleaseType.VoipLineWorks, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_LW },
-                { ServiceReleaseType.VoipTalkPlus, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_NW },
-                { ServiceReleaseType.VoipGovWorks, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_GOVWORKS },
+                { ServiceReleaseType.ServiceTypeNCS, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_WORKS },
+                { ServiceReleaseType.ServiceTypeEvraRo, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_LW },
+                { ServiceReleaseType.ServiceTypeRenlarenWORKS, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_NW },
+                { ServiceReleaseType.ServiceTypePublicRenlarenWORKS, Wmeet_Statistics_Brand_Adt.WMEET_ST_BRAND_GOVWORKS },
             };
             // Falls back to a placeholder build version so statistics always get a non-empty
             // value.
             string buildVersion = !string.IsNullOrEmpty(LiteAppEnv.BuildVersion) ? LiteAppEnv.BuildVersion : "0.0.0.0000";
             // Statistics are never initialized for the government service.
-            if (LiteAppEnv.SvcType != ServiceReleaseType.VoipGovWorks)
+            if (LiteAppEnv.SvcType != ServiceReleaseType.ServiceTypePublicRenlarenWORKS)
             {
                 // Depends on SvcType and the env flags. These are read when this view model is
                 // constructed, so values set by a later config message do not reach this call.
@@ -101,7 +102,7 @@ namespace VoipLiteApp.ViewModels
             }
             VoipWmeetUtilities.SetPathAnnotation(VoipConfig.GetDownloadsFolderPath());
 
-            Logger.Write(LogLevel.Debug, "MainViewModel init Done");
+            Logger.Write(LogLevel.DEBUG, "MainViewModel init Done");
         }
 
         public void Release()
@@ -118,7 +119,7 @@ namespace VoipLiteApp.ViewModels
         {
             // Sent on the calling thread rather than queued, so the hangup is dispatched before
             // this call returns.
-            Logger.Write(LogLevel.Info, "Hangup all by parent process exit - channel ID: " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.INFO, "Hangup all by parent process exit - channel ID: " + _voipInfo.ChannelId);
             MessageManager.SendOnCurrentThread(new MainViewMessage(MainViewActionType.HangUpAllVoip));
         }
 
@@ -136,14 +137,14 @@ namespace VoipLiteApp.ViewModels
         {
             _voipInfo.IsVideoOn = true;
             _meetingStateMgr.DialingVideoSingleCall();
-            Logger.Write(LogLevel.Info, $"VideoDialing peer ID: {_voipInfo.PeerId}");
+            Logger.Write(LogLevel.INFO, $"VideoDialing peer ID: {_voipInfo.PeerId}");
             MessageManager.Send(new MainViewMessage(MainViewActionType.CreateVideoDialingLaunchView) { PeerId = _voipInfo.PeerId, ChannelNo = _voipInfo.ChannelNo });
         }
 
         private void AudioDialing()
         {
             _voipInfo.IsVideoOn = false;
-            Logger.Write(LogLevel.Info, $"AudioDialing peer ID: {_voipInfo.PeerId}");
+            Logger.Write(LogLevel.INFO, $"AudioDialing peer ID: {_voipInfo.PeerId}");
             MessageManager.Send(new MainViewMessage(MainViewActionType.CreateAudioDialingLaunchView) { PeerId = _voipInfo.PeerId, ChannelNo = _voipInfo.ChannelNo });
         }
 
@@ -155,13 +156,13 @@ namespace VoipLiteApp.ViewModels
             if (isVideoCall)
             {
                 _voipInfo.IsVideoOn = true;
-                Logger.Write(LogLevel.Info, $"ReceivingIncommingCall (video) peer ID: {peerUserId}");
+                Logger.Write(LogLevel.INFO, $"ReceivingIncommingCall (video) peer ID: {peerUserId}");
                 callType = MainViewActionType.CreateVideoReceivingLaunchView;
             }
             else
             {
                 _voipInfo.IsVideoOn = false;
-                Logger.Write(LogLevel.Info, $"ReceivingIncommingCall (audio) peer ID: {peerUserId}");
+                Logger.Write(LogLevel.INFO, $"ReceivingIncommingCall (audio) peer ID: {peerUserId}");
                 callType = MainViewActionType.CreateAudioReceivingLaunchView;
             }
 
@@ -175,7 +176,7 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleMessagePolicyCommand(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Info, "Handle config data: " + msg.Data);
+            Logger.Write(LogLevel.INFO, "Handle config data: " + msg.Data);
             if (JsonUtil.TryParseJson<MessagePolicy>(msg.Data, out var policy))
             {
                 _voipInfo.VoipQualilyLimit = policy.VoipQualilyLimit;
@@ -186,13 +187,13 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleMessageHangupAllCommand()
         {
-            Logger.Write(LogLevel.Debug, "HandleMessageHangupAllCommand " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "HandleMessageHangupAllCommand " + _voipInfo.ChannelId);
             MessageManager.Send(new MainViewMessage(MainViewActionType.HangUpAllVoip));
         }
 
         private void HandleConfigDataCommandMsg(string msg)
         {
-            Logger.Write(LogLevel.Debug, "HandleConfigDataCommandMsg length: " + (msg?.Length ?? 0));
+            Logger.Write(LogLevel.DEBUG, "HandleConfigDataCommandMsg length: " + (msg?.Length ?? 0));
             if (JsonUtil.TryParseJson<ConfigurationData>(msg, out var tempConfigData))
             {
                 HandleConfigDataCommand(tempConfigData);
@@ -201,7 +202,7 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleConfigDataCommand(ConfigurationData configData)
         {
-            Logger.Write(LogLevel.Debug, "Handle config data");
+            Logger.Write(LogLevel.DEBUG, "Handle config data");
             UpdateAppInfo(configData.AppInfo);
             UpdateHosts(configData.Hosts);
             UpdateTheme(configData.AdminConfig.Theme);
@@ -242,14 +243,14 @@ namespace VoipLiteApp.ViewModels
                 // Example: brand "lw" and env "alpha" give "VoipLiteClient_lw_alpha". The main
                 // messenger must use the same name.
                 var voipLiteNamedPipe = "VoipLiteClient_" + LiteAppEnv.GetBrandSimplify() + "_" + LiteAppEnv.GetAppEnvStr();
-                Logger.Write(LogLevel.Info, $"InitNamedPipe voipLiteNamedPipe {voipLiteNamedPipe}");
+                Logger.Write(LogLevel.INFO, $"InitNamedPipe voipLiteNamedPipe {voipLiteNamedPipe}");
 
                 _transportServerVoipApp.Connect(voipLiteNamedPipe);
                 _transportServerVoipApp.Start();
             }
 
             var oneAppNamedPipe = "OneAppHost_" + LiteAppEnv.GetBrandSimplify() + "_" + LiteAppEnv.GetAppEnvStr();
-            Logger.Write(LogLevel.Info, $"InitNamedPipe oneAppNamedPipe {oneAppNamedPipe}");
+            Logger.Write(LogLevel.INFO, $"InitNamedPipe oneAppNamedPipe {oneAppNamedPipe}");
 
             _transportClientVoipApp?.Connect(oneAppNamedPipe);
         }
@@ -265,18 +266,18 @@ namespace VoipLiteApp.ViewModels
             // IncludeFields is needed so that public fields of VoipLiteInfo are serialized along
             // with its properties.
             string jsonString = JsonSerializer.Serialize(voipLiteInfo, new JsonSerializerOptions() { IncludeFields = true });
-            Logger.Write(LogLevel.Debug, $"VoipLiteInfo: {jsonString} " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, $"VoipLiteInfo: {jsonString} " + _voipInfo.ChannelId);
 
             return jsonString;
         }
 
         private void HandleJoinCommand(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Info, "handle join command");
+            Logger.Write(LogLevel.INFO, "handle join command");
 
             if (!JsonUtil.TryParseJson<ConferenceInfo>(msg.Data, out ConferenceInfo conference))
             {
-                Logger.Write(LogLevel.Error, "HandleJoinCommand parse fail");
+                Logger.Write(LogLevel.ERROR, "HandleJoinCommand parse fail");
                 return;
             }
 
@@ -287,7 +288,7 @@ namespace VoipLiteApp.ViewModels
             // A join is refused until a login or config message has set the user id.
             if (string.IsNullOrEmpty(_voipInfo.UserId))
             {
-                Logger.Write(LogLevel.Error, "Join command cant handle with invalid User id. Pls login first");
+                Logger.Write(LogLevel.ERROR, "Join command cant handle with invalid User id. Pls login first");
                 return;
             }
 
@@ -308,7 +309,7 @@ namespace VoipLiteApp.ViewModels
         {
             if (string.IsNullOrEmpty(meetingUrl))
             {
-                Logger.Write(LogLevel.Warn, $"GetMeetingLinkCtx meetingUrl is null or empty! (channelId={_voipInfo.ChannelId})");
+                Logger.Write(LogLevel.WARN, $"GetMeetingLinkCtx meetingUrl is null or empty! (channelId={_voipInfo.ChannelId})");
                 return null;
             }
 
@@ -330,7 +331,7 @@ namespace VoipLiteApp.ViewModels
             // resourceId is required, so a URL without it yields no link context at all.
             if (string.IsNullOrEmpty(resourceId))
             {
-                Logger.Write(LogLevel.Warn, $"GetMeetingLinkCtx resourceId is null or empty! (channelId={_voipInfo.ChannelId})");
+                Logger.Write(LogLevel.WARN, $"GetMeetingLinkCtx resourceId is null or empty! (channelId={_voipInfo.ChannelId})");
                 return null;
             }
 
@@ -365,13 +366,13 @@ namespace VoipLiteApp.ViewModels
             // The cache is consumed once, so a later join does not reuse stale contact data.
             _voipInfo.MyContactInfoCached = "";
 
-            Logger.Write(LogLevel.Debug, $"GetChannelInfo channelId: {channelId}, meetingUrl: {meetingUrl}");
+            Logger.Write(LogLevel.DEBUG, $"GetChannelInfo channelId: {channelId}, meetingUrl: {meetingUrl}");
 
             // The channel id must be numeric, because the chat room cache is keyed by the long
             // channel number. A non-numeric id stops the join before anything is cached.
             if (!long.TryParse(channelId, out var channelNo))
             {
-                Logger.Write(LogLevel.Error, $"GetChannelInfo invalid channelId: {channelId}");
+                Logger.Write(LogLevel.ERROR, $"GetChannelInfo invalid channelId: {channelId}");
                 return;
             }
 
@@ -430,7 +431,7 @@ namespace VoipLiteApp.ViewModels
 
         private async Task SetChannelInfo(ChatRoomInfo channelInfo, string jsonInfo, string meetingUrl, Action actionWhenSuccess)
         {
-            Logger.Write(LogLevel.Debug, "SetChannelInfo result " + jsonInfo);
+            Logger.Write(LogLevel.DEBUG, "SetChannelInfo result " + jsonInfo);
             ChatRoomInfo.Parse(jsonInfo, ref channelInfo, false);
             SetVoipMeetingUrl(channelInfo);
             // The success callback is queued to the UI thread before the meeting link is resolved.
@@ -475,7 +476,7 @@ namespace VoipLiteApp.ViewModels
             };
             Action<HttpHead.RequestStatus, string> errorDelegate = (HttpHead.RequestStatus status, string result) =>
             {
-                Logger.Write(LogLevel.Error, "GetChannelInfo request error: " + result);
+                Logger.Write(LogLevel.ERROR, "GetChannelInfo request error: " + result);
             };
 
             _chatRoomMgr.GetChannelInfo(channelInfo.ChannelId, successDelegate, errorDelegate);
@@ -494,7 +495,7 @@ namespace VoipLiteApp.ViewModels
             }
 
             // A failed resolution still leaves a non-null, empty link context on the room.
-            Logger.Write(LogLevel.Warn, "LinkMeetingCtx meetingUrl null!!! " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.WARN, "LinkMeetingCtx meetingUrl null!!! " + _voipInfo.ChannelId);
             channelInfo.LinkMeetingCtx = new LinkMeeting();
         }
 
@@ -527,7 +528,7 @@ namespace VoipLiteApp.ViewModels
             // as an update. This refreshes room state without opening another preview.
             Action<string> successDelegate = async (string result) =>
             {
-                Logger.Write(LogLevel.Debug, "GetMeetingLink result: " + result);
+                Logger.Write(LogLevel.DEBUG, "GetMeetingLink result: " + result);
                 var channelInfo = _chatRoomMgr.GetChatRoomInfo(channelNo);
                 if (channelInfo != null)
                 {
@@ -542,17 +543,17 @@ namespace VoipLiteApp.ViewModels
 
             Action<HttpHead.RequestStatus, string> errorDelegate = (HttpHead.RequestStatus status, string result) =>
             {
-                Logger.Write(LogLevel.Error, "GetMeetingLink request error: " + channelNo.ToString());
+                Logger.Write(LogLevel.ERROR, "GetMeetingLink request error: " + channelNo.ToString());
             };
 
             HttpHead head = new HttpHead();
             if (!head.TryCreateUri(MessageApi.GetMeetingLinkApi))
             {
-                Logger.Write(LogLevel.Error, $"GetMeetingLink: invalid uri {MessageApi.GetMeetingLinkApi}");
+                Logger.Write(LogLevel.ERROR, $"GetMeetingLink: invalid uri {MessageApi.GetMeetingLinkApi}");
                 return;
             }
 
-            head.VerbType = HttpHead.VerbTypes.GET;
+            head.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
             head.PayLoad = param;
             HttpRequest.SendApiRequestAsync(head, new MessageApiHandler(successDelegate, errorDelegate));
         }
@@ -573,11 +574,11 @@ namespace VoipLiteApp.ViewModels
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                Logger.Write(LogLevel.Debug, "VoipChatRoomInfor result: " + voipInfo);
+                Logger.Write(LogLevel.DEBUG, "VoipChatRoomInfor result: " + voipInfo);
                 ChatRoomInfo channelInfo = _chatRoomMgr.GetChatRoomInfo(channelNo);
                 if (channelInfo == null)
                 {
-                    Logger.Write(LogLevel.Warn, $"GetMeetingChatRoomInfo channelInfo should be cached first, channelNo: {channelNo}");
+                    Logger.Write(LogLevel.WARN, $"GetMeetingChatRoomInfo channelInfo should be cached first, channelNo: {channelNo}");
                     return;
                 }
                 ChatRoomInfo.Parse(voipInfo, ref channelInfo, true);
@@ -599,10 +600,10 @@ namespace VoipLiteApp.ViewModels
 
         private void InitChatRoom(ref ChatRoomInfo chatRoom)
         {
-            Logger.Write(LogLevel.Debug, "InitChatRoom Title " + chatRoom.RealTitle + " " + _voipInfo.ChannelId);
-            Logger.Write(LogLevel.Debug, $"InitChatRoom ChannelType {chatRoom.ChannelType}");
-            Logger.Write(LogLevel.Debug, $"InitChatRoom extraInfo {chatRoom.MMExtraInfo}");
-            Logger.Write(LogLevel.Debug, $"InitChatRoom bigChannel {chatRoom.LargeRoom}");
+            Logger.Write(LogLevel.DEBUG, "InitChatRoom Title " + chatRoom.RealTitle + " " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, $"InitChatRoom ChannelType {chatRoom.ChannelType}");
+            Logger.Write(LogLevel.DEBUG, $"InitChatRoom extraInfo {chatRoom.MMExtraInfo}");
+            Logger.Write(LogLevel.DEBUG, $"InitChatRoom bigChannel {chatRoom.LargeRoom}");
 
             LinkMeeting linkCtx = chatRoom.LinkMeetingCtx;
             if (linkCtx != null)
@@ -620,7 +621,7 @@ namespace VoipLiteApp.ViewModels
                         chatRoom.ChannelService = ChatRoomInfo.ChannelServiceType.WorksAt;
                         break;
                     default:
-                        Logger.Write(LogLevel.Error, $"InitChatRoom invalid LinkCategory {linkCtx.GetLinkCategory()}");
+                        Logger.Write(LogLevel.ERROR, $"InitChatRoom invalid LinkCategory {linkCtx.GetLinkCategory()}");
                         break;
                 }
             }
@@ -634,7 +635,7 @@ namespace VoipLiteApp.ViewModels
             };
             Action<HttpHead.RequestStatus, string> errorDelegate = (HttpHead.RequestStatus status, string result) =>
             {
-                Logger.Write(LogLevel.Error, "VoipChatRoomInfor request error: " + result);
+                Logger.Write(LogLevel.ERROR, "VoipChatRoomInfor request error: " + result);
             };
 
             _chatRoomMgr.GetVOIPInfo(channelNo, successDelegate, errorDelegate);
@@ -642,7 +643,7 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleSettingCommand(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Info, "Handle call setting update: " + msg.Data);
+            Logger.Write(LogLevel.INFO, "Handle call setting update: " + msg.Data);
             if (JsonUtil.TryParseJson<DeviceInfo>(msg.Data, out var deviceInfo))
             {
                 UpdateDeviceSetting(deviceInfo);
@@ -731,7 +732,7 @@ namespace VoipLiteApp.ViewModels
 
         private void UpdateUserInfo(UserInfo userInfo)
         {
-            Logger.Write(LogLevel.Debug, $"UpdateUserInfo UserNo:{userInfo.UserNo} IsGuestLogin:{userInfo.IsGuestLogin} TentId:{userInfo.TentId} DomainId:{userInfo.DomainId}");
+            Logger.Write(LogLevel.DEBUG, $"UpdateUserInfo UserNo:{userInfo.UserNo} IsGuestLogin:{userInfo.IsGuestLogin} TentId:{userInfo.TentId} DomainId:{userInfo.DomainId}");
             // The cookie goes to both VoipInfo and the shared HttpRequest, which later API calls
             // use for sign-in.
             _voipInfo.UserId = userInfo.UserNo;
@@ -740,9 +741,9 @@ namespace VoipLiteApp.ViewModels
             _voipInfo.TenantId = userInfo.TentId;
             _voipInfo.DomainId = userInfo.DomainId.ToString();
             _voipInfo.Email = userInfo.Email;
-            Logger.Write(LogLevel.Debug, "UpdateUserInfo HttpRequest Cookie");
+            Logger.Write(LogLevel.DEBUG, "UpdateUserInfo HttpRequest Cookie");
             HttpRequest.Cookie = userInfo.Cookies;
-            Logger.Write(LogLevel.Debug, "UpdateUserInfo done");
+            Logger.Write(LogLevel.DEBUG, "UpdateUserInfo done");
 
             // Guests have no profile pushed from the main app, so the own profile is filled from
             // the ids and the user is queried by number. An unparsable id is logged and that field
@@ -757,7 +758,7 @@ namespace VoipLiteApp.ViewModels
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Error, "UpdateUserInfo UserId is invalid: " + _voipInfo.UserId);
+                        Logger.Write(LogLevel.ERROR, "UpdateUserInfo UserId is invalid: " + _voipInfo.UserId);
                     }
 
                     if (int.TryParse(_voipInfo.DomainId, out var domainId))
@@ -766,7 +767,7 @@ namespace VoipLiteApp.ViewModels
                     }
                     else
                     {
-                        Logger.Write(LogLevel.Error, "UpdateUserInfo DomainId is invalid: " + _voipInfo.DomainId);
+                        Logger.Write(LogLevel.ERROR, "UpdateUserInfo DomainId is invalid: " + _voipInfo.DomainId);
                     }
                 }
 
@@ -774,7 +775,7 @@ namespace VoipLiteApp.ViewModels
                 // settings load below.
                 if (!long.TryParse(userInfo.UserNo, out var userNo))
                 {
-                    Logger.Write(LogLevel.Error, "UpdateUserInfo invalid userNo: " + userInfo.UserNo);
+                    Logger.Write(LogLevel.ERROR, "UpdateUserInfo invalid userNo: " + userInfo.UserNo);
                     return;
                 }
                 List<long> queryNos = new List<long>();
@@ -789,21 +790,21 @@ namespace VoipLiteApp.ViewModels
 
         private void UpdateAppInfo(AppInfo appInfo)
         {
-            Logger.Write(LogLevel.Debug, "UpdateAppInfo " + appInfo.DeviceLanguage + " - Channel id: " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "UpdateAppInfo " + appInfo.DeviceLanguage + " - Channel id: " + _voipInfo.ChannelId);
             // An unknown target leaves the current service type unchanged.
             switch (appInfo.Target)
             {
                 case "naverworks":
-                    LiteAppEnv.SvcType = ServiceReleaseType.VoipTalkPlus;
+                    LiteAppEnv.SvcType = ServiceReleaseType.ServiceTypeRenlarenWORKS;
                     break;
                 case "works":
-                    LiteAppEnv.SvcType = ServiceReleaseType.VoipWorks;
+                    LiteAppEnv.SvcType = ServiceReleaseType.ServiceTypeNCS;
                     break;
                 case "lineworks":
-                    LiteAppEnv.SvcType = ServiceReleaseType.VoipLineWorks;
+                    LiteAppEnv.SvcType = ServiceReleaseType.ServiceTypeEvraRo;
                     break;
                 case "gov_naverworks":
-                    LiteAppEnv.SvcType = ServiceReleaseType.VoipGovWorks;
+                    LiteAppEnv.SvcType = ServiceReleaseType.ServiceTypePublicRenlarenWORKS;
                     break;
             }
             LiteAppEnv.AcceptLanguage = appInfo.AcceptLanguage;
@@ -816,13 +817,13 @@ namespace VoipLiteApp.ViewModels
             VoipLiteApp.Services.ResourceManager.OnLanguageChanged(AppLanguage.CurrentLanguage);
             LiteAppEnv.UserAgent = appInfo.UserAgent;
             LiteAppEnv.AppVersion = appInfo.AppVersion;
-            LiteAppEnv.LineWorksProcessId = appInfo.ProcessId;
+            LiteAppEnv.EvraRoProcessId = appInfo.ProcessId;
             LiteAppEnv.BuildVersion = appInfo.BuildVersion;
         }
 
         private void UpdateTheme(Theme theme)
         {
-            Logger.Write(LogLevel.Debug, "UpdateTheme " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "UpdateTheme " + _voipInfo.ChannelId);
             LiteAppEnv.PrimaryColor = theme.PrimaryColor;
             LiteAppEnv.PrimarySubColor = theme.PrimarySubColor;
             LiteAppEnv.SsTitleBarColor = theme.SsTitleBarColor;
@@ -832,30 +833,30 @@ namespace VoipLiteApp.ViewModels
         {
             LiteAppEnv.DeveloperEnabled = hosts.DeveloperEnabled;
             LiteAppEnv.ApiVersion = hosts.ApiVersion;
-            Logger.Write(LogLevel.Debug, "UpdateHosts: " + hosts.ServerType + " " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "UpdateHosts: " + hosts.ServerType + " " + _voipInfo.ChannelId);
             // The server type "alpha" maps to the Clone environment, and "beta" and "cb" both map
             // to Beta. Unknown values leave the environment unchanged.
             switch (hosts.ServerType)
             {
                 case "real":
-                    LiteAppEnv.EnvType = EnviromentType.Reality;
+                    LiteAppEnv.EnvType = EnviromentType.EnvTypeReal;
                     break;
                 case "alpha":
-                    LiteAppEnv.EnvType = EnviromentType.Clone;
+                    LiteAppEnv.EnvType = EnviromentType.EnvTypeAlpha;
                     break;
                 case "beta":
                 case "cb":
-                    LiteAppEnv.EnvType = EnviromentType.Beta;
+                    LiteAppEnv.EnvType = EnviromentType.EnvTypeCB;
                     break;
                 case "stage":
-                    LiteAppEnv.EnvType = EnviromentType.Stage;
+                    LiteAppEnv.EnvType = EnviromentType.EnvTypeStage;
                     break;
             }
         }
 
         private void UpdateNelo(UserInfo userInfo, string ticketId)
         {
-            Logger.Write(LogLevel.Debug, "UpdateNelo " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "UpdateNelo " + _voipInfo.ChannelId);
             Logger.UpdateNelo(userInfo, AppUtilities.GetUUID(), ticketId);
         }
 
@@ -864,13 +865,13 @@ namespace VoipLiteApp.ViewModels
             // Example: "A,B" becomes the list ["A", "B"].
             _voipInfo.DomainPlanCode = new List<string>(adminConfig.DomainPlanCode.Split(','));
             _voipInfo.IsCNoteServiceAuthOn = adminConfig.ServiceAuthOn.CNote;
-            Logger.Write(LogLevel.Debug, $"UpdateAdminConfig DomainPlanCode:{adminConfig.DomainPlanCode}, " +
+            Logger.Write(LogLevel.DEBUG, $"UpdateAdminConfig DomainPlanCode:{adminConfig.DomainPlanCode}, " +
                 $"ServiceAuthOn.CNote:{adminConfig.ServiceAuthOn.CNote}");
         }
 
         private void UpdatePreferences(Preferences preferences)
         {
-            Logger.Write(LogLevel.Debug, "UpdatePreferences");
+            Logger.Write(LogLevel.DEBUG, "UpdatePreferences");
             _voipInfo.SelectedSpeakerId = preferences.DefaultSpeakerDeviceID;
             _voipInfo.SelectedMicId = preferences.DefaultMicrophoneDeviceID;
             _voipInfo.SelectedCameraId = preferences.DefaultCameraDeviceID;
@@ -884,8 +885,8 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleLoginCommand(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Info, "HandleLoginCommand");
-            Logger.Write(LogLevel.Debug, "msg.Data length=" + (msg.Data?.Length ?? 0));
+            Logger.Write(LogLevel.INFO, "HandleLoginCommand");
+            Logger.Write(LogLevel.DEBUG, "msg.Data length=" + (msg.Data?.Length ?? 0));
             if (JsonUtil.TryParseJson<ConfigurationData>(msg.Data, out var tempConfigData))
             {
                 UpdateUserInfo(tempConfigData.UserInfo);
@@ -901,7 +902,7 @@ namespace VoipLiteApp.ViewModels
 
         private void UpdateWmeetStatisticUserLogin(UserInfo userInfo)
         {
-            Logger.Write(LogLevel.Info, "UpdateWmeetStatisticUserLogin " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.INFO, "UpdateWmeetStatisticUserLogin " + _voipInfo.ChannelId);
             // Without an email, no statistics login is sent.
             if (!string.IsNullOrEmpty(userInfo.Email))
             {
@@ -918,7 +919,7 @@ namespace VoipLiteApp.ViewModels
 
         private void SetMyContactInfo(string msg)
         {
-            Logger.Write(LogLevel.Debug, "My contact info: " + msg);
+            Logger.Write(LogLevel.DEBUG, "My contact info: " + msg);
             if (JsonUtil.TryParseJson<VoipLiteApp.Models.Participant.ProfileCard>(msg, out var profile))
             {
                 _myProfile?.CopyData(profile);
@@ -933,7 +934,7 @@ namespace VoipLiteApp.ViewModels
             HttpHead head = new HttpHead();
             if (!head.TryCreateUri(MessageApi.MyContactInfoApi))
             {
-                Logger.Write(LogLevel.Error, $"RequestMyProfileCard: invalid uri {MessageApi.MyContactInfoApi}");
+                Logger.Write(LogLevel.ERROR, $"RequestMyProfileCard: invalid uri {MessageApi.MyContactInfoApi}");
                 return;
             }
 
@@ -946,10 +947,10 @@ namespace VoipLiteApp.ViewModels
             {
                 if (string.IsNullOrEmpty(result))
                 {
-                    Logger.Write(LogLevel.Debug, "RequestMyProfileCard errorDelegate empty result");
+                    Logger.Write(LogLevel.DEBUG, "RequestMyProfileCard errorDelegate empty result");
                     return;
                 }
-                Logger.Write(LogLevel.Debug, "RequestMyProfileCard errorDelegate result: " + result);
+                Logger.Write(LogLevel.DEBUG, "RequestMyProfileCard errorDelegate result: " + result);
                 JsonObject jsonObj = null;
                 string errorMessage = "";
                 try
@@ -966,20 +967,20 @@ namespace VoipLiteApp.ViewModels
                 {
                     errorMessage = jsonObj["message"].ToString();
                 }
-                Logger.Write(LogLevel.Error, "RequestMyProfileCard error: " + errorMessage);
+                Logger.Write(LogLevel.ERROR, "RequestMyProfileCard error: " + errorMessage);
             };
 
-            head.VerbType = HttpHead.VerbTypes.POST;
+            head.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
             // Sent synchronously, so the profile card is filled in before GetVOIPInfo goes on.
             HttpRequest.SendApiRequestSync(head, new MessageApiHandler(successDelegate, errorDelegate));
         }
 
         private void HandleSingleCallCommand(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Info, "Handle single call: " + msg.Data);
+            Logger.Write(LogLevel.INFO, "Handle single call: " + msg.Data);
             if (!JsonUtil.TryParseJson<SingleCallInfo>(msg.Data, out var singleCallInfo))
             {
-                Logger.Write(LogLevel.Info, "HandleSingleCallCommand parse json fail");
+                Logger.Write(LogLevel.INFO, "HandleSingleCallCommand parse json fail");
                 return;
             }
 
@@ -1032,13 +1033,13 @@ namespace VoipLiteApp.ViewModels
 
         private void HandleUpdateMemberCount(VoipMessage msg)
         {
-            Logger.Write(LogLevel.Debug, "HandleUpdateMemberCount " + msg.Data + " " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "HandleUpdateMemberCount " + msg.Data + " " + _voipInfo.ChannelId);
             MessageManager.Send(new EventCenterMessage(EventMessageType.UpdateMemberCount, msg.Data));
         }
 
         private void HandleActiveConference()
         {
-            Logger.Write(LogLevel.Debug, "HandleActiveConference " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.DEBUG, "HandleActiveConference " + _voipInfo.ChannelId);
             MessageManager.Send(new MainViewMessage(MainViewActionType.ActiveConference, ""));
         }
 
@@ -1088,7 +1089,7 @@ namespace VoipLiteApp.ViewModels
             string feature = setting.Feature;
             bool isEnable = setting.IsEnable;
             string extraInfo = setting.ExtraInfo;
-            Logger.Write(LogLevel.Info, $"Update lab setting: {feature}, isEnable:{isEnable}, extraInfo:\"{extraInfo}\"");
+            Logger.Write(LogLevel.INFO, $"Update lab setting: {feature}, isEnable:{isEnable}, extraInfo:\"{extraInfo}\"");
             switch (feature)
             {
                 case "LabFeature/AnnotationFeature":
@@ -1153,13 +1154,13 @@ namespace VoipLiteApp.ViewModels
 
         public void OnVoipMessage(string message)
         {
-            Logger.Write(LogLevel.Debug, "OnVoipMessage: message length=" + (message?.Length ?? 0));
+            Logger.Write(LogLevel.DEBUG, "OnVoipMessage: message length=" + (message?.Length ?? 0));
             if (!JsonUtil.TryParseJson<VoipMessage>(message, out VoipMessage msg))
             {
-                Logger.Write(LogLevel.Error, "OnVoipMessage parse fail");
+                Logger.Write(LogLevel.ERROR, "OnVoipMessage parse fail");
                 return;
             }
-            Logger.Write(LogLevel.Info, "VoipLite transport OnMessage: msg.Action=" + msg.Action);
+            Logger.Write(LogLevel.INFO, "VoipLite transport OnMessage: msg.Action=" + msg.Action);
             switch (msg.Action)
             {
                 case "hangup_all":
@@ -1236,7 +1237,7 @@ namespace VoipLiteApp.ViewModels
         }
         public void OnVoipMessageError(VoipErrorCode code, string message)
         {
-            Logger.Write(LogLevel.Error, "VoipLite transport OnError: " + message);
+            Logger.Write(LogLevel.ERROR, "VoipLite transport OnError: " + message);
         }
 
         public void JoiningConference()

@@ -7,12 +7,11 @@ using CommunityToolkit.WinUI.UI;
 using Voip.Services.VOIP;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
-using VoipLiteApp.Utilities;
+using VoipAppUtilities;
 using VoipLiteApp.ViewModels.Media;
 using VoipLiteApp.ViewModels.ScreenShare;
 using VoipLiteUtilities.Models;
 using WmeetAdapter;
-using VoipAppUtilities = VoipLiteApp.Utilities.AppUtilities;
 
 namespace VoipLiteApp.ViewModels;
 
@@ -123,7 +122,7 @@ public abstract class MediaContainerBase : CommunityToolkit.Mvvm.ComponentModel.
     /// </summary>
     public virtual void StartVideo()
     {
-        AddScreen(VoipAppUtilities.GetWriterNo(), VideoViewType.VideoCall);
+        AddScreen(AppUtilities.GetWriterNo(), VideoViewType.VideoCall);
     }
 
     /// <summary>

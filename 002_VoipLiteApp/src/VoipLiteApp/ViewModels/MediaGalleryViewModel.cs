@@ -87,7 +87,7 @@ namespace VoipLiteApp.ViewModels
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.LOG_LEVEL_ERROR, $"Sorting video exception in gallery view: {ex}", ENeloErrorCode.ERR);
+                Logger.Write(LogLevel.ERROR, $"Sorting video exception in gallery view: {ex}", ENeloErrorCode.ERR);
             }
         }
 
@@ -115,7 +115,7 @@ namespace VoipLiteApp.ViewModels
             {
                 if (screenIndex > 0)
                 {
-                    Logger.Write(LogLevel.LOG_LEVEL_ERROR, "Invalid insert new screen to page, new page index: " +
+                    Logger.Write(LogLevel.ERROR, "Invalid insert new screen to page, new page index: " +
                                                            pageIndex + ", screen index: " + screenIndex, ENeloErrorCode.ERR);
                     OnAdvancedCollectionReset();
                     return;
@@ -153,7 +153,7 @@ namespace VoipLiteApp.ViewModels
         {
             if (pageIndex >= _mediaGalleryPages.Count)
             {
-                Logger.Write(LogLevel.LOG_LEVEL_ERROR, "Invalid remove screen, page index: " +
+                Logger.Write(LogLevel.ERROR, "Invalid remove screen, page index: " +
                                                        pageIndex + ", screen index: " + screenIndex, ENeloErrorCode.ERR);
                 OnAdvancedCollectionReset();
                 return;
@@ -163,7 +163,7 @@ namespace VoipLiteApp.ViewModels
             {
                 if(screenIndex > MediaGalleryPages[^1].ScreenCollection.Count - 1)
                 {
-                    Logger.Write(LogLevel.LOG_LEVEL_ERROR, "Invalid remove screen, page index: " +
+                    Logger.Write(LogLevel.ERROR, "Invalid remove screen, page index: " +
                                                            pageIndex + ", screen index: " + screenIndex, ENeloErrorCode.ERR);
                     OnAdvancedCollectionReset();
                     return;
@@ -282,13 +282,13 @@ namespace VoipLiteApp.ViewModels
                     int oldScreenIndex = oldIdx % 16;
                     int newPageIndex = newIdx / 16;
                     int newScreenIndex = newIdx % 16;
-                    Logger.Write(LogLevel.LOG_LEVEL_INFO, $"Move Item, userID: {itemMoved.UserId}, oldPageIndex: {oldPageIndex}, oldScreenIndex: {oldScreenIndex}, newPageIndex: {newPageIndex}, newScreenIndex: {newScreenIndex}", ENeloErrorCode.ERR);
+                    Logger.Write(LogLevel.INFO, $"Move Item, userID: {itemMoved.UserId}, oldPageIndex: {oldPageIndex}, oldScreenIndex: {oldScreenIndex}, newPageIndex: {newPageIndex}, newScreenIndex: {newScreenIndex}", ENeloErrorCode.ERR);
                     RemoveItem(oldPageIndex, oldScreenIndex);
                     InsertItem(newPageIndex, newScreenIndex, itemMoved);
                 }
                 else
                 {
-                    Logger.Write(LogLevel.LOG_LEVEL_INFO, $"No item move, oldIdx: {oldIdx}, newIdx: {newIdx}", ENeloErrorCode.ERR);
+                    Logger.Write(LogLevel.INFO, $"No item move, oldIdx: {oldIdx}, newIdx: {newIdx}", ENeloErrorCode.ERR);
                 }
             });
         }

@@ -99,7 +99,7 @@ namespace VoipLiteApp.ViewModels
             //내가 보압통에 있으면 음성으로 받지만 멀티 보압이나 그룹에서는 SDK가 자동으로 비디오를 보내주기 때문에 일단 끄지 않음.
             if(peer.IsVideoOn && !voipInfo.IsInVideo() && participantDataMgr.GetVoipType() != VoipType.SingleCall)
             {
-                peer.VideoResolution = EVideoResolution.Invalid;
+                peer.VideoResolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_UNKNOWN;
                 isVideoUIOn = false;
             }
             //비디오가 꺼있고 비디오를 요청하고있을 때 비디오 중지
@@ -161,7 +161,7 @@ namespace VoipLiteApp.ViewModels
             if (string.IsNullOrEmpty(userId))
             {
                 // An empty id is only logged; the request is still sent.
-                Logger.Write(LogLevel.LOG_LEVEL_ERROR, "RequestVideo invalid userId - channel id: " + voipInfo.ChannelId, ENeloErrorCode.ERR);
+                Logger.Write(LogLevel.ERROR, "RequestVideo invalid userId - channel id: " + voipInfo.ChannelId, ENeloErrorCode.ERR);
             }
             MessageManager.Send(new VoipViewMessage()
             {
@@ -279,7 +279,7 @@ namespace VoipLiteApp.ViewModels
             StopReceiveCurrentSShareOrWhiteBoard();
             // Leaves the video layouts for the title view when a share ends, but only if this view
             // is active.
-            if(ViewType >= MediaViewType.MultiPartyVideoOn && IsViewActive)
+            if(ViewType >= MediaViewType.ListLayout && IsViewActive)
             {
                 MessageManager.Send(new MediaSwitchViewMessage{Type = MediaViewType.TitleView});
             }
@@ -293,7 +293,7 @@ namespace VoipLiteApp.ViewModels
             }
             else
             {
-                Logger.Write(LogLevel.LOG_LEVEL_WARN, "WmeetCallBack Invalid id $" + CurrentSShareId, ENeloErrorCode.ERR);
+                Logger.Write(LogLevel.WARN, "WmeetCallBack Invalid id $" + CurrentSShareId, ENeloErrorCode.ERR);
             }
         }
 

@@ -187,7 +187,7 @@ namespace VoipLiteApp.ViewModels
                 // expanding is offered only when the local user is not the share host.
                 if (VoipService.Instance.GetSShareModule() == null)
                 {
-                    VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.WRN, "WmeetModelAdapter invalid instance - channel id: " + _voipInfo.ChannelId);
+                    VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.WARN, "WmeetModelAdapter invalid instance - channel id: " + _voipInfo.ChannelId);
                     return false;
                 }
                 return !VoipService.Instance.GetSShareModule().IsShareHost(AppUtilities.GetWriterNo());
@@ -256,7 +256,7 @@ namespace VoipLiteApp.ViewModels
             // 웹캠 변경 이벤트
             Services.Voip.DeviceManager.VideoDeviceManager().OnVideoDeviceChangedEvent += OnVideoDeviceChange;
 
-            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.INF, "MoreMenuViewModel constructor");
+            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.INFO, "MoreMenuViewModel constructor");
         }
 
 
@@ -295,7 +295,7 @@ namespace VoipLiteApp.ViewModels
             VoipEventMessage msg = new VoipEventMessage();
             // On your own tile the button toggles your mic; on anyone else's it sends a mute
             // request.
-            msg.EventType = (UserId == AppUtilities.GetWriterNo()) ? VoipEventType.ChangeMic : VoipEventType.MuteRequest;
+            msg.EventType = (UserId == AppUtilities.GetWriterNo()) ? VoipEventType.SendMuteMyAudio : VoipEventType.SendMuteParticipant;
             msg.Message = UserId;
 
             Services.MessageManager.SendOnCurrentThread(msg);

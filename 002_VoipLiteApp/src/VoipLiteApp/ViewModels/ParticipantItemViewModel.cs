@@ -76,7 +76,7 @@ namespace VoipLiteApp.ViewModels
 
         private void OnMoreMenuStateChanged(MoreMenuViewModel.EState state)
         {
-            if (state == MoreMenuViewModel.EState.OPENED)
+            if (state == MoreMenuViewModel.EState.Opened)
             {
                 IsShowMoreMuteButtons = true;
                 _isMoreMenuOpened = true;

@@ -10,8 +10,6 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
 using VoipAppUtilities;
-using VoipLiteApp.Broker;
-using VoipLiteApp.Models.Call;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
@@ -19,7 +17,7 @@ using VoipLiteApp.Services.Messages;
 using VoipLiteApp.Services.Voip;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
-using static VoipLiteApp.Services.Voip.VoipService;
+using static Voip.Services.VOIP.VoipService;
 
 namespace VoipLiteApp.ViewModels
 {
@@ -89,7 +87,7 @@ namespace VoipLiteApp.ViewModels
 
         public void MuteAll()
         {
-            Logger.Write(LogUtil.LogLevel.Dbg, "ParticipantsViewModel MuteAll: " + this.voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ParticipantsViewModel MuteAll: " + this.voipInfo.ChannelId);
             MessageManager.SendOnCurrentThread(new VoipEventMessage()
             {
                 EventType = VoipEventType.SendMuteAllParticipant,
@@ -192,7 +190,7 @@ namespace VoipLiteApp.ViewModels
         }
         public void ShowPersonalProfile(string UserNo, nint Hwnd)
         {
-            Logger.Write(LogUtil.LogLevel.Dbg, $"ParticipantsViewModel ShowPersonalProfile: " + this.voipInfo.ChannelId + " " + UserNo);
+            Logger.Write(LogUtil.LogLevel.DEBUG, $"ParticipantsViewModel ShowPersonalProfile: " + this.voipInfo.ChannelId + " " + UserNo);
             AppUtilities.ShowPersonalProfile(UserNo, Hwnd);
         }
 

@@ -9,8 +9,7 @@ using VoipLiteApp.Models.ChatRoom;
 using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.UI.Windowing;
 using VoipLiteTransport.Services;
-using VoipLiteUtilities.Utilities;
-using VoipLiteApp.Common;
+using static VoipLiteUtilities.Utilities;
 using NeLo2API;
 
 namespace VoipLiteApp.ViewModels
@@ -68,7 +67,7 @@ namespace VoipLiteApp.ViewModels
                 // one.
                 if (memInfo.ChannelId != voipInfo.ChannelNo)
                 {
-                    LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, "Receive invalid channel id: " + memInfo.ChannelId, ENeloErrorCode.NELO_ERROR_FILE_UPLOAD_NO_SSID);
+                    LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "Receive invalid channel id: " + memInfo.ChannelId, ENeloErrorCode.NELO_ERROR_FILE_UPLOAD_NO_SSID);
                     return;
                 }
 

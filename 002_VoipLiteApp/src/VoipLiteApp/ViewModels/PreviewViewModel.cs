@@ -15,7 +15,6 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Views.Main;
 
-using VoipLiteApp.Common;
 using NeLo2API;
 
 namespace VoipLiteApp.ViewModels

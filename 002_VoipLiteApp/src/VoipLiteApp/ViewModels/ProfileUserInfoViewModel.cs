@@ -9,9 +9,8 @@ using System.Runtime.CompilerServices;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
-using static VoipLiteApp.Utilities.GlobalDef;
 using Color = Windows.UI.Color;
-using static VoipLiteApp.Models.ChatRoom.ChatRoomManagerImpl;
+using static VoipLiteApp.Models.ChatRoom.ChatRoomManager;
 using static VoipLiteUtilities.LogUtil.Logger;
 
 namespace VoipLiteApp.ViewModels
@@ -71,7 +70,7 @@ namespace VoipLiteApp.ViewModels
             // and BrushAvatar stays at its default.
             if ( model == null)
             {
-                VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.ERR, "ProfileUserInfoViewModel init with model is null!");
+                VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.ERROR, "ProfileUserInfoViewModel init with model is null!");
                 return;
             }
 

@@ -4,7 +4,7 @@ using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Models.Sticker;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Messages;
-using VoipLiteApp.Services.WindowManager;
+using static VoipLiteApp.Services.WindowManager;
 using VoipLiteUtilities.LogUtil;
 
 namespace VoipLiteApp.ViewModels
@@ -23,12 +23,12 @@ namespace VoipLiteApp.ViewModels
 
         public void OnEmoticonClicked()
         {
-            Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Log_Debug,
+            Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.DEBUG,
                 $"Clicked emoji: title={_sticker.Title}, " +
                 $"id={_sticker.GetStickerId(StickerPackageType.Unknown_Package)}, " +
                 $"pkgId={_sticker.GetPkgId(StickerPackageType.Unknown_Package)}, " +
                 $"pkgVersion={_sticker.GetPkgVersion(StickerPackageType.Unknown_Package)}",
-                NeLo2API.ENeloErrorCode.Default);
+                NeLo2API.ENeloErrorCode.ErrCode_None);
 
             // update voip reaction
             ReactionData data = new(ReactionType.Emoticon, ImagePath, true);
@@ -110,12 +110,12 @@ namespace VoipLiteApp.ViewModels
         public EAction Action { get; set; }
         public void OnStickerClicked()
         {
-            Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Log_Debug,
+            Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.DEBUG,
                 $"Clicked sticker: displayName={DisplayName}, " +
                 $"id={_sticker.GetStickerId(StickerPackageType.Unknown_Package)}, " +
                 $"pkgId={_sticker.GetPkgId(StickerPackageType.Unknown_Package)}, " +
                 $"pkgVersion={_sticker.GetPkgVersion(StickerPackageType.Unknown_Package)}",
-                NeLo2API.ENeloErrorCode.Default);
+                NeLo2API.ENeloErrorCode.ErrCode_None);
 
             // Flipping first means the cache, the local reaction and the outgoing message below
             // all carry the new state.

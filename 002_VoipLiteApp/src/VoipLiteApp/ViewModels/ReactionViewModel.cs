@@ -87,7 +87,7 @@ namespace VoipLiteApp.ViewModels
                     _ = sb.Append(action + " ");
                 }
 
-                LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, $"Reaction stickers are missing: {sb}", ENeloErrorCode.NELO_ERROR_FILE_UPLOAD_NO_SSID);
+                LogUtil.Logger.Write(LogUtil.LogLevel.WARN, $"Reaction stickers are missing: {sb}", ENeloErrorCode.NELO_ERROR_FILE_UPLOAD_NO_SSID);
             }
         }
 

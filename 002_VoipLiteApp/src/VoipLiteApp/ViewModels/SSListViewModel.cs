@@ -87,7 +87,7 @@ namespace VoipLiteApp.ViewModels
             {
                 var userData = participantDataMgr.GetParticipantData(new Tuple<string, VoipType>(video.UserId, participantDataMgr.GetVoipType()));
                 if (userData != null)
-                    userData.VideoResolution = EVideoResolution.E_VIDEORESOLUTION_NONE;
+                    userData.VideoResolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_UNKNOWN;
             }
             base.StopRender();
         }

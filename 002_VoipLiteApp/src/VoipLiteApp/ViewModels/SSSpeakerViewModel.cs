@@ -6,7 +6,7 @@ namespace VoipLiteApp.ViewModels
     /// <summary>
     /// Transient, so each resolve gets a fresh instance with its own tiles and auto-switch state.
     /// </summary>
-    [RegisterWithIoc(instanceMode: InstanceMode.Transient)]
+    [RegisterWithIoc(mode: InstanceMode.Transient)]
     public class SSSpeakerViewModel : SpeakerViewModel
     {
         public SSSpeakerViewModel() : base()

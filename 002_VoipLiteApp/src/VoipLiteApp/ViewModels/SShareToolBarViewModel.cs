@@ -116,7 +116,7 @@ namespace VoipLiteApp.ViewModels
                 // EndShareAlert must have a subscriber before an alert is requested, or this
                 // invoke has nothing to call.
                 var result = await EndShareAlert.Invoke();
-                if (result != DialogResult.OK)
+                if (result != DialogResult.Confirm)
                 {
                     return;
                 }
@@ -154,7 +154,7 @@ namespace VoipLiteApp.ViewModels
 
         private void SwitchView()
         {
-            Logger.Write(LogLevel.Info, "SwitchView " + _voipInfo.ChannelId, ENeloErrorCode.NELO_SUCCESS);
+            Logger.Write(LogLevel.INFO, "SwitchView " + _voipInfo.ChannelId, ENeloErrorCode.ErrCode_None);
             MessageManager.SendOnCurrentThread<VoipViewMessage>(new VoipViewMessage()
             {
                 Type = VoipViewMessage.MessageType.SwitchToVoipView,

@@ -17,7 +17,7 @@ using VoipLiteApp.Models.ScreenCapturer;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Converters;
 using VoipLiteApp.Services.Messages;
-using VoipLiteApp.Services.WindowManager;
+using static VoipLiteApp.Services.WindowManager;
 using VoipLiteApp.Views.Main;
 using Voip.Services.VOIP;
 using Voip.Services.VOIP.SShare;
@@ -74,7 +74,7 @@ namespace VoipLiteApp.ViewModels
             if (_participantDataMgr.IsInterpreter(myWriterNo))
             {
                 MessageManager.Send(new VoipViewMessage { Type = VoipViewMessage.MessageType.InterpreterUseSShare });
-                MessageManager.Send(new SShareSelectViewHandler() { Type = WindowMessageHandler.WindowMessage.Close });
+                MessageManager.Send(new SShareSelectViewHandler("") { Type = WindowMessageHandler.WindowMessage.Close });
                 return;
             }
 
@@ -88,24 +88,24 @@ namespace VoipLiteApp.ViewModels
             }
             else if (_currentSShare.CaptureSource.cap_type == CaptureTypeAdt.CaptureType_Window)
             {
-                Logger.Write(LogLevel.Log_Debug,
-                    $"[ShareClicked] capId: {_currentSShare.CaptureSource.capId}", NeLo2API.ENeloErrorCode.Default);
+                Logger.Write(LogLevel.DEBUG,
+                    $"[ShareClicked] capId: {_currentSShare.CaptureSource.capId}", NeLo2API.ENeloErrorCode.ErrCode_None);
                 var hWnd = new IntPtr(_currentSShare.CaptureSource.capId);
                 // A window that was closed, hidden or minimized since its thumbnail was taken
                 // cannot be captured; the user gets an alert and the window stays open.
                 if (!NativeHelper.IsWindowW(hWnd) || !NativeHelper.IsWindowVisibleW(hWnd) ||
                     NativeHelper.IsIconicW(hWnd))
                 {
-                    Logger.Write(LogLevel.Log_Debug,
-                        "[ShareClicked] shared window is not visible or minimized", NeLo2API.ENeloErrorCode.Default);
+                    Logger.Write(LogLevel.DEBUG,
+                        "[ShareClicked] shared window is not visible or minimized", NeLo2API.ENeloErrorCode.ErrCode_None);
                     DialogAlert?.Invoke();
                     return;
                 }
                 else
                 {
                     HideWindow?.Invoke();
-                    Logger.Write(LogLevel.Log_Debug,
-                        "[ShareClicked] StartShareScreen", NeLo2API.ENeloErrorCode.Default);
+                    Logger.Write(LogLevel.DEBUG,
+                        "[ShareClicked] StartShareScreen", NeLo2API.ENeloErrorCode.ErrCode_None);
                     _voipShare.StartShareScreen(
                         _currentSShare.CaptureSource,
                         IsAudioShare,
@@ -115,8 +115,8 @@ namespace VoipLiteApp.ViewModels
             else
             {
                 HideWindow?.Invoke();
-                Logger.Write(LogLevel.Log_Debug,
-                    "[ShareClicked] StartShareScreen", NeLo2API.ENeloErrorCode.Default);
+                Logger.Write(LogLevel.DEBUG,
+                    "[ShareClicked] StartShareScreen", NeLo2API.ENeloErrorCode.ErrCode_None);
                 _voipShare.StartShareScreen(
                     _currentSShare.CaptureSource,
                     IsAudioShare,
@@ -141,7 +141,7 @@ namespace VoipLiteApp.ViewModels
         {
             if (returnedCode == WmeetCallBackCodeAdt.WmeetCallBack_Success)
             {
-                MessageManager.Send(new SShareSelectViewHandler {Type = WindowMessageHandler.WindowMessage.Close} );
+                MessageManager.Send(new SShareSelectViewHandler("") {Type = WindowMessageHandler.WindowMessage.Close} );
                 MessageManager.Send(new MainViewMessage(MainViewActionType.CreateSShareToolBarView));
                 MessageManager.Send(new VoipViewMessage { Type = VoipViewMessage.MessageType.SwitchToShareHostMediaView });
             }
@@ -182,7 +182,7 @@ namespace VoipLiteApp.ViewModels
             {
                 var sShareList = _voipShare.GetAllShareList();
                 var monitorList = MonitorCaptureHelper.GetMonitors();
-                Logger.Write(LogLevel.Log_Info, $"sShareList: {sShareList.Count} monitorList: {monitorList.Count()}", NeLo2API.ENeloErrorCode.Default);
+                Logger.Write(LogLevel.INFO, $"sShareList: {sShareList.Count} monitorList: {monitorList.Count()}", NeLo2API.ENeloErrorCode.ErrCode_None);
                 int itemCount = 0;
                 // The first nine items are queued at high priority. When the tenth is reached the
                 // view is told loading is done, so it need not wait for the rest, which follow at
@@ -202,8 +202,8 @@ namespace VoipLiteApp.ViewModels
                     string title;
                     if (item.cap_type == CaptureTypeAdt.CaptureType_Window)
                     {
-                        Logger.Write(LogLevel.Log_Info,
-                            $"item: {itemCount++} type: {item.cap_type} capId: {item.capId}", NeLo2API.ENeloErrorCode.Default);
+                        Logger.Write(LogLevel.INFO,
+                            $"item: {itemCount++} type: {item.cap_type} capId: {item.capId}", NeLo2API.ENeloErrorCode.ErrCode_None);
                         bmp = WindowCaptureHelper.GetWindowScreenShot((nint)item.capId);
                         title = item.capTitle;
                     }
@@ -215,8 +215,8 @@ namespace VoipLiteApp.ViewModels
                         {
                             continue;
                         }
-                        Logger.Write(LogLevel.Log_Info,
-                            $"item: {itemCount++} type: {item.cap_type} screenId: {item.screenId}", NeLo2API.ENeloErrorCode.Default);
+                        Logger.Write(LogLevel.INFO,
+                            $"item: {itemCount++} type: {item.cap_type} screenId: {item.screenId}", NeLo2API.ENeloErrorCode.ErrCode_None);
                         bmp = MonitorCaptureHelper.GetMonitorScreenShot(monitorList.ElementAt(item.screenId - 1));
                         title = ResourceManager.GetValueByUid("ss_monitor");
                         title += item.screenId.ToString();
@@ -254,7 +254,7 @@ namespace VoipLiteApp.ViewModels
 
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                var bitmapImage = BitmapConverter.ToBitmapImage(bmp, maxWidth: 200);
+                var bitmapImage = BitmapConverter.ToBitmapImage(bmp, 200);
                 // The GDI bitmap is disposed only after conversion, on the UI thread where the
                 // conversion runs.
                 bmp.Dispose();

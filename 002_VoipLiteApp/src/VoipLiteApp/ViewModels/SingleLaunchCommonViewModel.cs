@@ -25,7 +25,7 @@ namespace VoipLiteApp.ViewModels
     /// Transient, so each resolve gets its own instance, and every instance keeps its own
     /// registrations until Release.
     /// </summary>
-    [RegisterWithIoc(instanceMode: InstanceMode.Transient)]
+    [RegisterWithIoc(mode: InstanceMode.Transient)]
     public class SingleLaunchCommonViewModel : PreviewCommon
     {
         private readonly VoipInfo _voipInfo = Ioc.Default.GetService<VoipInfo>();
@@ -211,7 +211,7 @@ namespace VoipLiteApp.ViewModels
             }
             catch (System.Exception e)
             {
-                Logger.Write(LogLevel.Error, "Exception occurred in OnCapture: " + e.Message + " - channel id: " + _voipInfo.ChannelId);
+                Logger.Write(LogLevel.ERROR, "Exception occurred in OnCapture: " + e.Message + " - channel id: " + _voipInfo.ChannelId);
             }
         }
 
@@ -226,7 +226,7 @@ namespace VoipLiteApp.ViewModels
             var userData = _participantDataMgr.GetParticipantData(new System.Tuple<string, VoipType>(_voipInfo.PeerId, VoipType.SingleCall));
             if (userData == null)
             {
-                Logger.Write(LogLevel.Error, "Peer Data null!!!");
+                Logger.Write(LogLevel.ERROR, "Peer Data null!!!");
                 return;
             }
 

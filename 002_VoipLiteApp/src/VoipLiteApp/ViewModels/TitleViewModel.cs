@@ -262,15 +262,15 @@ public class TitleViewModel : MediaManagerBase
         // Quality falls as the page gets busier: one tile asks for 1080p, two to eight tiles ask
         // for 720p, and nine or more tiles ask for 360p. For example, a page of 4 tiles requests
         // 720p from every peer on it.
-        var resolution = EVideoResolution.VIDEO_RESOLUTION_360P;
+        var resolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_VGA;
         var screenCount = MediaScreenContainer.MediaGalleryPages[CurrentPage].ScreenCollection.Count;
         if (screenCount == 1)
         {
-            resolution = EVideoResolution.VIDEO_RESOLUTION_1080P;
+            resolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_HD_FHD;
         }
         else if (screenCount <= 8)
         {
-            resolution = EVideoResolution.VIDEO_RESOLUTION_720P;
+            resolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_HD_FHD;
         }
 
         // The local participant's own tile is skipped, since only peers are asked for video; the
@@ -306,7 +306,7 @@ public class TitleViewModel : MediaManagerBase
 
             // Setting the participant's resolution to STOP marks the peers on the visible page as
             // not rendering, and it is done before base rendering stops.
-            user.VideoResolution = EVideoResolution.VIDEO_RESOLUTION_STOP;
+            user.VideoResolution = EVideoResolution.PLNK_VIDEO_RESOLUTION_UNKNOWN;
         }
 
         base.StopRender();
@@ -331,7 +331,7 @@ public class TitleViewModel : MediaManagerBase
         {
             // View types ordered at or after SShareCallEdit count as shares, so the sharer is
             // recorded even when the tile already exists and the add is skipped.
-            if (viewType >= VideoViewType.SShareCallEdit)
+            if (viewType >= VideoViewType.ScreenShare)
             {
                 CurrentSShareId = userId;
             }
@@ -494,7 +494,7 @@ public class TitleViewModel : MediaManagerBase
     /// </summary>
     private void HandlePeerStartSShare()
     {
-        LogUtil.Logger.Write(LogLevel.Fatal,
+        LogUtil.Logger.Write(LogLevel.FATAL,
             $"HandlePeerStartSShare channel id {voipInfo.ChannelId}");
         CloseMyWhiteBoardShare();
         MessageManager.SendOnCurrentThread(new MediaSwitchViewMessage()
@@ -509,7 +509,7 @@ public class TitleViewModel : MediaManagerBase
     /// <param name="message"></param>
     private void HandleWhiteBoardOpen(string message)
     {
-        LogUtil.Logger.Write(LogLevel.Fatal,
+        LogUtil.Logger.Write(LogLevel.FATAL,
             $"HandleWhiteBoardOpen channel id: {voipInfo.ChannelId} - msg: {message}");
         var hostNo = VoipShare.GetCurrentShareHostNo();
         var myUserNumber = AppUtilities.GetWriterNo();
@@ -549,7 +549,7 @@ public class TitleViewModel : MediaManagerBase
     /// <param name="message"></param>
     private void HandleWhiteBoardClose(string message)
     {
-        LogUtil.Logger.Write(LogLevel.Fatal,
+        LogUtil.Logger.Write(LogLevel.FATAL,
             $"HandleWhiteBoardClose channel id {voipInfo.ChannelId}");
         var myUserNumber = AppUtilities.GetWriterNo();
         MessageManager.SendOnCurrentThread(new Voip.Services.Messages.WhiteBoardMessage(Voip.Services.Messages.WhiteBoardMessage.MessageType.Release, ""));
@@ -601,7 +601,7 @@ public class TitleViewModel : MediaManagerBase
     /// </summary>
     private void CloseMyWhiteBoardShare()
     {
-        LogUtil.Logger.Write(LogLevel.Fatal,
+        LogUtil.Logger.Write(LogLevel.FATAL,
             $"CloseMyWhiteBoardShare channel id {voipInfo.ChannelId}");
         MessageManager.SendOnCurrentThread(new VoipViewMessage()
         {

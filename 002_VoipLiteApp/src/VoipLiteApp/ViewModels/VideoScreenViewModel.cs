@@ -125,7 +125,7 @@ namespace VoipLiteApp.ViewModels
             // Default 16:9 until a real frame arrives; matches the 640x360 origin size set below.
             AspectRatio = 16.0 / 9.0;
             VideoAspectRatio = VoipInfo.VideoAspectRatioMode.Adaptation;
-            VideoResolution = PlanetKitAPI.EVideoResolution.eNumEVideoResolution;
+            VideoResolution = PlanetKitAPI.EVideoResolution.PLNK_VIDEO_RESOLUTION_UNKNOWN;
             IsVideoOn = false;
             // Transparent green: no visible border until SetSpeaking switches to the opaque green.
             BorderColor = Color.FromArgb(0, 0, 255, 0);
@@ -176,7 +176,7 @@ namespace VoipLiteApp.ViewModels
             _videoRender?.Release();
             _videoRender = null;
 
-            Logger.Write(LogUtil.LogLevel.Inf, "Video screen is released");
+            Logger.Write(LogUtil.LogLevel.INFO, "Video screen is released");
         }
 
         private void NotifySortRenderObserversOfChanged()
@@ -195,7 +195,7 @@ namespace VoipLiteApp.ViewModels
                 int screen_type = 3;
                 // Relies on the enum order: every view type at or after Speaker counts as the
                 // speaker group.
-                if(this.ViewType >= VideoViewType.Speaker)
+                if(this.ViewType >= VideoViewType.ScreenShare)
                 {
                     screen_type = 0;
                 } else if(this.IsUserSharing)
@@ -434,7 +434,7 @@ namespace VoipLiteApp.ViewModels
                     // Cleared first so the panel drops the old swap chain even if creation fails
                     // or there is no renderer.
                     SwapChain = null;
-                    var swapChain = _videoRender?.GetSwapChain(width, height, format: format, rotation: rotation);
+                    var swapChain = _videoRender?.GetSwapChain(width, height, (float)(_displayScale * 96.0), format: format, rotation: rotation);
                     if (swapChain != null)
                     {
                         SwapChain = swapChain;
@@ -442,7 +442,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogUtil.LogLevel.Err, "OnFrameSizeChanged error: " + ex.Message);
+                    Logger.Write(LogUtil.LogLevel.ERROR, "OnFrameSizeChanged error: " + ex.Message);
                 }
             });
         }

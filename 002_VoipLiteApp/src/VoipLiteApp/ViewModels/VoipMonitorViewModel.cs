@@ -20,14 +20,12 @@ using VoipLiteUtilities.LogUtil;
 
 using WmeetAdapter;
 using System.Diagnostics;
-using VoipLiteApp.Events;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using System.Collections.ObjectModel;
 using VoipLiteApp.Services.Messages;
 using static VoipLiteApp.ViewModels.VoipMonitorViewModel;
 using System.Reflection.Metadata;
-using CustomWindowNameSpace;
 using System;
 using System.Collections.Generic;
 using VoipLiteApp.Views;
@@ -279,7 +277,7 @@ public class VoipMonitorViewModel : ObservableObject
                 // alert.
                 if (cpuPer >= 90 || memPer >= 90)
                 {
-                    LogUtil.Logger.Write(LogLevel.Error, $"The memory is out of range, show the alert, cpu:{cpuPer}, memory:{memPer}");
+                    LogUtil.Logger.Write(LogLevel.ERROR, $"The memory is out of range, show the alert, cpu:{cpuPer}, memory:{memPer}");
                     MessageManager.Send(new VoipViewMessage { Type = VoipViewMessage.MessageType.OutOfMemory });
                     // Once set, this flag is never cleared, so the alert shows at most once for
                     // this instance.
@@ -662,7 +660,7 @@ public class VoipMonitorViewModel : ObservableObject
     /// <returns></returns>
     private double GetCpuInfo()
     {
-        LogUtil.Logger.Write(LogLevel.Debug, $"GetCpuInfo ? is single call {IsSingleCall}");
+        LogUtil.Logger.Write(LogLevel.DEBUG, $"GetCpuInfo ? is single call {IsSingleCall}");
         double cpuFrequency = 0;
         try
         {
@@ -703,7 +701,7 @@ public class VoipMonitorViewModel : ObservableObject
 
     public void OnClickHelp()
     {
-        LogUtil.Logger.Write(LogLevel.Debug, $"OnClickHelp mode: {_mode}");
+        LogUtil.Logger.Write(LogLevel.DEBUG, $"OnClickHelp mode: {_mode}");
 
         // 통계 도움말 툴팁 클릭 통계
         VoipWmeetUtilities.WmeetStatisticFeatureClick(FeatureTypeAdt.StatisticHelpTooltipClick);

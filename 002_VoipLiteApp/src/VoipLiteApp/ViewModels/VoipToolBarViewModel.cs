@@ -10,9 +10,9 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Collections.Specialized;
-using VoipLiteApp.Json;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
+using MultiDevice = VoipLiteApp.Models.Participant.MultiDevice;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Messages;
 using VoipLiteApp.Services.Voip;
@@ -25,6 +25,7 @@ using System.Text.Json;
 using VoipLiteTransport.Services;
 using PlanetKitAPI;
 using VoipLiteUtilities;
+using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 using static VoipLiteUtilities.Models.VoipInfo;
 using VoipAppUtilities;
@@ -161,7 +162,7 @@ namespace VoipLiteApp.ViewModels
         private readonly ChatRoomManager _chatRoomMgr = Ioc.Default.GetService<ChatRoomManager>()!;
         private readonly WindowManager _windowMng = Ioc.Default.GetService<WindowManager>()!;
 
-        public VoipToolBarViewModel() : base(isCallVolumeSilder: false)
+        public VoipToolBarViewModel() : base(isPreview: false)
         {
             // Init runs before _voipShare is assigned, so nothing reached from Init may use the
             // share module.
@@ -192,7 +193,7 @@ namespace VoipLiteApp.ViewModels
             InviteVisibity = false;
             if (chatRoomInfo is not null)
             {
-                if (!chatRoomInfo.IsSinglePeerRoom())
+                if (!chatRoomInfo.IsSinglePeerRoom(true))
                 {
                     if (!chatRoomInfo.IsLinkMeeting() && chatRoomInfo.IsJoined && voipInfo.IsChatRoomVisible)
                     {
@@ -291,7 +292,7 @@ namespace VoipLiteApp.ViewModels
 
         private bool IsCamerasAreAvailable()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "CamerasAreAvailable " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "CamerasAreAvailable " + voipInfo.ChannelId);
             if (!DeviceManager.VideoDeviceManager().IsHasCamera())
             {
                 MessageManager.Send(new ShowAlert(ResourceManager.GetValueByUid("call_error_video_no_available_camera"))
@@ -311,7 +312,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 else
                 {
-                    Logger.Write(LogUtil.LogLevel.Error, "[wmeetstatis] fail to find cameraInfo");
+                    Logger.Write(LogUtil.LogLevel.ERROR, "[wmeetstatis] fail to find cameraInfo");
                 }
             }
         }
@@ -325,8 +326,8 @@ namespace VoipLiteApp.ViewModels
             // These flags mark a call whose type targets video while its media is not yet video.
             // Turning the camera on in that state rejoins the conference as video rather than
             // toggling.
-            bool isCallFromPhoneToVideoCall = voipInfo.EType == CallTypes.PhoneToVideoCall && voipInfo.MediaType != EMediaType.VideoCall;
-            bool isCallFromCallActionToVideoCall = voipInfo.EType == CallTypes.CallActionToVideoCall && voipInfo.MediaType != EMediaType.VideoCall;
+            bool isCallFromPhoneToVideoCall = voipInfo.EType == CallTypes.PhoneToVideoCall && voipInfo.MediaType != EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
+            bool isCallFromCallActionToVideoCall = voipInfo.EType == CallTypes.CallActionToVideoCall && voipInfo.MediaType != EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
             bool isYetVideoConferenceCall = isCallFromPhoneToVideoCall || isCallFromCallActionToVideoCall;
             // A denied permission returns here, after CheckCameraPermission has already reverted
             // the toggle and shown the alert.
@@ -366,7 +367,7 @@ namespace VoipLiteApp.ViewModels
                 OnPropertyChanged(nameof(IsVideoOn));
                 // The bool chooses between rejoining the audio conference and the video
                 // conference.
-                MessageManager.SendOnCurrentThread(new VoipEventMessage(isAudioConferenceCall ? EndAndRejoinAudioConference : EndAndRejoinVideoConference));
+                MessageManager.SendOnCurrentThread(new VoipEventMessage(VoipEventType.SwitchToVideoCall));
             }
         }
 
@@ -441,13 +442,13 @@ namespace VoipLiteApp.ViewModels
 
         public void ToggleAudioShare()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ToggleAudioShare " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ToggleAudioShare " + voipInfo.ChannelId);
             _voipShare.ToggleShareAudio();
         }
 
         public void ToggleOptimizedShare()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ToggleOptimizedShare " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ToggleOptimizedShare " + voipInfo.ChannelId);
             _voipShare.ToggleShareQuality();
         }
 
@@ -491,7 +492,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 else
                 {
-                    Logger.Write(LogUtil.LogLevel.Error, "[wmeetstatis] fail to find micInfo");
+                    Logger.Write(LogUtil.LogLevel.ERROR, "[wmeetstatis] fail to find micInfo");
                 }
             }
             if (DeviceManager.IsNeedCheckDevicePermission() && !DeviceManager.CheckMicPermission())
@@ -527,7 +528,7 @@ namespace VoipLiteApp.ViewModels
 
         protected override void UpdateMicToggleStatus(bool isToggleSuccess, bool isOn)
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "UpdateMicToggleStatus " + isToggleSuccess.ToString()  + " " + IsMicOn.ToString());
+            Logger.Write(LogUtil.LogLevel.DEBUG, "UpdateMicToggleStatus " + isToggleSuccess.ToString()  + " " + IsMicOn.ToString());
             if (isToggleSuccess)
             {
                 IsMicOn = isOn;
@@ -557,7 +558,7 @@ namespace VoipLiteApp.ViewModels
                 }
                 else
                 {
-                    Logger.Write(LogUtil.LogLevel.Error, "[wmeetstatis] fail to find speakerInfo");
+                    Logger.Write(LogUtil.LogLevel.ERROR, "[wmeetstatis] fail to find speakerInfo");
                 }
             }
             if (DeviceManager.AudioDeviceManager().IsHasSpeaker())
@@ -591,7 +592,7 @@ namespace VoipLiteApp.ViewModels
         }
         public string GetDefaultInputDeviceInfo()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "GetDefaultInputDeviceInfo channel id " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "GetDefaultInputDeviceInfo channel id " + voipInfo.ChannelId);
             var selectedAudioDeviceInfo = DeviceManager.AudioDeviceManager().GetDefaultMicInfo();
             if (selectedAudioDeviceInfo != null) 
             {
@@ -602,7 +603,7 @@ namespace VoipLiteApp.ViewModels
         }
         public string GetDefaultOutputDeviceInfo()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "GetDefaultOutputDeviceInfo channel id " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "GetDefaultOutputDeviceInfo channel id " + voipInfo.ChannelId);
             var selectedAudioDeviceInfo = DeviceManager.AudioDeviceManager().GetDefaultSpeakerInfo();
             if(selectedAudioDeviceInfo != null)
             {
@@ -636,7 +637,7 @@ namespace VoipLiteApp.ViewModels
         }
         public void ChangeListeningToMainRoom()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ChangeListeningToMainRoom channel id " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ChangeListeningToMainRoom channel id " + voipInfo.ChannelId);
             MessageManager.Send(new VoipViewMessage()
             {
                 Type = MessageType.SwitchListeningLanguage,
@@ -708,7 +709,7 @@ namespace VoipLiteApp.ViewModels
         }
         public void ShowMeetingInfo()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ShowMeetingInfo " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ShowMeetingInfo " + voipInfo.ChannelId);
             MessageManager.Send(new VoipViewMessage()
             {
                 Type = MessageType.ShowMeetingInfo
@@ -719,12 +720,12 @@ namespace VoipLiteApp.ViewModels
         {
             if(!_voipShare.IsAnnotationStart())
             {
-                Logger.Write(LogUtil.LogLevel.Debug, "VoipToolBarViewModel StartAnnotation " + voipInfo.ChannelId);
+                Logger.Write(LogUtil.LogLevel.DEBUG, "VoipToolBarViewModel StartAnnotation " + voipInfo.ChannelId);
                 _voipShare.StartAnnotation();
             }
             else
             {
-                Logger.Write(LogUtil.LogLevel.Debug, "VoipToolBarViewModel StopAnnotation " + voipInfo.ChannelId);
+                Logger.Write(LogUtil.LogLevel.DEBUG, "VoipToolBarViewModel StopAnnotation " + voipInfo.ChannelId);
                 _voipShare.StopAnnotation();
             }
         }
@@ -742,13 +743,13 @@ namespace VoipLiteApp.ViewModels
         }
         public void ShowRecordMeetingPopup()
         {
-            Logger.Write(LogUtil.LogLevel.Info, "VoipToolBar record meeting clicked, show popup.");
+            Logger.Write(LogUtil.LogLevel.INFO, "VoipToolBar record meeting clicked, show popup.");
             MessageManager.Send(new VoipViewMessage(VoipViewMessage.MessageType.ShowRecordMeetingPopup));
         }
 
         public void ShowInviteWindow()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ShowInviteWindow " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ShowInviteWindow " + voipInfo.ChannelId);
             // ParentHwnd is IntPtr.Zero, so the invite window is opened without an owner handle.
             MessageManager.Send(new InviteViewHandler() { Type = WindowMessage.Open, ParentHwnd = IntPtr.Zero });
             VoipWmeetUtilities.WmeetStatisticFeatureClick(FeatureTypeAdt.Invite);
@@ -756,13 +757,13 @@ namespace VoipLiteApp.ViewModels
 
         public void ShowNetworkStatusWindow()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "ShowNetworkStatusWindow " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "ShowNetworkStatusWindow " + voipInfo.ChannelId);
             MessageManager.Send(new VoipMonitorViewHandler() { Type = WindowMessage.Open });
         }
 
         public void TileViewClicked()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "TileViewClicked " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "TileViewClicked " + voipInfo.ChannelId);
             MessageManager.SendOnCurrentThread(new MediaSwitchViewMessage()
             {
                 Type = MediaViewType.TitleView
@@ -782,7 +783,7 @@ namespace VoipLiteApp.ViewModels
 
         public void SpeakerViewClicked()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "SpeakerViewClicked " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "SpeakerViewClicked " + voipInfo.ChannelId);
             MessageManager.Send(new MediaSwitchViewMessage()
             {
                 Type = MediaViewType.SpeakerView
@@ -791,7 +792,7 @@ namespace VoipLiteApp.ViewModels
 
         public void SShareViewClicked()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "SShareViewClicked " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "SShareViewClicked " + voipInfo.ChannelId);
             MessageManager.SendOnCurrentThread(new MediaSwitchViewMessage()
             {
                 Type = MediaViewType.SShareView
@@ -808,7 +809,7 @@ namespace VoipLiteApp.ViewModels
 
         public void LeaveClicked()
         {
-            Logger.Write(LogUtil.LogLevel.Info, "VoipViewModel leave button clicked");
+            Logger.Write(LogUtil.LogLevel.INFO, "VoipViewModel leave button clicked");
             // When a group call still has other participants, leaving goes through the end-meeting
             // flow. A single call or a lone participant just closes the view.
             if (_participantDataMgr != null && _participantDataMgr.GetPartipantsSize() > 1 && _participantDataMgr.GetVoipType() == VoipType.GroupCall)
@@ -842,7 +843,7 @@ namespace VoipLiteApp.ViewModels
                 {
                     Message = confirmMsg
                 });
-                if (dialogResult != DialogResult.Primary)
+                if (dialogResult is not DialogResult.Confirm)
                 {
                     return;
                 }
@@ -858,7 +859,7 @@ namespace VoipLiteApp.ViewModels
                 {
                     Message = ResourceManager.GetValueByUid("ss_security_caution_alert")
                 });
-                if (dialogResult != DialogResult.Primary)
+                if (dialogResult is not DialogResult.Confirm)
                 {
                     return;
                 }
@@ -868,7 +869,7 @@ namespace VoipLiteApp.ViewModels
 
         public void DetailedOptionsClicked()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "DetailedOptionsClicked channel id: " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "DetailedOptionsClicked channel id: " + voipInfo.ChannelId);
             MessageManager.Send(new SetInterpreterViewHandler() { Type = WindowMessage.Open });
         }
 
@@ -909,7 +910,7 @@ namespace VoipLiteApp.ViewModels
         }
         public void SwitchViewBtn_Click()
         {
-            Logger.Write(LogUtil.LogLevel.Debug, "SwitchViewBtn_Click channel id: " + voipInfo.ChannelId);
+            Logger.Write(LogUtil.LogLevel.DEBUG, "SwitchViewBtn_Click channel id: " + voipInfo.ChannelId);
             VoipWmeetUtilities.WmeetStatisticFeatureClick(FeatureTypeAdt.SwitchViewBtn);
         }
 

@@ -197,7 +197,7 @@ namespace VoipLiteApp.Views
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogUtil.LogLevel.Error, $"GetImageBaseOnScale path={relativePath} fail: {ex}");
+                    Logger.Write(LogUtil.LogLevel.ERROR, $"GetImageBaseOnScale path={relativePath} fail: {ex}");
                 }
                 return source;
             }
@@ -227,7 +227,7 @@ namespace VoipLiteApp.Views
             }
             catch (Exception ex)
             {
-                Logger.Write(LogUtil.LogLevel.Error, $"GetImageBaseOnScale path={path} fail: {ex}");
+                Logger.Write(LogUtil.LogLevel.ERROR, $"GetImageBaseOnScale path={path} fail: {ex}");
             }
             return source;
         }

@@ -266,7 +266,7 @@ namespace VoipLiteApp.Views
                 return;
             }
 
-            Logger.Write(LogLevel.Debug, "SwitchToVideoCall Started");
+            Logger.Write(LogLevel.DEBUG, "SwitchToVideoCall Started");
 
             _preview = _windowMng.Init<PreviewView>();
             _preview.Init(false);
@@ -285,7 +285,7 @@ namespace VoipLiteApp.Views
             }
 
             _preview.SwitchToVideo();
-            Logger.Write(LogLevel.Debug, "SwitchToVideoCall Done");
+            Logger.Write(LogLevel.DEBUG, "SwitchToVideoCall Done");
             WindowManager.ActiveWindow(_preview);
         }
 
@@ -354,12 +354,12 @@ namespace VoipLiteApp.Views
         {
             ViewModel.JoiningConference();
 
-            Logger.Write(LogLevel.Debug, "ActivePreviewView Started");
+            Logger.Write(LogLevel.DEBUG, "ActivePreviewView Started");
 
             _preview = _windowMng.Init<PreviewView>();
             _preview.Init(!voipInfo.IsVideo);
             _preview.CheckStartConference();
-            Logger.Write(LogLevel.Debug, "ActivePreviewView Done");
+            Logger.Write(LogLevel.DEBUG, "ActivePreviewView Done");
         }
 
         private void CreateVoipView() //Incoming OK Signal
@@ -794,7 +794,7 @@ namespace VoipLiteApp.Views
         {
             if (dialog == null)
             {
-                Logger.Write(LogLevel.Error, $"ShowNotificationBoxAsync invalid dialog - channel id: {voipInfo.ChannelId}");
+                Logger.Write(LogLevel.ERROR, $"ShowNotificationBoxAsync invalid dialog - channel id: {voipInfo.ChannelId}");
                 return;
             }
             await dialog.ShowAsync();

@@ -52,7 +52,7 @@ public class VoipService
         // instead of throwing.
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return "";
         }
 
@@ -62,7 +62,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -73,7 +73,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -84,7 +84,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -95,7 +95,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -106,7 +106,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -117,7 +117,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -128,7 +128,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -139,7 +139,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
 
@@ -159,7 +159,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip conference!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip conference!");
             return;
         }
         // End detaches the forwarding handler and clears the outward callback, so no interpreter
@@ -173,7 +173,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "HasCNoteRecordPermission VoipConference isn't initialized!");
+            Logger.Write(LogLevel.ERROR, "HasCNoteRecordPermission VoipConference isn't initialized!");
             return false;
         }
         return VoipConference.HasCNoteRecordPermission();
@@ -187,7 +187,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "GetCNotePreferenceLanguage VoipConference isn't initialized!");
+            Logger.Write(LogLevel.ERROR, "GetCNotePreferenceLanguage VoipConference isn't initialized!");
             return "";
         }
         return VoipConference.GetCNotePreferenceLanguage();
@@ -197,7 +197,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "GetSupportRecordLanguages VoipConference isn't initialized!");
+            Logger.Write(LogLevel.ERROR, "GetSupportRecordLanguages VoipConference isn't initialized!");
             return new List<RecognitionLanguage>();
         }
         return VoipConference.GetSupportRecordLanguages();
@@ -207,7 +207,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "StartCNoteRecord VoipConference isn't initialized!");
+            Logger.Write(LogLevel.ERROR, "StartCNoteRecord VoipConference isn't initialized!");
             return;
         }
         VoipConference.StartCNoteRecord(language, onResult);
@@ -217,7 +217,7 @@ public class VoipService
     {
         if (false == VoipConference!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "IsCNoteRecording VoipConference isn't initialized!");
+            Logger.Write(LogLevel.ERROR, "IsCNoteRecording VoipConference isn't initialized!");
             return false;
         }
         return VoipConference.IsCNoteRecording();
@@ -304,7 +304,7 @@ public class VoipService
     {
         if (false == VoipCall!.IsInitialized())
         {
-            Logger.Write(LogLevel.Error, "Not in a voip call!");
+            Logger.Write(LogLevel.ERROR, "Not in a voip call!");
             return;
         }
 
@@ -340,7 +340,7 @@ public class VoipService
         // enabled, not when it turns it off.
         if (GetNvidiaAudioEnable())
         {
-            Logger.SendLog2Nelo("lab_nvidia_audio", ENelo_Log_Level.ENELO_LOG_LEVEL_INFO, ENeloErrorCode.ENELO_ERROR_DEVICE_SETTING, false);
+            Logger.SendLog2Nelo("lab_nvidia_audio", ENelo_Log_Level.NELO_LOG_INFO, ENeloErrorCode.ENELO_ERROR_DEVICE_SETTING, false);
             VoipWmeetUtilities.WmeetStatisticFeatureClick(WmeetAdapter.FeatureTypeAdt.FeatureTypeAdtNvidia);
         }
     }
@@ -354,7 +354,7 @@ public class VoipService
     {
         // A reaction is always logged and counted once it has been sent, whatever the isOn value.
         GetVOIPCommon().SendVoipReaction(reactionType, sticker, targetUserIds, isOn);
-        Logger.SendLog2Nelo("lab_voip_reaction", ENelo_Log_Level.ENELO_LOG_LEVEL_INFO, ENeloErrorCode.ENELO_ERROR_DEVICE_SETTING, false);
+        Logger.SendLog2Nelo("lab_voip_reaction", ENelo_Log_Level.NELO_LOG_INFO, ENeloErrorCode.ENELO_ERROR_DEVICE_SETTING, false);
         VoipWmeetUtilities.WmeetStatisticFeatureClick(WmeetAdapter.FeatureTypeAdt.FeatureTypeAdtReaction);
     }
 

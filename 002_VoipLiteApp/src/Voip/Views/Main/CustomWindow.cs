@@ -186,7 +186,7 @@ public partial class CustomWindow
         }
 
         NativeHelper.SetWindowLongPtr(new HandleRef(null, m_hwnd), (int)WindowLongIndexFlags.GWL_STYLE, new IntPtr(value));
-        Logger.Write(LogLevel.Debug, $"ChangeWindowStyle window({_window}) _wndProc({_wndProc})");
+        Logger.Write(LogLevel.DEBUG, $"ChangeWindowStyle window({_window}) _wndProc({_wndProc})");
     }
 
     private bool IsMaximized()

@@ -19,7 +19,7 @@ public class WndProc
 
     public IntPtr SetWndProc(WndProcDelegate newProc, IntPtr hwnd)
     {
-        Logger.Write(LogLevel.Debug, $"SetWndProc _currDelegate({_currDelegate}) newProc({newProc})");
+        Logger.Write(LogLevel.DEBUG, $"SetWndProc _currDelegate({_currDelegate}) newProc({newProc})");
         // Holding the delegate here matters because the native side keeps only a function pointer.
         // If the delegate were collected, the window would call freed code.
         _currDelegate = newProc;

@@ -168,7 +168,7 @@ namespace VoipLiteApp.Models.ChatRoom
                     JsonDocument jsonDocument = JsonDocument.Parse(channelExtras.GetString());
                     JsonElement extrasRoot = jsonDocument.RootElement;
                     ret.UnreadCount = JsonUtil.GetValue(ret.UnreadCount, ref extrasRoot, "unreadMentionCount");
-                    var serviceTypeJsonValue = JsonUtil.GetValue<String>("", ref extrasRoot, "serviceType");
+                    var serviceTypeJsonValue = JsonUtil.GetValue("", ref extrasRoot, "serviceType");
                     if (!String.IsNullOrEmpty(serviceTypeJsonValue))
                     {
                         ret.ChannelService = (ChannelServiceType)ProfileUtil.ParseChannelServiceType(serviceTypeJsonValue);
@@ -181,7 +181,7 @@ namespace VoipLiteApp.Models.ChatRoom
                     long bigRoom = -1;
                     bigRoom = JsonUtil.GetValue(bigRoom, ref extrasRoot, "bigChannel");
                     ret.LargeRoom = bigRoom >= 0;
-                    ret.VoipLink = JsonUtil.GetValue<string>(ret.VoipLink, ref extrasRoot, "voipLink");
+                    ret.VoipLink = JsonUtil.GetValue(ret.VoipLink, ref extrasRoot, "voipLink");
                     ret.Orgid = JsonUtil.GetValue(ret.Orgid, ref extrasRoot, "orgId");
                     ret.RealChannelId = JsonUtil.GetValue(ret.RealChannelId, ref extrasRoot, "channelId");
                     ret.MeetingChannelId = JsonUtil.GetValue(ret.MeetingChannelId, ref extrasRoot, "channelId");
@@ -198,7 +198,7 @@ namespace VoipLiteApp.Models.ChatRoom
                 }
                 else
                 {
-                    LogUtil.Logger.Write(LogUtil.LogLevel.Warning, $"External channel {ret.ChannelNo} has no serviceType.");
+                    LogUtil.Logger.Write(LogUtil.LogLevel.WARN, $"External channel {ret.ChannelNo} has no serviceType.");
                 }
             }
         }
@@ -364,7 +364,7 @@ namespace VoipLiteApp.Models.ChatRoom
 
         private void UpdateExistMemberProfile(ref List<ProfileUserInfo> newJoinMembers, ref List<ProfileUserInfo> leaveMembers, ref ProfileUserInfo profile, JsonElement member, long memberUpdateTime, bool isStore2Db)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.Debug, "UpdateExistMemberProfile chat room: " + ChannelId);
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, "UpdateExistMemberProfile chat room: " + ChannelId);
             if (profile.UpdateTime < memberUpdateTime)
             {
                 profile.Parse(member, true);
@@ -413,7 +413,7 @@ namespace VoipLiteApp.Models.ChatRoom
             memberUpdateTime = JsonUtil.GetValue(memberUpdateTime, ref member, "updateTime");
             if (userNo == -1 || memberUpdateTime == -1)
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.Warning, "OnGetChannelMembersResponse error: userNo = " + userNo + "updateTime = " + memberUpdateTime);
+                LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "OnGetChannelMembersResponse error: userNo = " + userNo + "updateTime = " + memberUpdateTime);
                 return;
             }
             if (ProfileMembersDict.TryGetValue(userNo, out var profile))
@@ -528,7 +528,7 @@ namespace VoipLiteApp.Models.ChatRoom
             }
             catch (Exception e)
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.Error, "ChatRoom Parse error: " + e.ToString());
+                LogUtil.Logger.Write(LogUtil.LogLevel.ERROR, "ChatRoom Parse error: " + e.ToString());
             }
         }
 
@@ -592,11 +592,11 @@ namespace VoipLiteApp.Models.ChatRoom
             {
                 if(_myProfile != null)
                 {
-                    this.WriterNo = _myProfile.GetContactNo(IsExternalChannel(), ChannelService);
+                    this.WriterNo = (long)_myProfile.GetContactNo(IsExternalChannel(), ChannelService);
                 }
                 else
                 {
-                    LogUtil.Logger.Write(LogUtil.LogLevel.Error, "GetWriterNo _myProfile is null");
+                    LogUtil.Logger.Write(LogUtil.LogLevel.ERROR, "GetWriterNo _myProfile is null");
                 }
             }
             return this.WriterNo;
@@ -647,8 +647,8 @@ namespace VoipLiteApp.Models.ChatRoom
 
         private bool IsContainChannelType(HashSet<ChannelType> channelTypes, ChatRoomInfo chatRoom)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.Debug, "IsContainChannelType chat room: " + ChannelId);
-            if (chatRoom == null || (long)chatRoom.ChannelType == (long)ChannelType.UninitializedChannel)
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, "IsContainChannelType chat room: " + ChannelId);
+            if (chatRoom == null || (long)chatRoom.ChannelType == (long)ChannelType.UnknowChannelType)
             {
 
                 return false;
@@ -714,7 +714,7 @@ namespace VoipLiteApp.Models.ChatRoom
                 }
                 else
                 {
-                    LogUtil.Logger.Write(LogUtil.LogLevel.Error, "GetTitle invalid peer id: " + _voipInfo.PeerId);
+                    LogUtil.Logger.Write(LogUtil.LogLevel.ERROR, "GetTitle invalid peer id: " + _voipInfo.PeerId);
                 }
             }
 

@@ -3,7 +3,6 @@ using VoipLiteApp.Services;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
-using VoipLiteUtilities.Extensions;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 using VoipLiteUtilities.Models.Network;
@@ -73,7 +72,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // callback in that case.
             if (!isChannelExist(channelNo))
             {
-                Logger.Write(LogUtil.LogLevel.Error, $"GetVOIPInfo: Channel doesn't exist {channelNo}", ENeloErrorCode.ERR_MEDIA);
+                Logger.Write(LogUtil.LogLevel.ERROR, $"GetVOIPInfo: Channel doesn't exist {channelNo}", ENeloErrorCode.ERR_MEDIA);
                 return;
             }
 
@@ -82,7 +81,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // check above already passed.
             if (chatRoomInfo == null)
             {
-                Logger.Write(LogUtil.LogLevel.Info, $"GetVOIPInfo: chatRoomInfo({channelNo}) is null, it should be init and insert!", ENeloErrorCode.ERR_MEDIA);
+                Logger.Write(LogUtil.LogLevel.INFO, $"GetVOIPInfo: chatRoomInfo({channelNo}) is null, it should be init and insert!", ENeloErrorCode.ERR_MEDIA);
                 return;
             }
 
@@ -97,7 +96,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // no delegate fires.
             if (string.IsNullOrEmpty(request.resourceId))
             {
-                Logger.Write(LogUtil.LogLevel.Info, "GetVOIPInfo: request.resourceId is null or empty.", ENeloErrorCode.ERR_MEDIA);
+                Logger.Write(LogUtil.LogLevel.INFO, "GetVOIPInfo: request.resourceId is null or empty.", ENeloErrorCode.ERR_MEDIA);
                 return;
             }
 
@@ -105,11 +104,11 @@ namespace VoipLiteApp.Models.ChatRoom
             var httpHead = new HttpHead();
             if (!httpHead.TryCreateUri(urlString))
             {
-                Logger.Write(LogUtil.LogLevel.Info, "GetVOIPInfo: invalid uri " + urlString, ENeloErrorCode.ERR_MEDIA);
+                Logger.Write(LogUtil.LogLevel.INFO, "GetVOIPInfo: invalid uri " + urlString, ENeloErrorCode.ERR_MEDIA);
                 return;
             }
 
-            httpHead.VerbType = HttpHead.VerbTypes.Post;
+            httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
             httpHead.PayLoad = request;
 
             // Sent synchronously, so the delegates run before this method returns and the calling
@@ -121,7 +120,7 @@ namespace VoipLiteApp.Models.ChatRoom
                       Action<string> responseDelegateInfo, Action<HttpHead.RequestStatus, string> errorDelegateInfo)
         {
             // This method does not consult the room dictionary; the count is logged only.
-            Logger.Write(LogUtil.LogLevel.Debug, $"GetChannelInfo channelId {channelId} in {_chatRoomInfo.Count} room");
+            Logger.Write(LogUtil.LogLevel.DEBUG, $"GetChannelInfo channelId {channelId} in {_chatRoomInfo.Count} room");
 
             RequestCallChannelInfoParam request;
             request = default(RequestCallChannelInfoParam);
@@ -130,7 +129,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // either delegate.
             if (!Int64.TryParse(channelId, out var nChannelId))
             {
-                Logger.Write(LogUtil.LogLevel.Info, "GetChannelInfo invalid channelId - " + channelId);
+                Logger.Write(LogUtil.LogLevel.INFO, "GetChannelInfo invalid channelId - " + channelId);
                 return;
             }
 
@@ -147,11 +146,11 @@ namespace VoipLiteApp.Models.ChatRoom
             var httpHead = new HttpHead();
             if (!httpHead.TryCreateUri(urlString))
             {
-                Logger.Write(LogUtil.LogLevel.Info, "GetChannelInfo: invalid uri " + urlString);
+                Logger.Write(LogUtil.LogLevel.INFO, "GetChannelInfo: invalid uri " + urlString);
                 return;
             }
 
-            httpHead.VerbType = HttpHead.VerbTypes.Post;
+            httpHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
             httpHead.PayLoad = request;
 
             HttpRequest.SendApiRequestSync(httpHead, new MessageApiHandler(responseDelegateInfo, errorDelegateInfo));
@@ -176,7 +175,7 @@ namespace VoipLiteApp.Models.ChatRoom
 
             if (string.IsNullOrEmpty(meetingTitle)) 
             {
-                Logger.Write(LogUtil.LogLevel.Error, $"GetStringForTitle Title is empty, number of room: {_chatRoomInfo.Count}");
+                Logger.Write(LogUtil.LogLevel.ERROR, $"GetStringForTitle Title is empty, number of room: {_chatRoomInfo.Count}");
             }
 
             return meetingTitle;
@@ -217,7 +216,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // Runs after Length above, so a null title would already have thrown there.
             if (string.IsNullOrEmpty(meetingTitle))
             {
-                Logger.Write(LogUtil.LogLevel.Error, $"GetTimeStringForTitle meetingTitle is empty, number of room: {_chatRoomInfo.Count}");
+                Logger.Write(LogUtil.LogLevel.ERROR, $"GetTimeStringForTitle meetingTitle is empty, number of room: {_chatRoomInfo.Count}");
             }
 
             long currentTime = GetCallDuration(ref chatRoomInfo);

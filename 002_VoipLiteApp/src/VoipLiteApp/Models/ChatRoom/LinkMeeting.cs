@@ -130,7 +130,7 @@ namespace VoipLiteApp.Models.ChatRoom
             // On a parse failure tenantId stays 0 and the check below still runs with that value.
             if (!long.TryParse(_voipInfo.TenantId, out tenantId))
             {
-                Logger.Write(LogLevel.Info, "Invalid TenantId: " + _voipInfo.TenantId);
+                Logger.Write(LogLevel.INFO, "Invalid TenantId: " + _voipInfo.TenantId);
             }
 
             // External only counts when the meeting's tenant differs from the signed-in user's

@@ -2,6 +2,7 @@ using System;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models.Network;
 using Windows.Web.Http;
+using HttpResponseMessage = Windows.Web.Http.HttpResponseMessage;
 
 namespace VoipLiteApp.Models.ClovaNote
 {
@@ -27,12 +28,12 @@ namespace VoipLiteApp.Models.ClovaNote
             // A null reply is only logged; the callback is never invoked.
             if (response == null)
             {
-                Logger.Write(LogLevel.Error, $"OnResponse response is null, url: {head.Uri}");
+                Logger.Write(LogLevel.ERROR, $"OnResponse response is null, url: {head.Uri}");
                 return;
             }
             
             var responseBody = await response.Content.ReadAsStringAsync();
-            Logger.Write(LogLevel.Info, $"OnResponse url: {head.Uri}, statusCode: {response.StatusCode} message:{responseBody}");
+            Logger.Write(LogLevel.INFO, $"OnResponse url: {head.Uri}, statusCode: {response.StatusCode} message:{responseBody}");
             _responseDelegate?.Invoke((int)response.StatusCode, responseBody);
         }
         /// <summary>
@@ -42,12 +43,12 @@ namespace VoipLiteApp.Models.ClovaNote
         {
             if (response == null)
             {
-                Logger.Write(LogLevel.Error, $"OnResponse2 response is null, url: {head.Uri}");
+                Logger.Write(LogLevel.ERROR, $"OnResponse2 response is null, url: {head.Uri}");
                 return;
             }
 
             var responseBody = await response.Content.ReadAsStringAsync();
-            Logger.Write(LogLevel.Info, $"OnResponse2 url: {head.Uri}, statusCode: {response.StatusCode} message:{responseBody}");
+            Logger.Write(LogLevel.INFO, $"OnResponse2 url: {head.Uri}, statusCode: {response.StatusCode} message:{responseBody}");
             _responseDelegate?.Invoke((int)response.StatusCode, responseBody);
         }
     }

@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.DependencyInjection;
 using System.Collections.Generic;
-using VoipLiteApp.Models.Participant.Profile;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 
@@ -431,7 +430,7 @@ namespace VoipLiteApp.Models.Participant
                     return worksAtInfo.ChannelServiceType;
                 }
 
-                Logger.Write(LogLevel.Error, "GetExtern worksAtInfo is null!!");
+                Logger.Write(LogLevel.ERROR, "GetExtern worksAtInfo is null!!");
                 return EChannelServiceType.NoneType;
             }
             else

@@ -56,7 +56,7 @@ public class ParticipantDataMgr
     /// Touched only inside RunOnUIThread when written, because a plain Dictionary cannot take
     /// concurrent writes.
     /// </summary>
-    private readonly Dictionary<Tuple<string, VoipType>, Sticker> _currentStickerReactions = new();
+    private readonly Dictionary<Tuple<string, VoipType>, Sticker.Sticker> _currentStickerReactions = new();
     private readonly IDispatcherQueue _dispatcherQueue = Ioc.Default.GetService<IDispatcherQueue>()!;
     private string _preShareHostNo = "";
     public string? DataCachePath { get; set; }
@@ -407,7 +407,7 @@ public class ParticipantDataMgr
         });
     }
 
-    public void UpdateReactionData(string userId, VoipType type, ReactionData reactionData, Sticker sticker)
+    public void UpdateReactionData(string userId, VoipType type, ReactionData reactionData, Sticker.Sticker sticker)
     {
         _dispatcherQueue.RunOnUIThread(() =>
         {
@@ -442,7 +442,7 @@ public class ParticipantDataMgr
         });
     }
 
-    public Sticker? GetCurrentStickerReaction(string userId, VoipType type)
+    public Sticker.Sticker? GetCurrentStickerReaction(string userId, VoipType type)
     {
         var key = new Tuple<string, VoipType>(userId, type);
         if (_currentStickerReactions.TryGetValue(key, out var sticker))

@@ -31,7 +31,7 @@ namespace VoipLiteApp.Models.Participant
 
         public ProfileUserInfo LoadProfileLocal(long userNo)
         {
-            Logger.Write(LogLevel.Information, "LoadProfileLocal " + _voipInfo.ChannelId);
+            Logger.Write(LogLevel.INFO, "LoadProfileLocal " + _voipInfo.ChannelId);
             // Returns null when no profile is stored or the stored JSON cannot be parsed; callers
             // can fall back to CreateDefaultProfile.
             string jsonString = StoreHelperAdapter.GetUserMeta(userNo, "VOIP_ProfileInfo");
@@ -108,17 +108,17 @@ namespace VoipLiteApp.Models.Participant
             for (int i = 0; i < userIdList.Count; i++)
             {
                 userList[i].userId = userIdList[i];
-                Logger.Write(LogLevel.Information, "RequestProfileListById: userId " + userIdList[i].ToString());
+                Logger.Write(LogLevel.INFO, "RequestProfileListById: userId " + userIdList[i].ToString());
             }
 
             HttpHead reqHead = new HttpHead();
             if (!reqHead.TryCreateUri(MessageApi.ListByIdApi))
             {
-                Logger.Write(LogLevel.Error, "RequestProfileListById: invalid uri " + MessageApi.ListByIdApi);
+                Logger.Write(LogLevel.ERROR, "RequestProfileListById: invalid uri " + MessageApi.ListByIdApi);
                 return;
             }
 
-            reqHead.VerbType = HttpHead.VerbTypes.PostType;
+            reqHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
             reqHead.PayLoad = userList;
 
             Action<string> onResponseSuccess = (result) =>
@@ -158,7 +158,7 @@ namespace VoipLiteApp.Models.Participant
             var chatRoom = _chatRoomMgr.GetChatRoomInfo(channelNo);
             if (chatRoom == null)
             {
-                Logger.Write(LogLevel.Error, "RequestGetChannelMembers: chatRoom null!!! ");
+                Logger.Write(LogLevel.ERROR, "RequestGetChannelMembers: chatRoom null!!! ");
                 return;
             }
 
@@ -172,11 +172,11 @@ namespace VoipLiteApp.Models.Participant
             HttpHead reqHead = new HttpHead();
             if (!reqHead.TryCreateUri(MessageApi.GetChannelMembers))
             {
-                Logger.Write(LogLevel.Error, "RequestGetChannelMembers: invalid uri " + MessageApi.GetChannelMembers);
+                Logger.Write(LogLevel.ERROR, "RequestGetChannelMembers: invalid uri " + MessageApi.GetChannelMembers);
                 return;
             }
 
-            reqHead.VerbType = HttpHead.VerbTypes.PostType;
+            reqHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_POST;
             reqHead.PayLoad = param;
 
             Action<string> onResponseSuccess = (result) =>
@@ -194,7 +194,7 @@ namespace VoipLiteApp.Models.Participant
                 }
                 catch (Exception ex)
                 {
-                    Logger.Write(LogLevel.Error, "RequestGetChannelMembers Parse error: " + ex.ToString());
+                    Logger.Write(LogLevel.ERROR, "RequestGetChannelMembers Parse error: " + ex.ToString());
                 }
             };
 
@@ -235,7 +235,7 @@ namespace VoipLiteApp.Models.Participant
                 // any read or write.
                 if (!IsInsideFolder(DataCachePath, photoPath))
                 {
-                    Logger.Write(LogLevel.Warning, "DownloadProfilePhoto: invalid photo file name");
+                    Logger.Write(LogLevel.WARN, "DownloadProfilePhoto: invalid photo file name");
                     return;
                 }
 
@@ -283,17 +283,17 @@ namespace VoipLiteApp.Models.Participant
                 };
                 Action<HttpHead.RequestStatus, string> onDownloadFail = (status, result) =>
                 {
-                    Logger.Write(LogLevel.Warning, "DownloadProfilePhoto: download photo failed !!!");
+                    Logger.Write(LogLevel.WARN, "DownloadProfilePhoto: download photo failed !!!");
                 };
 
                 HttpHead reqHead = new HttpHead();
                 if (!reqHead.TryCreateUri(photoUrl))
                 {
-                    Logger.Write(LogLevel.Error, "DownloadProfilePhoto: invalid uri " + photoUrl);
+                    Logger.Write(LogLevel.ERROR, "DownloadProfilePhoto: invalid uri " + photoUrl);
                     return;
                 }
 
-                reqHead.VerbType = HttpHead.VerbTypes.GetType;
+                reqHead.VerbType = HttpHead.VerbTypes.VERB_TYPE_GET;
                 reqHead.SaveFilePath = photoPath;
                 // This call runs synchronously, but it is already inside Task.Run, so the UI
                 // thread is not blocked.

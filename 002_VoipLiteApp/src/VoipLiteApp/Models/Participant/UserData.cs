@@ -37,7 +37,7 @@ namespace VoipLiteApp.Models.Participant
         private EMediaType _mediaType;
 
         //  參與者的 video 影格大小，缺省是 EMediaTypeAny
-        public EVideoResolution VideoResolution { get; set; } = EVideoResolution.EMediaTypeAny;
+        public EVideoResolution VideoResolution { get; set; } = EVideoResolution.PLNK_VIDEO_RESOLUTION_RECOMMENDED;
 
         // 參與中叫叫的開關視訊狀態
         private bool _isVideoOn;
@@ -203,13 +203,13 @@ namespace VoipLiteApp.Models.Participant
         // 呼叫者是不是只有音訊
         public bool IsAudio()
         {
-            return MediaType == EMediaType.Audio;
+            return MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIO;
         }
 
         // 呼叫者是不是有開視訊
         public bool IsVideo()
         {
-            return MediaType == EMediaType.Video;
+            return MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
         }
 
         public void SetLeaveReason(string reason)

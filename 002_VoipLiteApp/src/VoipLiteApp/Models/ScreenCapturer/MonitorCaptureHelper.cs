@@ -69,7 +69,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
         /// </summary>
         public static Bitmap GetMonitorScreenShot(MonitorInfo monitor)
         {
-            Logger.Write(LogLevel.Info, "GetMonitorScreenShot ScreenSize: " + monitor.ScreenSize.X + "x" + monitor.ScreenSize.Y + " MonitorArea: " + monitor.MonitorArea.X + "x" + monitor.MonitorArea.Y);
+            Logger.Write(LogLevel.INFO, "GetMonitorScreenShot ScreenSize: " + monitor.ScreenSize.X + "x" + monitor.ScreenSize.Y + " MonitorArea: " + monitor.MonitorArea.X + "x" + monitor.MonitorArea.Y);
             Bitmap bitmap;
             try
             {
@@ -84,7 +84,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
             }
             catch (ArgumentException e)
             {
-                Logger.Write(LogLevel.Warning, "ArgumentException: " + e.Message);
+                Logger.Write(LogLevel.WARN, "ArgumentException: " + e.Message);
                 return null;
             }
             

@@ -5,12 +5,10 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Linq;
 using System.Runtime.InteropServices;
-using VoipLiteApp.Helpers;
 using VoipLiteUtilities.LogUtil;
-using VoipLiteUtilities.Utility;
 using Windows.Foundation.Metadata;
 
-using static VoipLiteApp.Models.ScreenCapturer.NativeHelper;
+using static VoipLiteApp.Models.NativeHelper;
 
 namespace VoipLiteApp.Models.ScreenCapturer
 {
@@ -37,7 +35,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
         {
             NativeHelper.GetWindowRectW(new HandleRef(null, hwnd), out Rect rect);
 
-            Logger.Write(LogLevel.Info, "GetWindowScreenShot " + rect.Right.ToString() + "," + rect.Left.ToString() + "," + rect.Bottom.ToString() + "," + rect.Top.ToString());
+            Logger.Write(LogLevel.INFO, "GetWindowScreenShot " + rect.Right.ToString() + "," + rect.Left.ToString() + "," + rect.Bottom.ToString() + "," + rect.Top.ToString());
             Bitmap itemBmp;
             Graphics graphics;
             IntPtr memDC;
@@ -51,10 +49,10 @@ namespace VoipLiteApp.Models.ScreenCapturer
             }
             catch (ArgumentException e)
             {
-                Logger.Write(LogLevel.Warning, "ArgumentException: " + e.Message);
+                Logger.Write(LogLevel.WARN, "ArgumentException: " + e.Message);
                 return null;
             }
-            Logger.Write(LogLevel.Info, "GetWindowScreenShot PrintWindow");
+            Logger.Write(LogLevel.INFO, "GetWindowScreenShot PrintWindow");
 
             // PW_RENDERFULLCONTENT = 3, it works on windows 8.1 or later
             bool result = NativeHelper.PrintWindowW(hwnd, memDC, 3);
@@ -67,7 +65,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
                 graphics.FillRectangle(new SolidBrush(Color.Gray), new Rectangle(Point.Empty, itemBmp.Size));
             }
 
-            Logger.Write(LogLevel.Info, "GetWindowScreenShot CreateRectRgn");
+            Logger.Write(LogLevel.INFO, "GetWindowScreenShot CreateRectRgn");
 
             var regionPtr = NativeHelper.CreateRectRgnW(0, 0, 0, 0);
             // If the window has no region, the empty rectangle region stays empty and no clipping
@@ -76,7 +74,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
             var region = Region.FromHrgn(regionPtr);
             if (!region.IsEmpty(graphics))
             {
-                Logger.Write(LogLevel.Info, "GetWindowScreenShot ExcludeClip");
+                Logger.Write(LogLevel.INFO, "GetWindowScreenShot ExcludeClip");
                 graphics.ExcludeClip(region);
                 // The clip excludes the region, so Clear only affects pixels outside the window's
                 // shape.

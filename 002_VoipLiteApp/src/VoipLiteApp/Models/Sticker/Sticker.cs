@@ -57,7 +57,7 @@ public class Sticker
         }
         catch (Exception ex)
         {
-            Logger.Write(LogLevel.Trace, $"StickerEx Parse error: {ex}", LogError.Success);
+            Logger.Write(LogLevel.DEBUG, $"StickerEx Parse error: {ex}", NeLo2API.ENeloErrorCode.ErrCode_None);
         }
     }
 

@@ -100,7 +100,7 @@ namespace VoipLiteApp.Models.Sticker
             }
             catch (Exception e)
             {
-                Logger.Write(LogLevel.Warning, $"StickerCategory Parse error: {e}");
+                Logger.Write(LogLevel.WARN, $"StickerCategory Parse error: {e}");
                 return false;
             }
         }
@@ -169,18 +169,18 @@ namespace VoipLiteApp.Models.Sticker
             {
                 if (item.ToString().ToLower() == "line")
                 {
-                    if ((MessageService & (int)StickerDefine.MessageService.IsLine) != (int)StickerDefine.MessageService.IsLine)
-                        MessageService += (int)StickerDefine.MessageService.IsLine;
+                    if ((MessageService & (int)StickerMessageService.Message_Line) != (int)StickerMessageService.Message_Line)
+                        MessageService += (int)StickerMessageService.Message_Line;
                 }
                 if (item.ToString().ToLower() == "worksat")
                 {
-                    if ((MessageService & (int)StickerDefine.MessageService.IsWorksAT) != (int)StickerDefine.MessageService.IsWorksAT)
-                        MessageService += (int)StickerDefine.MessageService.IsWorksAT;
+                    if ((MessageService & (int)StickerMessageService.Message_WorksAt) != (int)StickerMessageService.Message_WorksAt)
+                        MessageService += (int)StickerMessageService.Message_WorksAt;
                 }
                 if (item.ToString().ToLower() == "works")
                 {
-                    if((MessageService & (int)StickerDefine.MessageService.IsWorks) != (int)StickerDefine.MessageService.IsWorks)
-                        MessageService += (int)StickerDefine.MessageService.IsWorks;
+                    if((MessageService & (int)StickerMessageService.Message_Works) != (int)StickerMessageService.Message_Works)
+                        MessageService += (int)StickerMessageService.Message_Works;
                 }
             }
         }
@@ -449,7 +449,7 @@ namespace VoipLiteApp.Models.Sticker
             }
             catch (Exception e)
             {
-                Logger.Write(LogLevel.Warning, $"EmojiCategory Parse error: {e}");
+                Logger.Write(LogLevel.WARN, $"EmojiCategory Parse error: {e}");
                 return false;
             }
         }

@@ -6,7 +6,6 @@ using System.Text.Json.Serialization;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities;
 using VoipLiteUtilities.LogUtil;
-using VoipLiteUtilities.Resource;
 
 namespace VoipLiteApp.Models.Translate;
 

@@ -46,7 +46,7 @@ namespace VoipLiteApp.Services.BGThreadSupport
                         {
                             // Catching here keeps one failing action from stopping the worker, so
                             // later actions still run.
-                            Logger.Write(LogLevel.Error, "Exception: BGThread; Content: " + e.ToString());
+                            Logger.Write(LogLevel.ERROR, "Exception: BGThread; Content: " + e.ToString());
                         }
                 }
             });
@@ -73,8 +73,8 @@ namespace VoipLiteApp.Services.BGThreadSupport
 
             if (!result)
             {
-                Logger.Write(LogLevel.Error, "Cannot enqueue to BGThread Queue, Count: " + queue.Count);
-                Logger.Write(LogLevel.Error, "Busy thread: " + handle?.ManagedThreadId);
+                Logger.Write(LogLevel.ERROR, "Cannot enqueue to BGThread Queue, Count: " + queue.Count);
+                Logger.Write(LogLevel.ERROR, "Busy thread: " + handle?.ManagedThreadId);
             }
 
             return result;

@@ -1,4 +1,4 @@
-using VoipLiteApp.Views.Main.DialogBox;
+using static VoipLiteApp.Views.Main.DialogBox;
 
 namespace VoipLiteApp.Services.Messages;
 

@@ -39,6 +39,7 @@ public sealed class VoipViewMessage : MessageBase
         SendVoipReaction,
         ReceiveVoipReaction,
         ShowRecordMeetingPopup,
+        UnknownError,
     }
 
     public MessageType Type { get; set; }

@@ -15,6 +15,8 @@ public class WindowMessageHandler : MessageBase
         Close,
         Delete,
         Other,
+        Toggle,
+        Active,
     }
 }
 
@@ -65,4 +67,6 @@ public sealed class InviteViewHandler : WindowMessageHandler
 {
     public InviteViewHandler() : base("") { }
     public nint ParentHwnd { get;  set; }
+    /// <summary>Whether the invite is opened from the screen-share view.</summary>
+    public bool SS { get; set; }
 }

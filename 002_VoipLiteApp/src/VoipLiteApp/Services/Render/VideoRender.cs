@@ -81,7 +81,7 @@ public class VideoRender
             }
             catch (Exception e)
             {
-                Logger.Write(LogLevel.Error,$"GetSwapChain error: {e.Message}");
+                Logger.Write(LogLevel.ERROR,$"GetSwapChain error: {e.Message}");
                 return null;
             }
         }
@@ -178,7 +178,7 @@ public class VideoRender
     {
         if (!_renderQueue.TryAdd(_renderAction, 1000))
         {
-            Logger.Write(LogLevel.Debug, "Video render update fail when add action into queue");
+            Logger.Write(LogLevel.DEBUG, "Video render update fail when add action into queue");
         }
     }
 
@@ -206,7 +206,7 @@ public class VideoRender
         // Frames of 1 pixel or less in either direction are rejected.
         if (frameWidth <= 1 || frameHeight <= 1)
         {
-            Logger.Write(LogLevel.Warn, $"IsValidFrame invalid {frameWidth} {frameHeight} - resizing {_isResizing}");
+            Logger.Write(LogLevel.WARN, $"IsValidFrame invalid {frameWidth} {frameHeight} - resizing {_isResizing}");
             return false;
         }
         return true;
@@ -250,11 +250,11 @@ public class VideoRender
             {
                 if (frame != null)
                 {
-                    Logger.Write(LogLevel.Warn, $"Frame render error: {e.Message}, width: {frameWidth}, height: {frameHeight}, length: {frame.Length}");
+                    Logger.Write(LogLevel.WARN, $"Frame render error: {e.Message}, width: {frameWidth}, height: {frameHeight}, length: {frame.Length}");
                 }
                 else
                 {
-                    Logger.Write(LogLevel.Warn, $"Frame render error: frame is null");
+                    Logger.Write(LogLevel.WARN, $"Frame render error: frame is null");
                 }
             }
         }
@@ -356,7 +356,7 @@ public class VideoRender
                 }
                 catch (Exception e)
                 {
-                    Logger.Write(LogLevel.Error,$"Exception: RenderingThread; Content: {e.Message}");
+                    Logger.Write(LogLevel.ERROR,$"Exception: RenderingThread; Content: {e.Message}");
                 }
             }
         }

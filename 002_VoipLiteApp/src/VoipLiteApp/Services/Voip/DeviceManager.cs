@@ -162,7 +162,7 @@ public static class DeviceManager
             deviceType == "Mic" ? ResourceManager.GetValueByUid("call_access_error_mic_win_desc") :
             ResourceManager.GetValueByUid("call_access_error_camera_win_desc");
         // The alert's confirm button then opens the matching system privacy settings page.
-        var taskToDo = deviceType == "Mic" ? SubTask.MIC_SYSTEM_SETTING : SubTask.CAMERA_SYSTEM_SETTING;
+        var taskToDo = deviceType == "Mic" ? SubTask.AskMicPermisson : SubTask.AskCamPermisson;
 
         MessageManager.Send(new ShowAlert(errorMsg)
         {
@@ -238,7 +238,7 @@ public static class DeviceManager
         // This logs only when enable was asked for but the SDK reports the feature is not active.
         if (enable && VideoDeviceManager().IsNvidiaEnabled() == false)
         {
-            Logger.SendLog2Nelo("lab_nvidia_video", ENelo_Log_Level.Notice, ENeloErrorCode.LogCode18, false);
+            Logger.SendLog2Nelo("lab_nvidia_video", ENelo_Log_Level.NELO_LOG_INFO, ENeloErrorCode.ENELO_ERROR_DEVICE_SETTING, false);
             VoipWmeetUtilities.WmeetStatisticFeatureClick(WmeetAdapter.FeatureTypeAdt.NvidiaSuperResolution);
         }
     }

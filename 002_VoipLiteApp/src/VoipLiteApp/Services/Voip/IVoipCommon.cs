@@ -32,7 +32,7 @@ namespace VoipLiteApp.Services.Voip
         void SetFilter(FilterStyle type, string imagePath);
         void SetNoiseSuppressor(bool isEnable);
 
-        void ChangeDevice(MultiDevice deviceType);
+        void ChangeDevice(Models.Participant.MultiDevice deviceType);
 
         bool GetStatisticsInfo(ref Statistics statistics);
 

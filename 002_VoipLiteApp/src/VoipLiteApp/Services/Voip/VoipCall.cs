@@ -5,19 +5,13 @@ using CommunityToolkit.Mvvm.DependencyInjection;
 using VoipAppUtilities;
 using NeLo2API;
 using PlanetKitAPI;
-using VoipLiteApp.Chatting;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Models.Sticker;
-using VoipLiteApp.Models.Voip;
 using VoipLiteApp.Services.Messages;
-using VoipLiteApp.Services.Voip.SShare;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 using Voip.Services.VOIP.SShare;
-using VoipLiteApp.Services.Directory;
-using VoipLiteTransport.Services.Chatting;
-using VoipLiteApp.Services.TestCall;
 using LogLevel = VoipLiteUtilities.LogUtil.LogLevel;
 
 namespace VoipLiteApp.Services.Voip
@@ -200,7 +194,7 @@ namespace VoipLiteApp.Services.Voip
             if (_planetKitCall == null)
                 return false;
 
-            if (voipInfo.MediaType == EMediaType.AudioOnly)
+            if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIO)
                 return false;
             else
                 return !_planetKitCall.IsMyVideoPaused();
@@ -227,7 +221,7 @@ namespace VoipLiteApp.Services.Voip
             if (_planetKitCall == null)
                 return false;
 
-            if (voipInfo.MediaType == EMediaType.AudioVideo)
+            if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO)
             {
                 Logger.Write(LogLevel.INFO, "Already enable my video send in a voip call.");
                 MessageManager.Send(new ToolbarViewMessage() { Type = ToolbarViewMessage.MessageType.ToggleCamera });
@@ -302,24 +296,24 @@ namespace VoipLiteApp.Services.Voip
         /// device change
         /// </summary>
         /// <param name="deviceType"></param>
-        public override void ChangeDevice(MultiDevice deviceType)
+        public override void ChangeDevice(Models.Participant.MultiDevice deviceType)
         {
             if (_planetKitCall != null)
             {
                 switch (deviceType)
                 {
-                    case MultiDevice.Speaker:
+                    case Models.Participant.MultiDevice.Speaker:
                         GetSShareModule().SetAudioShareSpeaker(voipInfo.SelectedSpeakerId);
                         break;
-                    case MultiDevice.Camera:
+                    case Models.Participant.MultiDevice.Camera:
                         _planetKitCall.SetUsingCamera(DeviceManager.VideoDeviceManager().GetSelectedCamera());
                         if (_planetKitCall.GetUsingCamera() == null)
                         {
                             if (ToggleCamera(false) == true)
                             {
-                                Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(AppUtilities.GetWriterNo(), Ioc.Default.GetService<ParticipantDataMgr>().GetVoipType(), MultiDevice.Camera, false);
+                                Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(AppUtilities.GetWriterNo(), Ioc.Default.GetService<ParticipantDataMgr>().GetVoipType(), Models.Participant.MultiDevice.Camera, false);
                             }
-                            Logger.Write(LogLevel.WARNING, $"ChangeDevice: Failed to get new selected video device.");
+                            Logger.Write(LogLevel.WARN, $"ChangeDevice: Failed to get new selected video device.");
                             return;
                         }
 
@@ -361,7 +355,7 @@ namespace VoipLiteApp.Services.Voip
                 selectedCamera = DeviceManager.VideoDeviceManager().GetSelectedCamera();
                 if (selectedCamera == null)
                 {
-                    Logger.Write(LogLevel.WARNING, "There is no usable camera. Make video call without camera.");                    
+                    Logger.Write(LogLevel.WARN, "There is no usable camera. Make video call without camera.");                    
                 }
             }
 
@@ -415,7 +409,7 @@ namespace VoipLiteApp.Services.Voip
 
             m_Hwnd = (long)voipInfo.m_HwndSingleCallDialling;
 
-            EStartFailReason reason = EStartFailReason.None;
+            EStartFailReason reason = EStartFailReason.PLNK_START_FAIL_REASON_NONE;
             // On failure the state stays at Initial and the join flags are left unchanged. The
             // reason is sent to listeners so the UI can show why the call did not start.
             if (_planetKitCall == null || _planetKitCall.MakeCall(_callParam, deviceOption, ref reason) == false)
@@ -432,7 +426,7 @@ namespace VoipLiteApp.Services.Voip
 
             // MediaType must be set before OnCallConnect fires, because OnCallConnect copies it
             // into both participants' media type.
-            voipInfo.MediaType = deviceOption.isVideoVOIP == false ? EMediaType.AudioOnly : EMediaType.AudioVideo;
+            voipInfo.MediaType = deviceOption.isVideoVOIP == false ? EMediaType.PLNK_MEDIA_TYPE_AUDIO : EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
             SetUsingCamera(usingCamera);
 
             // The join flags are read later by OnCallConnect, which mutes the mic or speaker and
@@ -481,7 +475,7 @@ namespace VoipLiteApp.Services.Voip
             CameraInfo usingCamera;
             SetCallParam(deviceOption, out usingCamera);
 
-            EStartFailReason reason = EStartFailReason.None;
+            EStartFailReason reason = EStartFailReason.PLNK_START_FAIL_REASON_NONE;
             if (_planetKitCall == null || _planetKitCall.VerifyCall(_callParam, deviceOption, ref reason) == false)
             {
                 Logger.Write(LogLevel.INFO, "Verify single call Failed");
@@ -514,8 +508,8 @@ namespace VoipLiteApp.Services.Voip
                 return false;
             }
 
-            EMediaType mediaType = deviceOption.isVideoVOIP ? EMediaType.AudioVideo : EMediaType.AudioOnly;
-            EStartFailReason reason = EStartFailReason.None;
+            EMediaType mediaType = deviceOption.isVideoVOIP ? EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO : EMediaType.PLNK_MEDIA_TYPE_AUDIO;
+            EStartFailReason reason = EStartFailReason.PLNK_START_FAIL_REASON_NONE;
             if (_planetKitCall.AcceptCall(mediaType, ref reason) == false)
             {
                 Logger.Write(LogLevel.INFO, $"The result of accepting incoming voip call is failed with code is {reason}");
@@ -525,7 +519,7 @@ namespace VoipLiteApp.Services.Voip
 
             // The call is accepted as video even when the camera is off, so that video can still
             // go both ways; our own video is then paused straight after accepting.
-            if (mediaType == EMediaType.AudioVideo &&
+            if (mediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO &&
                 deviceOption.isVideoDeviceOn != true)
             {
                 ToggleCamera(false);
@@ -536,7 +530,7 @@ namespace VoipLiteApp.Services.Voip
 
             Logger.Write(LogLevel.INFO, "Accept single call successfully");
 
-            voipInfo.MediaType = deviceOption.isVideoVOIP ? EMediaType.AudioVideo : EMediaType.AudioOnly;
+            voipInfo.MediaType = deviceOption.isVideoVOIP ? EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO : EMediaType.PLNK_MEDIA_TYPE_AUDIO;
 
             _isJoinWithMicOn = deviceOption.isAudioInputDeviceOn;
             _isJoinWithSpeakerOn = deviceOption.isAudioOutputDeviceOn;
@@ -550,7 +544,7 @@ namespace VoipLiteApp.Services.Voip
             // The peer's starting video state comes from the call type chosen when the call was
             // placed or accepted: Playing for video, Paused for voice-only.
             Peer peer = new Peer(UserId.Create(voipInfo.PeerId, ""));
-            peer.videoStatusResult.videoStatus.eVideoState = _isVideoVOIP ? EVideoState.Playing : EVideoState.Paused;
+            peer.videoStatusResult.videoStatus.eVideoState = _isVideoVOIP ? EVideoState.PLNK_VIDEO_STATE_ENABLED : EVideoState.PLNK_VIDEO_STATE_PAUSED;
 
             // TryAdd keeps an existing entry, so calling Start twice neither overwrites the peer
             // nor throws.
@@ -588,9 +582,9 @@ namespace VoipLiteApp.Services.Voip
             Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserMediaType(userId, VoipType.SingleCall, voipInfo.MediaType);
             Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserMediaType(voipInfo.PeerId, VoipType.SingleCall, voipInfo.MediaType);
 
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, MultiDevice.Camera, _isJoinWithCameraOn);
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, MultiDevice.Mic, _isJoinWithMicOn);
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, MultiDevice.Speaker, _isJoinWithSpeakerOn);
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, Models.Participant.MultiDevice.Camera, _isJoinWithCameraOn);
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, Models.Participant.MultiDevice.Mic, _isJoinWithMicOn);
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(userId, VoipType.SingleCall, Models.Participant.MultiDevice.Speaker, _isJoinWithSpeakerOn);
 
             // Joining with a device off is only applied once the call is connected. Before that,
             // ToggleMic and ToggleSpeaker would act on a call that has no media yet.
@@ -606,7 +600,7 @@ namespace VoipLiteApp.Services.Voip
                 voipInfo.IsSpeakerOn = false;
             }
 
-            if (voipInfo.MediaType == EMediaType.AudioVideo)
+            if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO)
             {
                 // The camera is also paused when no camera is actually in use, even if the user
                 // joined with it on, so the UI never shows a live camera that sends nothing.
@@ -681,9 +675,9 @@ namespace VoipLiteApp.Services.Voip
                 // MediaType is only raised from voice to video once, and the toolbar camera toggle
                 // is sent only on that change. The media view message is sent on every successful
                 // result.
-                if (voipInfo.MediaType == EMediaType.AudioOnly)
+                if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIO)
                 {
-                    voipInfo.MediaType = EMediaType.AudioVideo;
+                    voipInfo.MediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
                     MessageManager.SendOnCurrentThread(new ToolbarViewMessage() { Type = ToolbarViewMessage.MessageType.ToggleCamera });
                 }
 
@@ -696,17 +690,17 @@ namespace VoipLiteApp.Services.Voip
             // This local peer is built but never stored, so the participantMap entry for the peer
             // keeps its old video state.
             Peer peer = new Peer(UserId.Create(voipInfo.PeerId, ""));
-            peer.videoStatusResult.videoStatus.eVideoState = EVideoState.Playing;
+            peer.videoStatusResult.videoStatus.eVideoState = EVideoState.PLNK_VIDEO_STATE_ENABLED;
 
             // This only upgrades a voice call that is not already video; the peer's camera is
             // marked on in either case.
-            if (voipInfo.EType == VoipInfo.CallTypes.VOICE_CALL && voipInfo.MediaType != EMediaType.AudioVideo) /* Audio to Video upgrade */
+            if (voipInfo.EType == VoipInfo.CallTypes.VOICE_CALL && voipInfo.MediaType != EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO) /* Audio to Video upgrade */
             {
-                voipInfo.MediaType = EMediaType.AudioVideo;
+                voipInfo.MediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
                 MessageManager.Send(new VoipEventMessage(VoipEventType.CallEnabledVideo));
             }
 
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall, MultiDevice.Camera, true);
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall, Models.Participant.MultiDevice.Camera, true);
         }
 
         private void OnPeerVideoStatusUpdated(EVideoPauseReason videoPauseReason, bool isVideoPaused)
@@ -720,8 +714,8 @@ namespace VoipLiteApp.Services.Voip
             if (voipInfo.PeerId == null || participantMap.ContainsKey(voipInfo.PeerId) == false)
                 return;
 
-            participantMap[voipInfo.PeerId].videoStatusResult.videoStatus.eVideoState = isVideoPaused == true ? EVideoState.Paused : EVideoState.Playing;
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall , MultiDevice.Camera, !isVideoPaused);
+            participantMap[voipInfo.PeerId].videoStatusResult.videoStatus.eVideoState = isVideoPaused == true ? EVideoState.PLNK_VIDEO_STATE_PAUSED : EVideoState.PLNK_VIDEO_STATE_ENABLED;
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall , Models.Participant.MultiDevice.Camera, !isVideoPaused);
         }
 
         private void OnPeerVideoPaused(EVideoPauseReason videoPauseReason)
@@ -733,7 +727,7 @@ namespace VoipLiteApp.Services.Voip
         {
             // A resume gives no reason, so Reason_Unknown fills the unused parameter; it is only
             // logged.
-            OnPeerVideoStatusUpdated(EVideoPauseReason.Reason_Unknown, false);
+            OnPeerVideoStatusUpdated(EVideoPauseReason.PLNK_VIDEO_PAUSE_REASON_UNDEFINED, false);
         }
 
         private void OnVideoDisabledByPeer(EMediaDisabledReason eReason)
@@ -758,7 +752,7 @@ namespace VoipLiteApp.Services.Voip
 
         private void OnPeerMicStatusUpdate(bool bMuted)
         {
-            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall, MultiDevice.Mic, !bMuted);
+            Ioc.Default.GetService<ParticipantDataMgr>().UpdateUserDevice(voipInfo.PeerId, VoipType.SingleCall, Models.Participant.MultiDevice.Mic, !bMuted);
         }
 
         private void OnPeerMicMuted()

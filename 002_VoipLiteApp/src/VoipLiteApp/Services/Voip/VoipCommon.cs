@@ -13,7 +13,6 @@ using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Models.Sticker;
 using VoipLiteApp.Services.Messages;
-using VoipLiteApp.Services.Voip.LayoutHandler;
 using VoipLiteApp.Views.Main;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities;
@@ -101,7 +100,7 @@ public abstract class VoipCommon : IVoipCommon
         if (chatroomInfo != null)
         {
             var dataPackage = new DataPackage();
-            var copyFmt = GetMeetingLinkCopyFormat(chatroomInfo.IsLinkMeeting(), chatroomInfo.LinkMeetingCtx.Category() == LinkMyMeeting.MeetingCategory.BASIC, !String.IsNullOrEmpty(chatroomInfo.MMExtraInfo.GwIp) && !chatroomInfo.IsInterpreterRoom());
+            var copyFmt = GetMeetingLinkCopyFormat(chatroomInfo.IsLinkMeeting(), chatroomInfo.LinkMeetingCtx.Category() == (long)LinkMeeting.LinkCategory.Internal, !String.IsNullOrEmpty(chatroomInfo.MMExtraInfo.GwIp) && !chatroomInfo.IsInterpreterRoom());
             if (chatroomInfo.IsSipRoom() && !chatroomInfo.IsInterpreterRoom())
             {
                 var r = new Regex(Regex.Escape("%s"));
@@ -184,7 +183,7 @@ public abstract class VoipCommon : IVoipCommon
             float peakValue = DeviceManager.AudioDeviceManager().GetPeakValueCurrentMic();
             if (peakValue * 100 > 13)
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.INFO, $"Speaking when mic is mute, the audio volume is {peakValue * 100}", ENeloErrorCode.SUCCESS);
+                LogUtil.Logger.Write(LogUtil.LogLevel.INFO, $"Speaking when mic is mute, the audio volume is {peakValue * 100}", ENeloErrorCode.ErrCode_None);
                 IsShowMicOffToast = false; // Show the toast only once per call.
                 return true;
             }
@@ -193,7 +192,7 @@ public abstract class VoipCommon : IVoipCommon
         return false;
     }
 
-    public abstract void ChangeDevice(MultiDevice deviceType);
+    public abstract void ChangeDevice(Models.Participant.MultiDevice deviceType);
     public abstract void SendVoipReaction(string reactionType, Sticker sticker, List<string> targetUserIds, bool isOn);
 
     #endregion
@@ -212,7 +211,7 @@ public abstract class VoipCommon : IVoipCommon
                     {
                         var participantMgr = Ioc.Default.GetService<ParticipantDataMgr>()!;
                         participantMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
-                            participantMgr.GetVoipType(), MultiDevice.Camera, false);
+                            participantMgr.GetVoipType(), Models.Participant.MultiDevice.Camera, false);
                     }
                 }
 
@@ -223,7 +222,7 @@ public abstract class VoipCommon : IVoipCommon
             {
                 DeviceManager.VideoDeviceManager().GetCameraList(out var cameraList, out var mainCamIndex);
                 voipInfo!.SelectedCameraId = cameraList[0].GetDeviceUid();
-                ChangeDevice(MultiDevice.Camera);
+                ChangeDevice(Models.Participant.MultiDevice.Camera);
             }
         });
         if (pInfo != null)
@@ -246,23 +245,23 @@ public abstract class VoipCommon : IVoipCommon
             switch (data.m_changeEvent)
             {
                 // Device changed ( Using Device or not in using device)
-                case DeviceChangeData.Event.E_CHANGE:
+                case DeviceChangeData.Event.DeviceSwitched:
                     ChangeDevice(data.m_deviceType);
                     break;
                 // Device removed
-                case DeviceChangeData.Event.E_REMOVED:
+                case DeviceChangeData.Event.DeviceRemoved:
                     switch (data.m_deviceType)
                     {
-                        case MMDevice.EDevice_Camera:
+                        case MMDevice.Camera:
                             if (data.m_isUsingRemove == true)
                             {
                                 OnUsingCameraRemoved(data.m_camInfo);
                             }
                             break;
-                        case MMDevice.EDevice_Mike:
+                        case MMDevice.Mic:
                             OnMicRemoved(data.m_isUsingRemove);
                             break;
-                        case MMDevice.EDevice_Speaker:
+                        case MMDevice.Speaker:
                             OnSpeakerRemoved(data.m_isUsingRemove);
                             break;
                     }
@@ -276,14 +275,14 @@ public abstract class VoipCommon : IVoipCommon
     {
         switch (mmDeviceType)
         {
-            case MMDevice.EDevice_Camera:
-                ChangeDevice(MultiDevice.Camera);
+            case MMDevice.Camera:
+                ChangeDevice(Models.Participant.MultiDevice.Camera);
                 break;
-            case MMDevice.EDevice_Mike:
-                ChangeDevice(MultiDevice.Mic);
+            case MMDevice.Mic:
+                ChangeDevice(Models.Participant.MultiDevice.Mic);
                 break;
-            case MMDevice.EDevice_Speaker:
-                ChangeDevice(MultiDevice.Speaker);
+            case MMDevice.Speaker:
+                ChangeDevice(Models.Participant.MultiDevice.Speaker);
                 break;
         }
     }
@@ -297,7 +296,7 @@ public abstract class VoipCommon : IVoipCommon
             // 현재 사용중인 Mic이 삭제되었을 때, 다른 기기에서 사용
             if (isUsingRemoved)
             {
-                ChangeDevice(MultiDevice.Mic);
+                ChangeDevice(Models.Participant.MultiDevice.Mic);
             }
         }
         else
@@ -309,7 +308,7 @@ public abstract class VoipCommon : IVoipCommon
                 {
                     var participantMgr = Ioc.Default.GetService<ParticipantDataMgr>()!;
                     participantMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
-                        participantMgr.GetVoipType(), MultiDevice.Mic, false);
+                        participantMgr.GetVoipType(), Models.Participant.MultiDevice.Mic, false);
                 }
             }
 
@@ -331,7 +330,7 @@ public abstract class VoipCommon : IVoipCommon
             // 현재 사용중인 Speaker이 삭제되었을 때, 다른 기기에서 사용
             if (isUsingRemoved)
             {
-                ChangeDevice(MultiDevice.Speaker);
+                ChangeDevice(Models.Participant.MultiDevice.Speaker);
             }
         }
         else
@@ -343,7 +342,7 @@ public abstract class VoipCommon : IVoipCommon
                 {
                     var participantMgr = Ioc.Default.GetService<ParticipantDataMgr>()!;
                     participantMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
-                        participantMgr.GetVoipType(), MultiDevice.Speaker, false);
+                        participantMgr.GetVoipType(), Models.Participant.MultiDevice.Speaker, false);
                 }
             }
 
@@ -361,7 +360,7 @@ public abstract class VoipCommon : IVoipCommon
     {
         switch (eResult)
         {
-            case ECameraControlResult.E_RESULT_SUCCESS:
+            case ECameraControlResult.PLNK_CAMERA_CONTROL_RESULT_NONE:
                 {
                     break;
                 }
@@ -371,7 +370,7 @@ public abstract class VoipCommon : IVoipCommon
                     {
                         var participantMgr = Ioc.Default.GetService<ParticipantDataMgr>()!;
                         participantMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
-                            participantMgr.GetVoipType(), MultiDevice.Camera, false);
+                            participantMgr.GetVoipType(), Models.Participant.MultiDevice.Camera, false);
                     }
 
                     break;
@@ -394,17 +393,17 @@ public abstract class VoipCommon : IVoipCommon
         {
             var participantMgr = Ioc.Default.GetService<ParticipantDataMgr>()!;
             participantMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
-                participantMgr.GetVoipType(), MultiDevice.Camera, false);
+                participantMgr.GetVoipType(), Models.Participant.MultiDevice.Camera, false);
         }
     }
 
     protected void OnShortDataReceived(ShortDataParam pShortDataParam)
     {
-        LogUtil.Logger.Write(LogUtil.LogLevel.INFO,"OnShortDataReceived event.", ENeloErrorCode.SUCCESS);
+        LogUtil.Logger.Write(LogUtil.LogLevel.INFO,"OnShortDataReceived event.", ENeloErrorCode.ErrCode_None);
         if (null == pShortDataParam)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, "OnShortDataReceived: pShortDataParam.sData is null!",
-                ENeloErrorCode.SUCCESS);
+            LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "OnShortDataReceived: pShortDataParam.sData is null!",
+                ENeloErrorCode.ErrCode_None);
             return;
         }
 
@@ -414,13 +413,13 @@ public abstract class VoipCommon : IVoipCommon
         {
             if (pShortDataParam.GetData() == null)
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.WARNING,
-                    "OnShortDataReceived: pShortDataParam.sData.pData is null!", ENeloErrorCode.SUCCESS);
+                LogUtil.Logger.Write(LogUtil.LogLevel.WARN,
+                    "OnShortDataReceived: pShortDataParam.sData.pData is null!", ENeloErrorCode.ErrCode_None);
                 return;
             }
             string receivedDatacommand = pShortDataParam.GetData();
             LogUtil.Logger.Write(LogUtil.LogLevel.INFO, "OnShortDataReceived: data=" + receivedDatacommand,
-                ENeloErrorCode.SUCCESS);
+                ENeloErrorCode.ErrCode_None);
             receivedDatacommand = TrimEndJsonStr(receivedDatacommand);
             JsonObject dataObject;
             try
@@ -430,13 +429,13 @@ public abstract class VoipCommon : IVoipCommon
             catch (Exception e)
             {
                 LogUtil.Logger.Write(LogUtil.LogLevel.ERROR, $"OnShortDataReceived exception: {e}",
-                    ENeloErrorCode.SUCCESS);
+                    ENeloErrorCode.ErrCode_None);
                 return;
             }
             if (null == dataObject || !dataObject.ContainsKey("code")) //有可能传上来的是跟命令无关的字符串导致解析失败
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, "OnShortDataReceived: Invalid command!",
-                    ENeloErrorCode.SUCCESS);
+                LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "OnShortDataReceived: Invalid command!",
+                    ENeloErrorCode.ErrCode_None);
                 return;
             }
 
@@ -459,8 +458,8 @@ public abstract class VoipCommon : IVoipCommon
         }
         else
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, "OnShortDataReceived: type != \"WMCommand\"!",
-                ENeloErrorCode.SUCCESS);
+            LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "OnShortDataReceived: type != \"WMCommand\"!",
+                ENeloErrorCode.ErrCode_None);
         }
     }
     // 截断JSON字符串中的非JSON部分的字符串
@@ -485,8 +484,8 @@ public abstract class VoipCommon : IVoipCommon
                 }
             }
         }
-        LogUtil.Logger.Write(LogUtil.LogLevel.WARNING, "TrimEndJsonString return empty, input str=" + str,
-            ENeloErrorCode.SUCCESS);
+        LogUtil.Logger.Write(LogUtil.LogLevel.WARN, "TrimEndJsonString return empty, input str=" + str,
+            ENeloErrorCode.ErrCode_None);
         return "";
     }
 

@@ -13,12 +13,10 @@ using PlanetKitAPI;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using VoipAppUtilities;
 using Voip.Services.VOIP.SShare;
-using VoipLiteAPI.Managers;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
-using VoipLiteUtilities.Models.Extensions;
 using Logger = VoipLiteUtilities.LogUtil.Logger;
 using LogLevel = VoipLiteUtilities.LogUtil.LogLevel;
 
@@ -209,8 +207,8 @@ public sealed class VoipConference : VoipCommon
         }
 
         voipInfo.MediaType = _conferenceParam.IsVideoCall()
-            ? VOIPMediaType.VideoCall
-            : VOIPMediaType.AudioCall;
+            ? EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO
+            : EMediaType.PLNK_MEDIA_TYPE_AUDIO;
 
         // APIOS-965 add for Polycom device
         string displayName = GetMyDisplayName();
@@ -227,7 +225,7 @@ public sealed class VoipConference : VoipCommon
             // null, and OnConferenceConnect then turns video off.
             if (cameraInfo == null)
             {
-                Logger.Write(LogLevel.Critical,
+                Logger.Write(LogLevel.FATAL,
                     "Lack of camera. Still could join a existing voip conference.",
                     ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -243,7 +241,7 @@ public sealed class VoipConference : VoipCommon
         PlanetKitUtilities.SetUseVideoHWCodecIfSupport(true);
 
 
-        EStartFailReason startFailReason = EStartFailReason.NONE;
+        EStartFailReason startFailReason = EStartFailReason.PLNK_START_FAIL_REASON_NONE;
 
         // On failure End() clears participant state before the result event is sent. State is left
         // unchanged, so it is not marked InProgress.
@@ -253,14 +251,14 @@ public sealed class VoipConference : VoipCommon
             MessageManager.SendOnCurrentThread(new VoipEventMessage(
                 VoipEventType.VOIPStartConferenceResult,
                 startFailReason));
-            Logger.Write(LogLevel.Error, $"Join conference failed:: {startFailReason.ToString()}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+            Logger.Write(LogLevel.ERROR, $"Join conference failed:: {startFailReason.ToString()}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             return false;
         }
         else
         {
             // Voip State - InProgress
             state = VoipStates.InProgress;
-            Logger.Write(LogLevel.Debug, "join conference successfully", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+            Logger.Write(LogLevel.DEBUG, "join conference successfully", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
 
         InitTranslateMode();
@@ -293,7 +291,7 @@ public sealed class VoipConference : VoipCommon
         {
             return false;
         }
-        Logger.Write(LogLevel.Debug, $"RequestPeerVideo, peerId={peerId}, videoResolution={videoResolution}",
+        Logger.Write(LogLevel.DEBUG, $"RequestPeerVideo, peerId={peerId}, videoResolution={videoResolution}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         var ret = _planetKitConference.RequestPeerVideo(peerId, videoResolution);
         if (ret)
@@ -306,7 +304,7 @@ public sealed class VoipConference : VoipCommon
         }
         else
         {
-            Logger.Write(LogLevel.Critical, $"RequestPeerVideo failed, peerId={peerId}, videoResolution={videoResolution}",
+            Logger.Write(LogLevel.FATAL, $"RequestPeerVideo failed, peerId={peerId}, videoResolution={videoResolution}",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
 
@@ -326,7 +324,7 @@ public sealed class VoipConference : VoipCommon
         {
             return false;
         }
-        Logger.Write(LogLevel.Debug, $"StopPeerVideo, peerId={peerId}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, $"StopPeerVideo, peerId={peerId}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         var ret = _planetKitConference.StopPeerVideo(peerId);
         if (ret)
         {
@@ -339,7 +337,7 @@ public sealed class VoipConference : VoipCommon
         }
         else
         {
-            Logger.Write(LogLevel.Critical, $"StopPeerVideo failed, peerId={peerId}",
+            Logger.Write(LogLevel.FATAL, $"StopPeerVideo failed, peerId={peerId}",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
 
@@ -370,7 +368,7 @@ public sealed class VoipConference : VoipCommon
 
         string msg = "Toggle Mic: " + (isOn ? "ON" : "OFF");
         msg += ", Result: " + ret.ToString();
-        Logger.Write(LogLevel.Debug, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
         return ret;
     }
@@ -384,7 +382,7 @@ public sealed class VoipConference : VoipCommon
 
         string msg = "Toggle Speaker: " + (isOn ? "ON" : "OFF");
         msg += ", Result: " + ret.ToString();
-        Logger.Write(LogLevel.Debug, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
         return ret;
     }
@@ -394,7 +392,7 @@ public sealed class VoipConference : VoipCommon
         if (_planetKitConference == null)
             return false;
 
-        if (voipInfo.MediaType == VOIPMediaType.AudioCall)
+        if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIO)
             return false;
 
         return !_planetKitConference.IsMyVideoPaused();
@@ -474,15 +472,15 @@ public sealed class VoipConference : VoipCommon
         }
     }
 
-    public override void ChangeDevice(MultiDevice deviceType)
+    public override void ChangeDevice(Models.Participant.MultiDevice deviceType)
     {
         if (_planetKitConference != null)
         {
-            if (deviceType == MultiDevice.Speaker)
+            if (deviceType == Models.Participant.MultiDevice.Speaker)
             {
                 GetSShareModule().SetAudioShareSpeaker(voipInfo.SelectedSpeakerId);
             }
-            else if (deviceType == MultiDevice.Camera)
+            else if (deviceType == Models.Participant.MultiDevice.Camera)
             {
                 ChangeCamera();
             }
@@ -510,10 +508,10 @@ public sealed class VoipConference : VoipCommon
                 var participantDataMgr = Ioc.Default.GetService<ParticipantDataMgr>();
                 participantDataMgr.UpdateUserDevice(AppUtilities.GetWriterNo(),
                     participantDataMgr.GetVoipType(),
-                    MultiDevice.Camera,
+                    Models.Participant.MultiDevice.Camera,
                     false);
             }
-            Logger.Write(LogLevel.Critical,
+            Logger.Write(LogLevel.FATAL,
                 "ChangeDevice: Failed to get new selected video device.",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
@@ -544,7 +542,7 @@ public sealed class VoipConference : VoipCommon
                 .GetProfileUserInfo(voipInfo.UserIdNo);
             if (myProfileInfo != null)
             {
-                nickName = myProfileInfo.GetName(noSelf: false);
+                nickName = myProfileInfo.GetName();
             }
         }
         else
@@ -561,12 +559,12 @@ public sealed class VoipConference : VoipCommon
                     .GetProfileUserInfo(voipInfo.UserIdNo);
                 if (myProfileInfo != null)
                 {
-                    nickName = myProfileInfo.GetName(noSelf: false);
+                    nickName = myProfileInfo.GetName();
                 }
             }
         }
 
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[Polycom] Set display name to Polycom device via param: {nickName}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -590,7 +588,7 @@ public sealed class VoipConference : VoipCommon
         {
             // Stops video for every peer not in the Paused state before the maps are cleared. This
             // runs while peer ids are still available.
-            if (peer?.videoStatusResult?.videoStatus?.eVideoState != EVideoState.Paused)
+            if (peer?.videoStatusResult?.videoStatus?.eVideoState != EVideoState.PLNK_VIDEO_STATE_PAUSED)
                 StopPeerVideo(peer?.GetUserID()?.GetID());
         }
         participantMap.Clear();
@@ -607,7 +605,7 @@ public sealed class VoipConference : VoipCommon
         }
         catch (Exception ex)
         {
-            Logger.Write(LogLevel.Error, $"Exception occurred in OnVideo: {ex.Message} - local user: {_myProfile.ContactNo}",
+            Logger.Write(LogLevel.ERROR, $"Exception occurred in OnVideo: {ex.Message} - local user: {_myProfile.ContactNo}",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
     }
@@ -616,7 +614,7 @@ public sealed class VoipConference : VoipCommon
     {
         if (_planetKitConference != null)
         {
-            Logger.Write(LogLevel.Debug, "Set share contents, the contents JSON is " + sharedContents,
+            Logger.Write(LogLevel.DEBUG, "Set share contents, the contents JSON is " + sharedContents,
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             _planetKitConference.SetRoomSharedContents(sharedContents);
         }
@@ -628,7 +626,7 @@ public sealed class VoipConference : VoipCommon
         if (name != null)
         {
             _subGroupName = name;
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Record the last SubGroup name, the name is \"" + _subGroupName +
                 "\", it will be unsubscribe.",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -636,7 +634,7 @@ public sealed class VoipConference : VoipCommon
         else
         {
             _subGroupName = "";
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Record the last subgroup name, the name is empty, means it didn't subscribe any SubGroup",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
@@ -655,7 +653,7 @@ public sealed class VoipConference : VoipCommon
         if (string.IsNullOrEmpty(language))
             return;
 
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"Set me as an interpreter, the translate language is \"{language}\"," +
             $"i used to be an interpreter is {wasInterpreter}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -667,7 +665,7 @@ public sealed class VoipConference : VoipCommon
         {
             if (language == GetCurrentSubGroupName())
             {
-                Logger.Write(LogLevel.Debug,
+                Logger.Write(LogLevel.DEBUG,
                     "The interpreter language has no change, return.",
                     ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 return;
@@ -680,7 +678,7 @@ public sealed class VoipConference : VoipCommon
             // then an interpreter.
             if (language == GetCurrentSubGroupName())
             {
-                Logger.Write(LogLevel.Debug,
+                Logger.Write(LogLevel.DEBUG,
                     "Subscribe to SubGroup name is \"" + language + "\".",
                     ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 _planetKitConference.SubscribeSubGroup(language);
@@ -688,11 +686,11 @@ public sealed class VoipConference : VoipCommon
             }
         }
 
-        Logger.Write(LogLevel.Debug, "Set my audio to MainRoom.",
+        Logger.Write(LogLevel.DEBUG, "Set my audio to MainRoom.",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         _planetKitConference.SetAudioSendMainRoom();
 
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             "Subscribe to SubGroup name is \"" + language + "\".",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         _planetKitConference.SubscribeSubGroup(language);
@@ -703,7 +701,7 @@ public sealed class VoipConference : VoipCommon
         if (_planetKitConference == null)
             return;
 
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"Set me as a normal use, the listen language is \"{language}\", " +
             $"i used to be a interpreter is {wasInterpreter}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -712,7 +710,7 @@ public sealed class VoipConference : VoipCommon
         // goes back to sending in the main room.
         if (!wasInterpreter && language == GetCurrentSubGroupName())
         {
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "The listen language has no change, return.",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             return;
@@ -724,14 +722,14 @@ public sealed class VoipConference : VoipCommon
         // empty subgroup name.
         if (!string.IsNullOrEmpty(language))
         {
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Subscribe to SubGroup name is \"" + language + "\".",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             _planetKitConference.SubscribeSubGroup(language);
         }
         else
         {
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Tag audio send subgroup of main room, the SubGroup name is \"" +
                 language + "\".",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -755,7 +753,7 @@ public sealed class VoipConference : VoipCommon
         }
 
         // Disable video if it's off before starting the media stream
-        if (voipInfo.MediaType == VOIPMediaType.VideoCall)
+        if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO)
         {
             // A video call with no usable camera is also paused here. This covers joining with
             // video requested but no camera found in StartConference.
@@ -781,7 +779,7 @@ public sealed class VoipConference : VoipCommon
 
     private void OnConferenceDisconnect(ConferenceDisconnectedParam param)
     {
-        Logger.Write(LogLevel.Debug, $"Plannet conference disconnected, reason: {param.GetReason()}",
+        Logger.Write(LogLevel.DEBUG, $"Plannet conference disconnected, reason: {param.GetReason()}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         // Teardown order: handlers are detached first so no further callbacks hit this instance.
         // The camera and join params are then released, listeners are told the call ended, and
@@ -797,7 +795,7 @@ public sealed class VoipConference : VoipCommon
         // Voip State - Closed
         state = VoipStates.Closed;
 
-        Logger.Write(LogLevel.Debug, "end conference", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, "end conference", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
         _planetKitConference?.Dispose();
         _planetKitConference = null;
@@ -817,7 +815,7 @@ public sealed class VoipConference : VoipCommon
         List<Peer> addedParticipants = pParam.GetAddedPeer();
         List<Peer> removedParticipants = pParam.GetRemovedPeer();
         string affectSubGroupName = pParam.GetSubgroup().GetSubgroupName();
-        Logger.Write(LogLevel.Debug, 
+        Logger.Write(LogLevel.DEBUG, 
             $"OnConferencePeerUpdate added: {addedParticipants.Count}, removed: {removedParticipants.Count} " +
             $"(SubGroupName:{affectSubGroupName})", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -857,12 +855,12 @@ public sealed class VoipConference : VoipCommon
         {
             participantData.IsMicOn = !peerInfo.IsAudioMuted();
             participantData.IsVideoOn = !(peerInfo.videoStatusResult.videoStatus.eVideoState ==
-                                          EVideoState.Paused);
+                                          EVideoState.PLNK_VIDEO_STATE_PAUSED);
 
             // Video counts as on only for AudioVideoSend or VideoOnly media. Any other media type
             // forces IsVideoOn false even when the video state is not Paused.
-            bool voipMedia = (participantData.MediaType != EMediaType.AudioVideoSend &&
-                              participantData.MediaType != EMediaType.VideoOnly);
+            bool voipMedia = (participantData.MediaType != EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO &&
+                              participantData.MediaType != EMediaType.PLNK_MEDIA_TYPE_VIDEO);
             if (voipMedia)
             {
                 participantData.IsVideoOn = false;
@@ -891,7 +889,7 @@ public sealed class VoipConference : VoipCommon
                     $"planetKitUserType: {peer.PlanetKitUserType()}, " +
                     $"customUserType: {peer.CustomUserType()} " +
                     $"isAudioMuted: {peer.IsAudioMuted()}";
-                Logger.Write(LogLevel.Debug, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+                Logger.Write(LogLevel.DEBUG, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
                 UserData participantData = ParsePeerInfoToUserData(peer);
                 participants.Add(participantData);
@@ -905,7 +903,7 @@ public sealed class VoipConference : VoipCommon
                 // ParticipantDataMgr, and a bot id is still recorded.
                 if (participantMap.ContainsKey(peerId))
                 {
-                    Logger.Write(LogLevel.Critical,
+                    Logger.Write(LogLevel.FATAL,
                         "Ignore add participant peerId: " + peerId +
                         ", already exists!",
                         ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -940,7 +938,7 @@ public sealed class VoipConference : VoipCommon
         {
             _isCNoteRecording = true;
             MessageManager.SendOnCurrentThread(new VoipEventMessage(VoipEventType.CNoteRecordStarted));
-            Logger.Write(LogLevel.Debug, "ClovaNote record started.", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+            Logger.Write(LogLevel.DEBUG, "ClovaNote record started.", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
 
         // Call for the NoSelfSticker
@@ -984,7 +982,7 @@ public sealed class VoipConference : VoipCommon
                     $"equimentType: {peer.GetUserEquipmentType()}, " +
                     $"planetKitUserType: {peer.PlanetKitUserType()}, " +
                     $"customUserType: {peer.CustomUserType()}";
-                Logger.Write(LogLevel.Debug, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+                Logger.Write(LogLevel.DEBUG, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 var participantDataMgr = Ioc.Default.GetService<ParticipantDataMgr>();
                 participantDataMgr.DelUserData(peerId, VoipType.GroupCall);
                 _cNoteBotIds.Remove(peerId);
@@ -1000,7 +998,7 @@ public sealed class VoipConference : VoipCommon
         {
             _isCNoteRecording = false;
             MessageManager.SendOnCurrentThread(new VoipEventMessage(VoipEventType.CNoteRecordEnded));
-            Logger.Write(LogLevel.Debug, "ClovaNote record ended.", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+            Logger.Write(LogLevel.DEBUG, "ClovaNote record ended.", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
     }
 
@@ -1011,7 +1009,7 @@ public sealed class VoipConference : VoipCommon
             return;
         }
 
-        var logLevel = LogLevel.Debug;
+        var logLevel = LogLevel.DEBUG;
         Logger.Write(logLevel,
             $"OnPeerVideoUpdate: VideoStatus array count={param.GetPeerVideoStatus().Count}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -1025,7 +1023,7 @@ public sealed class VoipConference : VoipCommon
                 // outside the main room, since OnPeerListUpdate only adds main-room peers.
                 if (!participantMap.ContainsKey(peerId))
                 {
-                    Logger.Write(LogLevel.Critical,
+                    Logger.Write(LogLevel.FATAL,
                         "Ignore update participant peerId: " + peerId + ", not exists!",
                         ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                     continue;
@@ -1037,18 +1035,18 @@ public sealed class VoipConference : VoipCommon
                     participantMap[peerId].videoStatusResult.videoStatus.eVideoState = eVideoState;
                 }
                 // APIOS-174 use eVideoState and mediaType
-                var isVideoPaused = eVideoState != EVideoState.Resumed;
-                if (peerVideoStatus.GetPeer()?.GetMediaType() != EMediaType.AudioVideoSend &&
-                    peerVideoStatus.GetPeer()?.GetMediaType() != EMediaType.VideoOnly)
+                var isVideoPaused = eVideoState != EVideoState.PLNK_VIDEO_STATE_ENABLED;
+                if (peerVideoStatus.GetPeer()?.GetMediaType() != EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO &&
+                    peerVideoStatus.GetPeer()?.GetMediaType() != EMediaType.PLNK_MEDIA_TYPE_VIDEO)
                     isVideoPaused = true;
                 // APIOS-174 update video info
                 string msg =
                     $"OnPeerVideoUpdate peerId: {peerId}, " +
                     $"displayName: {peerVideoStatus.GetPeer()?.GetDisplayName()}" +
                     $"isVideoPaused: {isVideoPaused}";
-                Logger.Write(LogLevel.Debug, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+                Logger.Write(LogLevel.DEBUG, msg, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 var participantDataMgr = Ioc.Default.GetService<ParticipantDataMgr>();
-                participantDataMgr.UpdateUserDevice(peerId, VoipType.GroupCall, MultiDevice.Camera, !isVideoPaused);
+                participantDataMgr.UpdateUserDevice(peerId, VoipType.GroupCall, Models.Participant.MultiDevice.Camera, !isVideoPaused);
             }
         }
     }
@@ -1061,7 +1059,7 @@ public sealed class VoipConference : VoipCommon
             if (!string.IsNullOrEmpty(peerID))
             {
                 var participantDataMgr = Ioc.Default.GetService<ParticipantDataMgr>();
-                participantDataMgr.UpdateUserDevice(peerID, VoipType.GroupCall, MultiDevice.Mic,
+                participantDataMgr.UpdateUserDevice(peerID, VoipType.GroupCall, Models.Participant.MultiDevice.Mic,
                     !bMuted);
             }
         }
@@ -1070,7 +1068,7 @@ public sealed class VoipConference : VoipCommon
     private void OnPeersMicMuted(List<Peer> peerInfos)
     {
         string peerIdList = string.Join(", ", peerInfos.Select(p => p?.GetUserID()?.GetID() + "(" + p?.GetDisplayName() + ")"));
-        Logger.Write(LogLevel.Debug, "OnPeersMicMuted, peers: " + peerIdList, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, "OnPeersMicMuted, peers: " + peerIdList, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         
         OnPeerMicStatusUpdate(peerInfos, true);
     }
@@ -1078,7 +1076,7 @@ public sealed class VoipConference : VoipCommon
     private void OnPeersMicUnmuted(List<Peer> peerInfos)
     {
         string peerIdList = string.Join(", ", peerInfos.Select(p => p?.GetUserID()?.GetID() + "(" + p?.GetDisplayName() + ")"));
-        Logger.Write(LogLevel.Debug, "OnPeersMicUnmuted, peers: " + peerIdList, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, "OnPeersMicUnmuted, peers: " + peerIdList, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         
         OnPeerMicStatusUpdate(peerInfos, false);
     }
@@ -1141,7 +1139,7 @@ public sealed class VoipConference : VoipCommon
 
     private void OnPeerSetRoomSharedContents(string data)
     {
-        Logger.Write(LogLevel.Debug, "OnPeerSetRoomSharedContents the contents JSON is: " + data,
+        Logger.Write(LogLevel.DEBUG, "OnPeerSetRoomSharedContents the contents JSON is: " + data,
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
         var dictionaryTmp = Ioc.Default.GetService<ParticipantDataMgr>()
@@ -1156,7 +1154,7 @@ public sealed class VoipConference : VoipCommon
     private void OnSubscribeSubGroupResult(bool result, string userData)
     {
         string subGroupName = userData;
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] Subscribe \"{subGroupName}\" SubGroup result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -1177,24 +1175,24 @@ public sealed class VoipConference : VoipCommon
         // it.
         if (participantDataMgr.IsInterpreter(myUserID))
         {
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Change audio send SubGroup, the SubGroup name is \"" + subGroupName + "\".",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             _planetKitConference.SetAudioSendSubGroup(subGroupName);
 
-            Logger.Write(LogLevel.Debug, "Disable auto volume control of subgroup.",
+            Logger.Write(LogLevel.DEBUG, "Disable auto volume control of subgroup.",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             _planetKitConference.DisableSubGroupAutoVolumeControl();
         }
         else
         {
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Tag audio send subgroup of main room, the SubGroup name is \"" + subGroupName +
                 "\".",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             _planetKitConference.AudioTagSubGroup(subGroupName);
 
-            Logger.Write(LogLevel.Debug,
+            Logger.Write(LogLevel.DEBUG,
                 "Enable auto volume control for subgroup, the SubGroup name is \"" +
                 subGroupName + "\".",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -1205,7 +1203,7 @@ public sealed class VoipConference : VoipCommon
     private void OnUnSubscribeSubGroupResult(bool result, string userData)
     {
         string subGroupName = userData;
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] UnSubscribe \"{subGroupName}\" SubGroup result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -1225,13 +1223,13 @@ public sealed class VoipConference : VoipCommon
 
     private void OnAudioTagSubGroupResult(bool result)
     {
-        Logger.Write(LogLevel.Debug, $"[OnResult] Tag audio to Subgroup of MainRoom result:{result}",
+        Logger.Write(LogLevel.DEBUG, $"[OnResult] Tag audio to Subgroup of MainRoom result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
     }
 
     private void OnAudioSendChangeSubGroupResult(bool result)
     {
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] Change audio send to Subgroup result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -1241,7 +1239,7 @@ public sealed class VoipConference : VoipCommon
 
     private void OnAudioSendChangeMainRoomResult(bool result)
     {
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] Change audio send to MainRoom result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
@@ -1253,7 +1251,7 @@ public sealed class VoipConference : VoipCommon
             string subGroupName = GetCurrentSubGroupName();
             if (!string.IsNullOrEmpty(subGroupName))
             {
-                Logger.Write(LogLevel.Debug,
+                Logger.Write(LogLevel.DEBUG,
                     "Unsubscribe my current SubGroup, the SubGroup name is:\"" +
                     subGroupName + "\"",
                     ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
@@ -1264,7 +1262,7 @@ public sealed class VoipConference : VoipCommon
 
     private void OnEnableSubGroupAutoVolumeControl(bool result)
     {
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] Enable SubGroup auto volume control result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         if (result)
@@ -1276,14 +1274,14 @@ public sealed class VoipConference : VoipCommon
 
     private void OnDisableSubGroupAutoVolumeControl(bool result)
     {
-        Logger.Write(LogLevel.Debug,
+        Logger.Write(LogLevel.DEBUG,
             $"[OnResult] Disable SubGroup auto volume control result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
     }
 
     private void OnSetRoomSharedContentsResult(bool result)
     {
-        Logger.Write(LogLevel.Debug, $"[OnResult] Set room shared contents result:{result}",
+        Logger.Write(LogLevel.DEBUG, $"[OnResult] Set room shared contents result:{result}",
             ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
     }
 
@@ -1332,7 +1330,7 @@ public sealed class VoipConference : VoipCommon
 
     public void KickParticipants(string userId)
     {
-        Logger.Write(LogLevel.Debug, "KickParticipants " + userId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
+        Logger.Write(LogLevel.DEBUG, "KickParticipants " + userId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         if (_planetKitConference != null)
         {
             var command = new VoipCommand();
@@ -1356,7 +1354,7 @@ public sealed class VoipConference : VoipCommon
         if (_planetKitConference != null)
         {
             bool result = _planetKitConference.SendShortDataToAllPeers(datagram); // 전체 전송
-            Logger.Write(LogLevel.Debug, $"SendShortDataToAllPeers msg={datagram} ret={result}",
+            Logger.Write(LogLevel.DEBUG, $"SendShortDataToAllPeers msg={datagram} ret={result}",
                 ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
     }
@@ -1367,8 +1365,8 @@ public sealed class VoipConference : VoipCommon
         {
             // A successful enable upgrades an audio call to a video call. A failure only clears
             // IsVideoOn, and the current camera state is reported either way.
-            if (voipInfo.MediaType == VOIPMediaType.AudioCall)
-                voipInfo.MediaType = VOIPMediaType.VideoCall;
+            if (voipInfo.MediaType == EMediaType.PLNK_MEDIA_TYPE_AUDIO)
+                voipInfo.MediaType = EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO;
             MessageManager.Send(new MediaViewMessage(MediaViewMessage.MessageType.AudioToVideo));
         }
         else

@@ -246,7 +246,7 @@ namespace VoipLiteApp.ViewModels.Media
             }
             catch (Exception ex)
             {
-                Logger.Write(LogLevel.Error, $"Sorting video exception in list view: {ex}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                Logger.Write(LogLevel.ERROR, $"Sorting video exception in list view: {ex}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
             }
         }
 
@@ -267,12 +267,12 @@ namespace VoipLiteApp.ViewModels.Media
                 if (idx < 0 && ShowedScreenCollection.Count > 0)
                 {
                     ShowedScreenCollection.RemoveAt(0);
-                    Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] Remove Item at index: {0}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                    Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] Remove Item at index: {0}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
                 }
                 else if (idx < ShowedScreenCollection.Count)
                 {
                     ShowedScreenCollection.RemoveAt(idx);
-                    Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] Remove Item at index: {idx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                    Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] Remove Item at index: {idx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
                 }
                 FullFillItemToShowedList();
             });
@@ -294,7 +294,7 @@ namespace VoipLiteApp.ViewModels.Media
                     if (screen != null)
                     {
                         ShowedScreenCollection.Insert(0, screen);
-                        Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] Add Item, userID: {screen.UserId}, from idx: {_startItemIdx}, to idx: {0}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                        Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] Add Item, userID: {screen.UserId}, from idx: {_startItemIdx}, to idx: {0}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
                     }
                 }
                 else if (idx <= ShowedScreenCollection.Count)
@@ -303,7 +303,7 @@ namespace VoipLiteApp.ViewModels.Media
                     if (screen != null)
                     {
                         ShowedScreenCollection.Insert(idx, screen);
-                        Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] Add Item, userID: {screen.UserId}, from idx: {index}, to idx: {idx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                        Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] Add Item, userID: {screen.UserId}, from idx: {index}, to idx: {idx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
                     }
                 }
                 // The insert may push the window past MaxShowedItems; trim the tail.
@@ -356,11 +356,11 @@ namespace VoipLiteApp.ViewModels.Media
 
                 if (itemMoved == null || oldIdx == -1 || newIdx == -1)
                 {
-                    Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] No item move, oldIdx: {oldIdx}, newIdx: {newIdx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                    Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] No item move, oldIdx: {oldIdx}, newIdx: {newIdx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
                     return;
                 }
 
-                Logger.Write(LogLevel.Debug, $"[MediaListNoCropViewModel] Move Item, userID: {itemMoved.UserId}, oldIdx: {oldIdx}, newIdx: {newIdx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
+                Logger.Write(LogLevel.DEBUG, $"[MediaListNoCropViewModel] Move Item, userID: {itemMoved.UserId}, oldIdx: {oldIdx}, newIdx: {newIdx}", NeLo2API.ENeloErrorCode.VOIP_TYPE);
 
                 OnAdvancedCollectionRemoveItem(oldIdx);
                 OnAdvancedCollectionInsertItem(newIdx);

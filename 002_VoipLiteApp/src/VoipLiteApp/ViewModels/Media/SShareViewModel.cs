@@ -280,14 +280,14 @@ public class SShareViewModel : MediaManagerBase
     {
         if (SShareView == null)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.Error, $"[SShareViewModel] SShareOnFrameCallBack: SShareView is null");
+            LogUtil.Logger.Write(LogUtil.LogLevel.ERROR, $"[SShareViewModel] SShareOnFrameCallBack: SShareView is null");
             return;
         }
 
         if (_logOnFrame)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.Debug, $"[SShareViewModel] SShareOnFrameCallBack, width: {frame.unWidth}, height: {frame.unHeight}, length: {frame.unDataLength}");
-            LogUtil.Logger.Write(LogUtil.LogLevel.Debug, $"[SShareViewModel] SShareView, width: {SShareView?.ScreenWidth}, height: {SShareView?.ScreenHeight}");
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, $"[SShareViewModel] SShareOnFrameCallBack, width: {frame.unWidth}, height: {frame.unHeight}, length: {frame.unDataLength}");
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, $"[SShareViewModel] SShareView, width: {SShareView?.ScreenWidth}, height: {SShareView?.ScreenHeight}");
         }
         // Cleared every frame, so dimensions are logged only for the first frame after navigation
         // or a sharer change.
@@ -322,7 +322,7 @@ public class SShareViewModel : MediaManagerBase
 
     protected override void AddScreen(string userId, VideoViewType viewType)
     {
-        LogUtil.Logger.Write(LogUtil.LogLevel.Debug, $"[SShareViewModel] AddScreen, userID: {userId}, viewType: {viewType}");
+        LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, $"[SShareViewModel] AddScreen, userID: {userId}, viewType: {viewType}");
 
         // Speaker
         if (viewType < VideoViewType.ScreenShare)
@@ -347,7 +347,7 @@ public class SShareViewModel : MediaManagerBase
 
     protected override void AddScreen(IVideoScreen video, VideoViewType viewType)
     {
-        LogUtil.Logger.Write(LogUtil.LogLevel.Debug, $"[SShareViewModel] AddScreen, userID: {video.UserId}, viewType: {viewType}");
+        LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, $"[SShareViewModel] AddScreen, userID: {video.UserId}, viewType: {viewType}");
 
         // Speaker
         if (viewType < VideoViewType.ScreenShare)
@@ -441,7 +441,7 @@ public class SShareViewModel : MediaManagerBase
 
         foreach (var screen in screens)
         {
-            RequestPeerVideo(screen, EVideoResolution.ekResolution360p);
+            RequestPeerVideo(screen, EVideoResolution.PLNK_VIDEO_RESOLUTION_VGA);
         }
     }
 
@@ -514,7 +514,7 @@ public class SShareViewModel : MediaManagerBase
 
     protected override void ChangeMediaScreen(string oldUserId, string newUserId, VideoViewType viewType)
     {
-        LogUtil.Logger.Write(LogUtil.LogLevel.Debug, $"[SShareViewModel] ChangeMediaScreen, oldUserId: {oldUserId}, newUserId: {newUserId}, viewType: {viewType}");
+        LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, $"[SShareViewModel] ChangeMediaScreen, oldUserId: {oldUserId}, newUserId: {newUserId}, viewType: {viewType}");
 
         _logOnFrame = true;
         SShareView?.ChangeUserID(newUserId);

@@ -490,7 +490,7 @@ public abstract class ToolBarCommon : ObservableObject
         {
             switch (data.m_deviceType)
             {
-                case MMDevice.CAMERA:
+                case MMDevice.Camera:
                     {
                         // KillCamera only clears the flag and sends CameraOff. It does not stop or
                         // release the camera, unlike StopCamera.
@@ -502,7 +502,7 @@ public abstract class ToolBarCommon : ObservableObject
                             KillCamera();
                     }
                     break;
-                case MMDevice.MIC:
+                case MMDevice.Mic:
                     {
                         IsHasMic = DeviceManager.AudioDeviceManager().IsHasMic();
                         if (!IsHasMic)
@@ -512,7 +512,7 @@ public abstract class ToolBarCommon : ObservableObject
                         }
                     }
                     break;
-                case MMDevice.SPEAKER:
+                case MMDevice.Speaker:
                     {
                         IsHasSpeaker = DeviceManager.AudioDeviceManager().IsHasSpeaker();
                         if (!IsHasSpeaker)
@@ -531,7 +531,7 @@ public abstract class ToolBarCommon : ObservableObject
     /// </summary>
     private void OnCameraError(ECameraControlResult result)
     {
-        if (result == ECameraControlResult.SUCCESS)
+        if (result == ECameraControlResult.PLNK_CAMERA_CONTROL_RESULT_NONE)
             return;
 
         StopCamera();

@@ -6,7 +6,6 @@ using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
 using VoipLiteApp.ViewModels.Media;
 using Voip.Services.Messages;
-using Voip.Services.SShare;
 using Voip.Services.VOIP;
 
 namespace VoipLiteApp.ViewModels.ScreenShare
@@ -112,13 +111,13 @@ namespace VoipLiteApp.ViewModels.ScreenShare
                     DetachWhiteBoardWebView();
                     break;
                 case VideoViewType.WhiteBoardShare:
-                    MessageManager.SendOnCurrentThread(new WhiteBoardMessage(WhiteBoardMessage.MessageType.SetEditable) { IsEditable = true });
+                    MessageManager.SendOnCurrentThread(new WhiteBoardMessage(WhiteBoardMessage.MessageType.SetEditable, "") { IsEditable = true });
                     break;
                 case VideoViewType.WhiteBoardShareSub:
                     DetachWhiteBoardWebView();
                     break;
                 case VideoViewType.WhiteBoardShareNoEdit:
-                    MessageManager.SendOnCurrentThread(new WhiteBoardMessage(WhiteBoardMessage.MessageType.SetEditable) { IsEditable = false });
+                    MessageManager.SendOnCurrentThread(new WhiteBoardMessage(WhiteBoardMessage.MessageType.SetEditable, "") { IsEditable = false });
                     break;
             }
 
@@ -188,17 +187,17 @@ namespace VoipLiteApp.ViewModels.ScreenShare
                 var profileInfo = _participantDataMgr.FindProfileUserInfo(userId);
                 if (profileInfo is not null)
                 {
-                    ProfileUser = new ProfileUserInfoViewModel(profileInfo, isViewOnly: true);
+                    ProfileUser = new ProfileUserInfoViewModel(profileInfo);
                     return;
                 }
 
                 var userFromLocal = _profileManagerImpl.LoadProfileLocal(userId);
                 if (userFromLocal is not null && userFromLocal is not null)
                 {
-                    ProfileUser = new ProfileUserInfoViewModel(userFromLocal, isViewOnly: true);
+                    ProfileUser = new ProfileUserInfoViewModel(userFromLocal);
                     return;
                 }
-                ProfileUser = new ProfileUserInfoViewModel(ProfileManagerImpl.CreateDefaultProfile(userId), isViewOnly: true);
+                ProfileUser = new ProfileUserInfoViewModel(ProfileManagerImpl.CreateDefaultProfile(userId));
             }
         }
 

@@ -26,7 +26,7 @@ namespace VoipLiteApp.ViewModels.VOIP
                     // alert.
                     if (code != 0)
                     {
-                        Logger.Write(LogUtil.LogLevel.ERR, $"StartCNoteRecord error code: {code}!");
+                        Logger.Write(LogUtil.LogLevel.ERROR, $"StartCNoteRecord error code: {code}!");
                         var msgCode = ClovaNoteAPI.GetRecordErrorMessage(code);
                         string msgTitle = msgCode.Item1;    // msgTitle
                         string msgContent = msgCode.Item2;  // msgContent
@@ -37,7 +37,7 @@ namespace VoipLiteApp.ViewModels.VOIP
                             Logger.Write(LogUtil.LogLevel.WARN, $"StartCNoteRecord error skip show alert (undefined code)!");
                             return;
                         }
-                        MessageManager.Send(new Messages.ShowAlert(msgTitle) { Style = DialogBox.Style.ConfirmOnly, Asyn = true, ContentEx = msgContent});
+                        MessageManager.Send(new Services.Messages.ShowAlert(msgTitle) { Style = DialogBox.Style.ConfirmOnly, Asyn = true, ContentEx = msgContent});
                     }
                     else
                     {
@@ -74,7 +74,7 @@ namespace VoipLiteApp.ViewModels.VOIP
         {
             if (_mediaPlayer == null)
             {
-                Logger.Write(LogUtil.LogLevel.ERR, $"PlayStartRecordingSound mediaPlayer is null!");
+                Logger.Write(LogUtil.LogLevel.ERROR, $"PlayStartRecordingSound mediaPlayer is null!");
                 return;
             }
             try
@@ -88,7 +88,7 @@ namespace VoipLiteApp.ViewModels.VOIP
             }
             catch (Exception ex)
             {
-                Logger.Write(LogUtil.LogLevel.ERR, $"PlayStartRecordingSound exception: {ex.Message}");
+                Logger.Write(LogUtil.LogLevel.ERROR, $"PlayStartRecordingSound exception: {ex.Message}");
             }
         }
     }

@@ -19,7 +19,7 @@ namespace VoipLiteApp.ViewModels.VOIP
 		{
 			_initialized = true;
 			MessageManager.Send(new MediaViewMessage(MediaViewMessage.MessageType.Start));
-			Logger.Write(LogLevel.Info, "start single call view", ENeloErrorCode.VOIP6);
+			Logger.Write(LogLevel.INFO, "start single call view", ENeloErrorCode.VOIP_TYPE);
 			VoipService.Instance.Start();
 		}
 

@@ -84,9 +84,9 @@ namespace VoipLiteApp.Views.Main
         private void OpenDialog()
         {
             var dialog = new DialogBox(
-                main: this,
+                parent: this,
                 style: DialogBox.Style.ConfirmOnly,
-                message: ResourceManager.GetValueByUid("v2_video_call_bg_add_max_alert")
+                content: ResourceManager.GetValueByUid("v2_video_call_bg_add_max_alert")
             );
             dialog.Show();
         }
@@ -110,13 +110,10 @@ namespace VoipLiteApp.Views.Main
             }
 
             var dialog = new DialogBox(
-                main: this,
+                parent: this,
                 style: DialogBox.Style.ConfirmAndCancelWithAlert,
-                message: message,
-                showTerms: false,
-                showTwoCount: false,
-                emphasisTitle: true,
-                description: description
+                content: message,
+                contentEx: description
             );
             await dialog.ShowAsync();
 
@@ -126,9 +123,9 @@ namespace VoipLiteApp.Views.Main
         private void OpenNvidiaNoSupportAlert()
         {
             var dialog = new DialogBox(
-                main: this,
+                parent: this,
                 style: DialogBox.Style.ConfirmOnly,
-                message: ResourceManager.GetValueByUid("lab_nvidia_error_device_not_supported")
+                content: ResourceManager.GetValueByUid("lab_nvidia_error_device_not_supported")
             );
             dialog.Show();
             // The device cannot run the effect, so the box is unticked to match.
@@ -147,9 +144,9 @@ namespace VoipLiteApp.Views.Main
                 message = ResourceManager.GetValueByUid("lab_nvidia_turn_off_warning");
             }
             var dialog = new DialogBox(
-                main: this,
+                parent: this,
                 style: DialogBox.Style.ConfirmOnly,
-                message: message
+                content: message
             );
             dialog.Show();
         }
@@ -157,9 +154,9 @@ namespace VoipLiteApp.Views.Main
         private void OpenNvidiaNotSupportFilterAlert()
         {
             var dialog = new DialogBox(
-                main: this,
+                parent: this,
                 style: DialogBox.Style.ConfirmOnly,
-                message: ResourceManager.GetValueByUid("lab_nvidia_filter_not_supported")
+                content: ResourceManager.GetValueByUid("lab_nvidia_filter_not_supported")
             );
             dialog.Show();
         }

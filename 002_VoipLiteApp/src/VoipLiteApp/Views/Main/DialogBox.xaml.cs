@@ -1,4 +1,3 @@
-using LogHelper;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -9,7 +8,6 @@ using DBAPI;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Input;
 using VoipLiteApp.Services;
-using VoipLiteApp.ViewModels.Main;
 using Microsoft.UI.Windowing;
 using WinUIEx;
 using Microsoft.UI.Dispatching;

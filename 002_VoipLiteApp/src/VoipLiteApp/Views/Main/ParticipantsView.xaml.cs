@@ -9,22 +9,16 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using Voip.Services.VOIP;
-using VoipLiteApp.DataContext;
-using VoipLiteApp.Network;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.EventCenter;
 using VoipLiteApp.Services.Messages;
-using VoipLiteApp.Services.Utility;
 using VoipLiteApp.ViewModels;
-using VoipLiteApp.Views.MainContainer;
-using VoipLiteApp.Views.Widgets.Contact;
 using VoipLiteUtilities;
 using Voip.Views.Main;
 using static VoipLiteApp.Services.Messages.WindowMessageHandler;
 using WmeetAdapter;
 using WinRT.Interop;
 using WinUIEx;
-using Utils;
 
 namespace VoipLiteApp.Views.Main;
 
@@ -156,10 +150,10 @@ public sealed partial class ParticipantsView : WindowBase
     /// </summary>
     public async Task onHandleMessageBoxEvent(string text, string textEx = "")
     {
-        DialogBox dialog = new DialogBox(this, DialogBox.Style.WarningWithAlert, text, useSpecialCenterPosition: false, popupLowerSide: false, fixBackgroundColor: true, textEx: textEx);
+        DialogBox dialog = new DialogBox(this, DialogBox.Style.WarningWithAlert, text, isCenterScreen: false, contentEx: textEx);
         await dialog.ShowAsync();
 
-        if (dialog.Result == DialogResultType.Positive)
+        if (dialog.Result == DialogResult.Confirm)
         {
             model?.MuteAll();
         }

@@ -7,7 +7,6 @@ using VoipLiteApp;
 using VoipLiteApp.Services.Voip;
 using VoipLiteTransport.Services;
 using VoipLiteUtilities;
-using VoipLiteUtilities.Extension;
 using VoipLiteUtilities.LogUtil;
 using Microsoft.UI.Xaml;
 using VoipLiteApp.Models.ChatRoom;
@@ -168,7 +167,7 @@ namespace VoipLiteApp.Views.Main
 
             VoipLiteApp.Services.Voip.DeviceManager.VideoDeviceManager().OnVideoDeviceChangedEvent += OnDeviceChanged;
             VoipLiteApp.Services.Voip.DeviceManager.AudioDeviceManager().OnAudioDeviceChangedEvent += OnDeviceChanged;
-            VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.LEVEL_NORMAL, "PreviewCommon constructor", ENeloErrorCode.WRONG_ARGUMENT);
+            VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.INFO, "PreviewCommon constructor", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
         }
 
         /// <summary>
@@ -220,18 +219,18 @@ namespace VoipLiteApp.Views.Main
             // state that feeds bindings is changed inside this dispatch.
             dispatcherQueue.RunOnUIThread(() =>
             {
-                if (data.m_deviceType == MMDevice.MDEVICE_CAMERA)
+                if (data.m_deviceType == MMDevice.Camera)
                 {
                     OnCameraChanged(data);
                 }
                 // Mic and speaker are only ever forced off when the last device disappears;
                 // plugging one in never turns them back on.
-                if (data.m_deviceType == MMDevice.MDEVICE_AUDIO_IN)
+                if (data.m_deviceType == MMDevice.Mic)
                 {
                     if (!VoipLiteApp.Services.Voip.DeviceManager.AudioDeviceManager().IsHasMic())
                         IsMicOff = true;
                 }
-                if (data.m_deviceType == MMDevice.MDEVICE_AUDIO_OUT)
+                if (data.m_deviceType == MMDevice.Speaker)
                 {
                     if (!VoipLiteApp.Services.Voip.DeviceManager.AudioDeviceManager().IsHasSpeaker())
                         IsSpeakerOff = true;
@@ -241,7 +240,7 @@ namespace VoipLiteApp.Views.Main
 
         private void OnCameraChanged(DeviceChangeData data)
         {
-            if (data.m_changeEvent == DeviceChangeData.Event.EVENT_ADDED || data.m_changeEvent == DeviceChangeData.Event.EVENT_REMOVED)
+            if (data.m_changeEvent == DeviceChangeData.Event.DeviceAdded || data.m_changeEvent == DeviceChangeData.Event.DeviceRemoved)
             {
                 // FOR ipadpro11, emulator.
                 HasMultiCamera = VoipLiteApp.Services.Voip.DeviceManager.VideoDeviceManager().HasMultiCamera();
@@ -275,7 +274,7 @@ namespace VoipLiteApp.Views.Main
 
             // Only the removal of the camera actually in use triggers reselection; removing an
             // idle camera just refreshes the multi-camera and background-effect state above.
-            if (data.m_changeEvent == DeviceChangeData.Event.EVENT_REMOVED && data.m_isUsingRemove == true)
+            if (data.m_changeEvent == DeviceChangeData.Event.DeviceRemoved && data.m_isUsingRemove == true)
             {
                 OnUsingCameraRemoved(data.m_camInfo);
             }
@@ -323,7 +322,7 @@ namespace VoipLiteApp.Views.Main
         public void OpenCallGuide()
         {
             //  For 'WINUI3 Inner Window' render
-            Logger.Write(LogLevel.LEVEL_NORMAL, "OpenCallGuide " + _voipInfo.ChannelId, ENeloErrorCode.WRONG_ARGUMENT);
+            Logger.Write(LogLevel.INFO, "OpenCallGuide " + _voipInfo.ChannelId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             MessageManager.Send(new MainViewMessage(MainViewActionType.OpenCallGuideView));
         }
 
@@ -340,7 +339,7 @@ namespace VoipLiteApp.Views.Main
 
         public void RotateCamera()
         {
-            Logger.Write(LogLevel.LEVEL_NORMAL, "RotateCamera " + _voipInfo.ChannelId, ENeloErrorCode.WRONG_ARGUMENT);
+            Logger.Write(LogLevel.INFO, "RotateCamera " + _voipInfo.ChannelId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
 
             DeviceManager.RotateCamera();
         }
@@ -369,7 +368,7 @@ namespace VoipLiteApp.Views.Main
 
         public void BackgroundSettingClicked()
         {
-            Logger.Write(LogLevel.LEVEL_NORMAL, "BackgroundSettingClicked channel id: " + _voipInfo.ChannelId, ENeloErrorCode.WRONG_ARGUMENT);
+            Logger.Write(LogLevel.INFO, "BackgroundSettingClicked channel id: " + _voipInfo.ChannelId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             MessageManager.Send(new MainViewMessage(MainViewActionType.CreateBackgroundSettingView));
         }
 
@@ -391,13 +390,13 @@ namespace VoipLiteApp.Views.Main
 
         public void InitMic()
         {
-            Logger.Write(LogLevel.LEVEL_NORMAL, "InitMic " + _voipInfo.ChannelId, ENeloErrorCode.WRONG_ARGUMENT);
+            Logger.Write(LogLevel.INFO, "InitMic " + _voipInfo.ChannelId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             DeviceManager.InitMic();
         }
 
         public void InitSpeaker()
         {
-            Logger.Write(LogLevel.LEVEL_NORMAL, "InitSpeaker " + _voipInfo.ChannelId, ENeloErrorCode.WRONG_ARGUMENT);
+            Logger.Write(LogLevel.INFO, "InitSpeaker " + _voipInfo.ChannelId, ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             DeviceManager.InitSpeaker();
         }
 
@@ -433,7 +432,7 @@ namespace VoipLiteApp.Views.Main
         {
             if (_chatRoomInfo is null)
             {
-                Logger.Write(LogLevel.LEVEL_WARN, $"[UpdateUserLineLogoVisibility] ChatRoomInfo is null", ENeloErrorCode.WRONG_ARGUMENT);
+                Logger.Write(LogLevel.WARN, $"[UpdateUserLineLogoVisibility] ChatRoomInfo is null", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 LineLogoVisibility = Visibility.Collapsed;
                 return;
             }
@@ -441,14 +440,14 @@ namespace VoipLiteApp.Views.Main
             // ContainsKey is checked first because the dictionary indexer throws on a missing key.
             if (!_chatRoomInfo.ProfileMembersDict.ContainsKey(_userId))
             {
-                Logger.Write(LogLevel.LEVEL_WARN, $"[UpdateUserLineLogoVisibility] ProfileMembersDict not contain {_userId}", ENeloErrorCode.WRONG_ARGUMENT);
+                Logger.Write(LogLevel.WARN, $"[UpdateUserLineLogoVisibility] ProfileMembersDict not contain {_userId}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 LineLogoVisibility = Visibility.Collapsed;
                 return;
             }
             ProfileUserInfo? user = _chatRoomInfo.ProfileMembersDict[_userId];
             if (user is null)
             {
-                Logger.Write(LogLevel.LEVEL_WARN, $"[UpdateUserLineLogoVisibility] userInfo is null", ENeloErrorCode.WRONG_ARGUMENT);
+                Logger.Write(LogLevel.WARN, $"[UpdateUserLineLogoVisibility] userInfo is null", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
                 LineLogoVisibility = Visibility.Collapsed;
                 return;
             }

@@ -2,7 +2,7 @@ using WinUIEx;
 
 namespace VoipLiteApp.Views.Main
 {
-    public sealed partial class ReactionView : global::CustomWindowLib.WindowBase
+    public sealed partial class ReactionView : global::VoipLiteApp.Views.Main.WindowBase
     {
         internal VoipLiteApp.ViewModels.ReactionViewModel ViewModel = new VoipLiteApp.ViewModels.ReactionViewModel();
         private readonly TransparentDragControl.TransparentDrag _dragArea = new TransparentDragControl.TransparentDrag();

@@ -53,7 +53,7 @@ namespace VoipLiteApp.Views.Main
             var dialog = new DialogBox(this, DialogBox.Style.WarningWithAlert, message);
             await dialog.ShowAsync();
             // Only an explicit Yes hangs up; any other result leaves the call and window open.
-            if (dialog.Result == DialogBox.Result.Yes)
+            if (dialog.Result == DialogResult.Confirm)
             {
                 HangUpCall();
             }

@@ -1,4 +1,3 @@
-using FrameworkAdapter;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
@@ -9,9 +8,8 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
-using VoipLiteApp.Controls;
 using VoipLiteApp.Models;
-using VoipLiteApp.Services.ToastManager;
+using static VoipLiteApp.Services.ToastManager;
 using VoipLiteApp.ViewModels;
 using Windows.UI.Popups;
 using WinUIEx;
@@ -252,7 +250,7 @@ namespace VoipLiteApp.Views.Main
 
         public void HideReactionToast()
         {
-            Hide();
+            this.Hide();
         }
         #endregion
     }

@@ -1,4 +1,3 @@
-using FrameworkAdapter;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Media;
 using Microsoft.UI.Xaml.Media.Imaging;

@@ -8,7 +8,6 @@ using VoipLiteApp.Services;
 using VoipLiteApp.Models;
 using VoipLiteUtilities.Models;
 using System.Xml.Schema;
-using VoipLiteApp.Utils;
 using CommunityToolkit.WinUI.UI.Controls;
 using static VoipLiteApp.Models.ChatRoom.ChatRoomInfo;
 using Windows.UI.Notifications;

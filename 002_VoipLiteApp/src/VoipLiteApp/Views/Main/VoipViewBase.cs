@@ -2,19 +2,14 @@ using System;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CustomWindowLib;
 using DBAPI;
-using LogHelperAPI.Models.DataClass;
 using Microsoft.UI.Dispatching;
 using Microsoft.UI.Windowing;
 using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Input;
 using PlanetKitAPI;
-using VoipLiteApp.Constants;
-using VoipLiteApp.Helpers;
-using VoipLiteApp.Managers;
-using VoipLiteApp.Models.NativeHelper;
+using static VoipLiteApp.Models.NativeHelper;
 using VoipLiteApp.Models.Participant;
-using VoipLiteApp.Models.Settings;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Converters;
 using VoipLiteApp.Services.EventCenter;
@@ -22,7 +17,6 @@ using VoipLiteApp.Services.Messages;
 using VoipLiteApp.ViewModels;
 using VoipLiteApp.ViewModels.VOIP;
 using VoipLiteApp.Views.Main.SShare;
-using VoipLiteApp.Views.Main.SShare.ToolbarItems;
 using Windows.Graphics;
 using Windows.System;
 using TransparentDragControl;
@@ -386,7 +380,7 @@ namespace VoipLiteApp.Views.Main
             DialogBox.Style style = DialogBox.Style.WarningWithAlert;
             DialogBox dialog = new(this, style, text, SSMediaViewUtils.IsShareHostMediaView());
             await dialog.ShowAsync();
-            if (dialog.Result == DialogResult.OK)
+            if (dialog.Result == DialogResult.Confirm)
             {
                 CloseVoipView();
             }
@@ -478,7 +472,7 @@ namespace VoipLiteApp.Views.Main
                     return;
                 }
                 _isShareConfirmDlgOpen = true;
-                dialog = new DialogBox(this, DialogBox.Style.WarningWithConfirmCancel, message.Message, SSMediaViewUtils.IsShareHostMediaView(), IsAlwaysOnTop);
+                dialog = new DialogBox(this, DialogBox.Style.ConfirmAndCancelWithAlert, message.Message, SSMediaViewUtils.IsShareHostMediaView(), IsAlwaysOnTop);
                 // The reply is a started Task<object> rather than the result itself, so the sender
                 // awaits the user's choice. The open flag is cleared only after the dialog
                 // completes.
@@ -572,6 +566,27 @@ namespace VoipLiteApp.Views.Main
         /// Closing the sharing toolbar also closes its alert dialog. It clears the field so the
         /// next alert creates a fresh dialog, and turns off always-on-top.
         /// </summary>
+        /// <summary>Keeps the toolbar's alert above the toolbar whenever it is activated.</summary>
+        private void Dialog_Activated(object sender, WindowActivatedEventArgs args)
+        {
+            if (_topbarHwnd != IntPtr.Zero && sender is Window dialog)
+            {
+                SetWindowZOrder(_topbarHwnd, dialog.GetWindowHandle());
+            }
+        }
+
+        /// <summary>A closed alert is forgotten, so the next ShowAlert opens a fresh one.</summary>
+        private void Dialog_Closed(object sender, WindowEventArgs args)
+        {
+            var dialog = (DialogBox)sender;
+            dialog.Activated -= Dialog_Activated;
+            dialog.Closed -= Dialog_Closed;
+            if (_topbarDialogBox == dialog)
+            {
+                _topbarDialogBox = null;
+            }
+        }
+
         private void Topbar_Closed(object sender, WindowEventArgs args)
         {
             ((SShareToolBar)sender).Closed -= Topbar_Closed;

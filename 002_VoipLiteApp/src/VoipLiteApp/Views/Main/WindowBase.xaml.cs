@@ -142,6 +142,14 @@ namespace VoipLiteApp.Views.Main
             }
         }
 
+		private void WindowBase_Closed(object sender, WindowEventArgs args)
+		{
+			// Undoes what the constructor and Loaded hooked up.
+			(Content as FrameworkElement).Loaded -= WindowsContent_Loaded;
+			if (Content.XamlRoot != null)
+				Content.XamlRoot.Changed -= XamlRoot_Changed;
+		}
+
 		private void WindowsContent_Loaded(object sender, RoutedEventArgs e)
 		{
 			if (Content.XamlRoot != null)
@@ -169,7 +177,7 @@ namespace VoipLiteApp.Views.Main
 				return;
             }
 
-            Logger.Write(LogLevel.INF, nameof(XamlRoot_Changed) + " " + this.GetWindowHandle() + " RasterizationScale " + rasterizationScale);
+            Logger.Write(LogLevel.INFO, nameof(XamlRoot_Changed) + " " + this.GetWindowHandle() + " RasterizationScale " + rasterizationScale);
             // The icons are rebuilt at the new scale. The handles are passed by ref so the helper
             // can replace the ones it created earlier.
             NativeHelper.UpdateLiteIcon(this.GetWindowHandle(), ref _smallIcon, ref _bigIcon, rasterizationScale);
@@ -216,7 +224,7 @@ namespace VoipLiteApp.Views.Main
 	/// <summary>
 	/// Static helpers that place, clamp and check windows on the monitor layout.
 	/// </summary>
-	internal class WindowViewUtil
+	internal static class WindowViewUtil
 	{
 		#region define dependently public function
 		public static void AlignBaseOnParentWindow(WindowBase wChild, WindowBase wParent)
@@ -419,7 +427,7 @@ namespace VoipLiteApp.Views.Main
 			return rcWindow;
 		}
 
-		public static T FindUIControl<T>(WindowEx wnd, string name)
+		public static T FindUIControl<T>(this WindowEx wnd, string name)
 		{
 			if (wnd == null)
 			{
@@ -495,7 +503,7 @@ namespace VoipLiteApp.Views.Main
             }
             else
             {
-                Logger.Write(LogLevel.INF, nameof(CheckValidTopLeftPos) + " invalid top left");
+                Logger.Write(LogLevel.INFO, nameof(CheckValidTopLeftPos) + " invalid top left");
             }        
         }
 
@@ -512,7 +520,7 @@ namespace VoipLiteApp.Views.Main
             }
             else
             {
-                Logger.Write(LogLevel.INF, nameof(CheckValidBottomRightPos) + " invalid bottom right");
+                Logger.Write(LogLevel.INFO, nameof(CheckValidBottomRightPos) + " invalid bottom right");
             }
         }
         #endregion

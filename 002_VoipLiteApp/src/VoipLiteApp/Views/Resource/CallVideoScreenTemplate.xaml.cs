@@ -8,7 +8,6 @@ using WinUIEx;
 using Windows.Foundation;
 using Windows.Graphics;
 using System.Runtime.InteropServices.WindowsRuntime;
-using CommunityToolkit.WinUI.UI.Converters;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
 using VoipLiteApp.ViewModels;

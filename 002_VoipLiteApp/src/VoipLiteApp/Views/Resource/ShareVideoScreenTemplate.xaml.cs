@@ -74,13 +74,13 @@ namespace VoipLiteApp.Views.Resource
                             // leaves the view unattached and a retry is allowed.
                             viewData.IsWhiteBoardAttached = true;
 
-                            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Debug, "AttachWhiteBoardView", NeLo2API.ENeloErrorCode.NONE);
+                            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.DEBUG, "AttachWhiteBoardView", NeLo2API.ENeloErrorCode.ErrCode_None);
                         }
                         break;
                     }
                     catch
                     {
-                        VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Warning, "AttachWhiteBoard failed", NeLo2API.ENeloErrorCode.NONE);
+                        VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.WARN, "AttachWhiteBoard failed", NeLo2API.ENeloErrorCode.ErrCode_None);
                         // Retry at most once: the first failure bumps tryCount to 2, and a second
                         // failure leaves the loop with the whiteboard still unattached.
                         if (tryCount > 1)
@@ -89,7 +89,7 @@ namespace VoipLiteApp.Views.Resource
                         }
                         else
                         {
-                            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Debug, "Try AttachWhiteBoard again", NeLo2API.ENeloErrorCode.NONE);
+                            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.DEBUG, "Try AttachWhiteBoard again", NeLo2API.ENeloErrorCode.ErrCode_None);
                             // Before the one retry, detach the whiteboard from every registered
                             // view, not just this one. A single shared instance can have only one
                             // parent, so a stale attachment elsewhere would make the Add fail
@@ -122,7 +122,7 @@ namespace VoipLiteApp.Views.Resource
                     {
                         viewData.IsWhiteBoardAttached = false;
 
-                        VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Debug, "DetachWhiteBoardView", NeLo2API.ENeloErrorCode.NONE);
+                        VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.DEBUG, "DetachWhiteBoardView", NeLo2API.ENeloErrorCode.ErrCode_None);
                     }
                 }
             });

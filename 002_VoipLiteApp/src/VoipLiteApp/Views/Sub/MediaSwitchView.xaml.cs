@@ -45,7 +45,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.TitleView;
             MediaView.Navigate(typeof(TitleView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to title view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to title view");
         }
 
         private void ShowSpeakerView()
@@ -56,7 +56,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.SpeakerView;
             MediaView.Navigate(typeof(SpeakerView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to speaker view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to speaker view");
         }
 
         private void ShowSShareView()
@@ -67,7 +67,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.SShareView;
             MediaView.Navigate(typeof(SShareView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to sshare view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to sshare view");
         }
 
         private void ShowListLayout()
@@ -78,7 +78,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.ListLayout;
             MediaView.Navigate(typeof(Sub.SSListView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to mini list view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to mini list view");
         }
 
         private void ShowSpeakerLayout()
@@ -89,7 +89,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.SpeakerLayout;
             MediaView.Navigate(typeof(Sub.SSSpeakerView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to mini speaker view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to mini speaker view");
         }
 
         private void MiniLayout()
@@ -100,7 +100,7 @@ namespace VoipLiteApp.Views.Sub
             }
             _currentView = MediaViewType.MiniLayout;
             MediaView.Navigate(typeof(Sub.SSMiniView), null, new SuppressNavigationTransitionInfo());
-            Logger.Write(LogUtil.LogLevel.Info, "Switch to single mini view");
+            Logger.Write(LogUtil.LogLevel.INFO, "Switch to single mini view");
         }
 
         private void HandleMessage(object recipient, MediaSwitchViewMessage message)

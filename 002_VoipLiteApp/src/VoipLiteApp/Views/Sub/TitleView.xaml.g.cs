@@ -42,7 +42,7 @@ namespace VoipLiteApp.Views.Sub
 
             this.Gallery.Focus(Microsoft.UI.Xaml.FocusState.Programmatic);
             _screensPanel.Add(panel);
-            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.Info, "ScreensPanel ready");
+            VoipLiteUtilities.LogUtil.Logger.Write(VoipLiteUtilities.LogUtil.LogLevel.INFO, "ScreensPanel ready");
 
             if (viewModel != null)
             {

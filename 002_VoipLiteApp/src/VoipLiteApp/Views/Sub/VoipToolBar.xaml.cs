@@ -108,19 +108,19 @@ public sealed partial class VoipToolBar : UserControl
         
         (Content as Grid).Loaded += OnLoadedConferenceTB;
         
-        if (GridToolBar.TryFindResource("ToolBarMenuFlyoutItemStyle", out var result))
+        if (GridToolBar.Resources.TryGetValue("ToolBarMenuFlyoutItemStyle", out var result))
         {
             _toolbarMenuFlyoutItemStyle = result as Style;
         }
-        if (GridToolBar.TryFindResource("ToolBarMenuFlyoutSubItemStyle", out var subResult))
+        if (GridToolBar.Resources.TryGetValue("ToolBarMenuFlyoutSubItemStyle", out var subResult))
         {
             _toolbarMenuFlyoutSubItemStyle = subResult as Style;
         }
-        if (GridToolBar.TryFindResource("CustomToggleMenuFlyoutItemStyle", out var toggleResult))
+        if (GridToolBar.Resources.TryGetValue("CustomToggleMenuFlyoutItemStyle", out var toggleResult))
         {
             _toggleMenuFlyoutItemStyle = toggleResult as Style;
         }
-        if (GridToolBar.TryFindResource("ToolBarMenuFlyoutSeparator", out var separatorResult))
+        if (GridToolBar.Resources.TryGetValue("ToolBarMenuFlyoutSeparator", out var separatorResult))
         {
             _toolbarMenuSeparatorStyle = separatorResult as Style;
         }
@@ -539,7 +539,7 @@ public sealed partial class VoipToolBar : UserControl
     {
         if (menuFlyout == null)
         {
-            LogUtil.Logger.Write(LogLevel.Normal, $"ResetNoDeviceItem invalid menu - channel id: {_voipInfo.ChannelId}");
+            LogUtil.Logger.Write(LogLevel.INFO, $"ResetNoDeviceItem invalid menu - channel id: {_voipInfo.ChannelId}");
             return;
         }
         if (menuFlyout.Items.Contains(noDeviceItem))
@@ -557,11 +557,11 @@ public sealed partial class VoipToolBar : UserControl
     {
         if (deviceMenuItems.Count <= 0)
         {
-            LogUtil.Logger.Write(LogLevel.Normal, $"ResetCheckedState empty menu - channel id: {_voipInfo.ChannelId}");
+            LogUtil.Logger.Write(LogLevel.INFO, $"ResetCheckedState empty menu - channel id: {_voipInfo.ChannelId}");
             return;
         }
         
-        LogUtil.Logger.Write(LogLevel.Normal, "ResetCheckedState");
+        LogUtil.Logger.Write(LogLevel.INFO, "ResetCheckedState");
         foreach (var item in deviceMenuItems)
         {
             item.Value.IsChecked = false;
@@ -597,14 +597,14 @@ public sealed partial class VoipToolBar : UserControl
     {
         if (isDown)
         {
-            if (MicBtn.TryFindResource("CustomMicToolTip_Up", out var result))
+            if (MicBtn.Resources.TryGetValue("CustomMicToolTip_Up", out var result))
             {
                 MicToolTip.Style = result as Style;
             }
         }
         else
         {
-            if (MicBtn.TryFindResource("CustomMicToolTip_Down", out var result))
+            if (MicBtn.Resources.TryGetValue("CustomMicToolTip_Down", out var result))
             {
                 MicToolTip.Style = result as Style;
             }
@@ -668,7 +668,7 @@ public sealed partial class VoipToolBar : UserControl
     #region onClick_SShare
     private void ParticipantsBtn_Click()
     {
-        LogUtil.Logger.Write(LogLevel.Normal, $"ParticipantsBtn_Click - channel id: {_voipInfo.ChannelId}");
+        LogUtil.Logger.Write(LogLevel.INFO, $"ParticipantsBtn_Click - channel id: {_voipInfo.ChannelId}");
         MessageManager.Send(new EventCenterMessage(EventMessageType.ShowParticipantList));
         VoipWmeetUtilities.WmeetStatisticFeatureClick(FeatureTypeAdt.WmeetFeatureTypeParticipants);
     }

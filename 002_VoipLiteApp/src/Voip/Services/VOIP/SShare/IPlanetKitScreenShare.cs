@@ -1,4 +1,3 @@
-using PlanetKitAPI.Models.MediaDevice;
 using System.Collections.Generic;
 
 namespace Voip.Services.VOIP.SShare

@@ -1,4 +1,3 @@
-using PlanetKitAPI.Models.MediaDevice;
 using System.Collections.Generic;
 using WmeetAdapter;
 

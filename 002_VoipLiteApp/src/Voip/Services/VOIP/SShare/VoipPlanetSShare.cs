@@ -13,7 +13,6 @@ using VoipLiteApp.Services;
 using VoipLiteUtilities.LogUtil;
 using VoipLiteUtilities.Models;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using LogUtil = VoipLiteUtilities.LogUtil;
 
 namespace Voip.Services.VOIP.SShare
 {
@@ -62,7 +61,7 @@ namespace Voip.Services.VOIP.SShare
         /// </summary>
         protected bool CheckStartShareScreen(out PKCaptureSource captureSource, long captureId)
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Try to start share screen");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Try to start share screen");
 
             // Cleared so that HasStartShareResult reports false until the SDK's start result
             // arrives.
@@ -77,13 +76,13 @@ namespace Voip.Services.VOIP.SShare
 
             if (!ProcessCaptureInfoListWhenStartSS(out captureSource, captureId))
             {
-                LogUtil.Logger.Write(LogLevel.Warning, $"[planetkitSS]Capture source is not found, captureId={captureId}");
+                LogUtil.Logger.Write(LogLevel.WARN, $"[planetkitSS]Capture source is not found, captureId={captureId}");
                 return false;
             }
 
             if (captureSource.VideoCapturer == null)
             {
-                LogUtil.Logger.Write(LogLevel.Warning, $"[planetkitSS]Could not get capturer from selected capture source, captureId={captureId}");
+                LogUtil.Logger.Write(LogLevel.WARN, $"[planetkitSS]Could not get capturer from selected capture source, captureId={captureId}");
                 return false;
             }
 
@@ -154,14 +153,14 @@ namespace Voip.Services.VOIP.SShare
             // The capturer is set and then the start is sent; the outcome comes later through
             // OnStartMyScreenShareResult, and the return values here are only logged.
             bool success = PlanetSShare?.SetMyScreenShareCapturer(captureSource.VideoCapturer) ?? false;
-            LogUtil.Logger.Write(LogLevel.Verbose, $"[planetkitSS]SetScreenShareCapturer return {success}");
+            LogUtil.Logger.Write(LogLevel.DEBUG, $"[planetkitSS]SetScreenShareCapturer return {success}");
 
             success = PlanetSShare?.StartMyScreenShare(captureSource.VideoCapturer) ?? false;
-            LogUtil.Logger.Write(LogLevel.Verbose, $"[planetkitSS]StartMyScreenShare return {success}");
+            LogUtil.Logger.Write(LogLevel.DEBUG, $"[planetkitSS]StartMyScreenShare return {success}");
         }
         public void OnStartShareScreenSuccess()
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Success to StartMyScreenShare.");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Success to StartMyScreenShare.");
 
             _hasStartShareResult = true;
             _isSharing = true;
@@ -173,7 +172,7 @@ namespace Voip.Services.VOIP.SShare
 
         public void OnStartShareScreenFail()
         {
-            LogUtil.Logger.Write(LogLevel.Warning, "[planetkitSS]Failed to StartMyScreenShare");
+            LogUtil.Logger.Write(LogLevel.WARN, "[planetkitSS]Failed to StartMyScreenShare");
             _hasStartShareResult = true;
         }
 
@@ -184,7 +183,7 @@ namespace Voip.Services.VOIP.SShare
                 return;
             }
 
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Try to stop share screen");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Try to stop share screen");
 
             // Cleared even when the early return below sends no stop request.
             _hasStartShareResult = false;
@@ -196,7 +195,7 @@ namespace Voip.Services.VOIP.SShare
             }
 
             bool success = PlanetSShare?.StopMyScreenShare() ?? false;
-            LogUtil.Logger.Write(LogLevel.Verbose, $"[planetkitSS]StopMyScreenShare return {success}");
+            LogUtil.Logger.Write(LogLevel.DEBUG, $"[planetkitSS]StopMyScreenShare return {success}");
         }
 
         public virtual void OnStopShareScreenSuccess()
@@ -216,13 +215,13 @@ namespace Voip.Services.VOIP.SShare
         }
         public void OnStopShareScreenFail()
         {
-            LogUtil.Logger.Write(LogLevel.Warning, "[planetkitSS]Failed to StopMyScreenShare");
+            LogUtil.Logger.Write(LogLevel.WARN, "[planetkitSS]Failed to StopMyScreenShare");
 
             if (PlanetSShare is not null)
             {
                 //stop to capture
                 PlanetSShare.StopScreenShareCapturer();
-                LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]StopScreenShareCapturer");
+                LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]StopScreenShareCapturer");
             }
         }
         #endregion
@@ -231,7 +230,7 @@ namespace Voip.Services.VOIP.SShare
         //whiteboard api is not exposed yet
         public void StartWhiteBoard()
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Try to start whiteboard(not supported yet)");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Try to start whiteboard(not supported yet)");
 
             _hasStartShareResult = false;
 
@@ -248,7 +247,7 @@ namespace Voip.Services.VOIP.SShare
 
         public void OnStartWhiteBoardSuccess()
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Success to start whiteboard(not supported yet)");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Success to start whiteboard(not supported yet)");
             _hasStartShareResult = true;
             _currentShareMode = PKShareMode.WhiteBoardSharing;
 
@@ -260,14 +259,14 @@ namespace Voip.Services.VOIP.SShare
         }
 
         public void OnStartWhiteBoardFail() {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Failed to start whiteboard(not supported yet)");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Failed to start whiteboard(not supported yet)");
             _hasStartShareResult = true;
             OnStartWhiteBoardResultEvent?.Invoke(false);
         }
 
         public void StopWhiteBoard()
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Try to stop whiteboard(not supported yet)");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Try to stop whiteboard(not supported yet)");
 
             _hasStartShareResult = false;
             // Only the host in whiteboard mode can stop it; otherwise nothing changes and no
@@ -280,7 +279,7 @@ namespace Voip.Services.VOIP.SShare
 
         public void OnStopWhiteBoardSuccess()
         {
-            LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Success to stop whiteboard(not supported yet)");
+            LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Success to stop whiteboard(not supported yet)");
 
             if (_currentShareMode == PKShareMode.WhiteBoardSharing)
             {
@@ -292,7 +291,7 @@ namespace Voip.Services.VOIP.SShare
 
         public void OnStopWhiteBoardFail()
         {
-            LogUtil.Logger.Write(LogLevel.Warning, "[planetkitSS]Failed to stop whiteboard(not supported yet) " + voipInfo.ChannelId);
+            LogUtil.Logger.Write(LogLevel.WARN, "[planetkitSS]Failed to stop whiteboard(not supported yet) " + voipInfo.ChannelId);
         }
 
         #endregion
@@ -301,7 +300,7 @@ namespace Voip.Services.VOIP.SShare
         {
             if (IsShareHost())
             {
-                LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Stop planetkit share, stop share screen or whiteboard");
+                LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Stop planetkit share, stop share screen or whiteboard");
 
                 if (IsScreenShareMode())
                 {
@@ -455,10 +454,10 @@ namespace Voip.Services.VOIP.SShare
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]OnPeerStartScreenShare, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
+                LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]OnPeerStartScreenShare, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
                 if (IsSharing())
                 {
-                    LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]Peer switch to sharinng!, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
+                    LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]Peer switch to sharinng!, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
                     // A new peer share replaces the current one; StopShareScreen only sends a stop
                     // when this user is the host in screen mode, so a peer takeover does nothing
                     // here.
@@ -482,7 +481,7 @@ namespace Voip.Services.VOIP.SShare
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                LogUtil.Logger.Write(LogLevel.Verbose, "[planetkitSS]OnPeerStopScreenShare, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
+                LogUtil.Logger.Write(LogLevel.DEBUG, "[planetkitSS]OnPeerStopScreenShare, peerId:" + peerId.GetID() + ", peerServiceId:" + peerId.GetServiceID());
 
                 // Clears host state only when the peer that stopped is the current host, so a late
                 // stop from a replaced presenter leaves the newer host in place.

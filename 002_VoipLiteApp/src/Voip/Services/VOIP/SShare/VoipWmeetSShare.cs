@@ -208,13 +208,13 @@ namespace Voip.Services.VOIP.SShare
             SeverAdt server;
             switch (LiteAppEnv.SvcType)
             {
-                case ServiceReleaseType.PROMOTION:
+                case ServiceReleaseType.ServiceTypeRenlarenWORKS:
                     server = SeverAdt.SERVER_LIVE;
                     break;
-                case ServiceReleaseType.SANDBOX:
+                case ServiceReleaseType.ServiceTypeNCS:
                     server = SeverAdt.SERVER_DEMO;
                     break;
-                case ServiceReleaseType.STAGING:
+                case ServiceReleaseType.ServiceTypeEvraRo:
                     server = SeverAdt.SERVER_MAKER;
                     break;
                 default:
@@ -224,13 +224,13 @@ namespace Voip.Services.VOIP.SShare
             ServerEnvAdt serverEnv;
             switch (LiteAppEnv.EnvType)
             {
-                case EnviromentType.PROD:
+                case EnviromentType.EnvTypeReal:
                     serverEnv = ServerEnvAdt.SERVER_ENV_PROD;
                     break;
-                case EnviromentType.SITE:
+                case EnviromentType.EnvTypeAlpha:
                     serverEnv = ServerEnvAdt.SERVER_ENV_SITE;
                     break;
-                case EnviromentType.STAG:
+                case EnviromentType.EnvTypeStage:
                     serverEnv = ServerEnvAdt.SERVER_ENV_STAG;
                     break;
                 default:

@@ -2,7 +2,6 @@ using System;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using CommunityToolkit.Mvvm.DependencyInjection;
-using Microsoft.InteractiveExperiences.Interop;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.UI;
 using Microsoft.UI.Input;
@@ -12,7 +11,6 @@ using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Navigation;
 using Microsoft.Windows.AppNotifications;
 using Microsoft.Windows.AppNotifications.Builder;
-using PrireNia.AppManager;
 using System.Drawing;
 using System.Drawing.Imaging;
 using VoipLiteApp.Models.ChatRoom;
@@ -28,7 +26,6 @@ using VoipLiteUtilities.Models;
 using Voip.Services.Messages;
 using Voip.Services.VOIP;
 using VoipAppUtilities;
-using ABI.Windows.Storage.Pickers;
 using WinUIEx;
 using System.ComponentModel.DataAnnotations;
 using Windows.Storage.Pickers;
@@ -196,7 +193,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         {
             return;
         }
-        Logger.Write(LogLevel.TRACE, "SetUpResource");
+        Logger.Write(LogLevel.DEBUG, "SetUpResource");
         string strLongType = AppUtilities.GetWriterNo();
 
         whiteBoardInfo.contactNo = Int64.Parse(strLongType);
@@ -216,7 +213,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void UrlSetUp()
     {
-        Logger.Write(LogLevel.TRACE, "UrlSetUp");
+        Logger.Write(LogLevel.DEBUG, "UrlSetUp");
 
         ChatRoomInfo chatRoomInfo = _chatRoomMgr.GetChatRoomInfo(Int64.Parse(_voipInfo.ChannelId));
         if (chatRoomInfo != null)
@@ -298,7 +295,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         CoreWebView2InitializedEventArgs args
     )
     {
-        Logger.Write(LogLevel.TRACE, "MyWebView_CoreWebView2Initialized");
+        Logger.Write(LogLevel.DEBUG, "MyWebView_CoreWebView2Initialized");
 
         sender.CoreWebView2.AddWebResourceRequestedFilter("*", CoreWebView2WebResourceContext.All);
 
@@ -320,7 +317,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void Webview_Dialog(CoreWebView2 sender, CoreWebView2ScriptDialogOpeningEventArgs e)
     {
-        Logger.Write(LogLevel.TRACE, "Webview_Dialog message: " + e.Message);
+        Logger.Write(LogLevel.DEBUG, "Webview_Dialog message: " + e.Message);
         MessageManager.Send(new WhiteBoardMessage(WhiteBoardMessage.MessageType.DialogAlert, e.Message));
     }
 
@@ -329,7 +326,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         CoreWebView2NavigationStartingEventArgs args
     )
     {
-        Logger.Write(LogLevel.TRACE, "CoreWebView2_NavigationStarting");
+        Logger.Write(LogLevel.DEBUG, "CoreWebView2_NavigationStarting");
 
         // Defines a pcapp.invoke shim that wraps messages as {type, msg, arg}. The message handler
         // reads only msg and arg.
@@ -345,7 +342,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
     /// </summary>
     private void GetCookie(string node, ref string key, ref string value)
     {
-        Logger.Write(LogLevel.TRACE, "GetCookie " + _voipInfo.ChannelId);
+        Logger.Write(LogLevel.DEBUG, "GetCookie " + _voipInfo.ChannelId);
         bool bValue = false;
         string strWork = node.Trim();
         for (int i = 0; i < strWork.Length; i++)
@@ -378,7 +375,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
             string strKey = "";
             string strValue = "";
             GetCookie(node, ref strKey, ref strValue);
-            Logger.Write(LogLevel.TRACE, "SetCookies " + strKey);
+            Logger.Write(LogLevel.DEBUG, "SetCookies " + strKey);
             // JSESSIONID is never copied. Every other cookie is scoped to the login server domain
             // and its subdomains.
             if (!String.IsNullOrEmpty(strKey) && !String.Equals(strKey, "JSESSIONID"))
@@ -575,7 +572,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         else if (!string.IsNullOrEmpty(bridgeCallback))
         {
             // #. bridge.callback(arg)
-            Logger.Write(LogLevel.TRACE, "_RegistInvokeMessage ExecuteScriptAsync ret $" + strArgument);
+            Logger.Write(LogLevel.DEBUG, "_RegistInvokeMessage ExecuteScriptAsync ret $" + strArgument);
             await whiteboard.CoreWebView2.ExecuteScriptAsync(
                 string.Format("{0}({1});", bridgeCallback, strArgument)
             );
@@ -584,7 +581,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void HandleCloseShortcut()
     {
-        Logger.Write(LogLevel.TRACE, "WhiteBoardView HandleCloseShortcut " + _voipInfo.ChannelId);
+        Logger.Write(LogLevel.DEBUG, "WhiteBoardView HandleCloseShortcut " + _voipInfo.ChannelId);
         // Only the current share host may close the board window by shortcut.
         if (VoipService.Instance.GetSShareModule().IsShareHost(AppUtilities.GetWriterNo()))
         {
@@ -594,7 +591,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void HandleSpaceBarPress(bool isUp)
     {
-        Logger.Write(LogLevel.TRACE, $"WhiteBoardView HandleSpaceBarPress {_voipInfo.ChannelId}: {isUp}");
+        Logger.Write(LogLevel.DEBUG, $"WhiteBoardView HandleSpaceBarPress {_voipInfo.ChannelId}: {isUp}");
         MessageManager.Send(new VoipEventMessage() { EventType = VoipEventType.SpacebarPressing, Message = isUp ? "KeyUp" : "KeyDown" });
     }
 
@@ -605,7 +602,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
     private async Task<string> SendJavaScript(string javaScript)
     {
         await _isCoreInit.Task;
-        Logger.Write(LogLevel.TRACE, "SendJavaScript:  " + javaScript);
+        Logger.Write(LogLevel.DEBUG, "SendJavaScript:  " + javaScript);
         return await whiteboard.CoreWebView2.ExecuteScriptAsync(javaScript);
     }
 
@@ -685,7 +682,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void _OnEditPremissionChanged(string strData)
     {
-        Logger.Write(LogLevel.TRACE, "_OnEditPremissionChanged " + _voipInfo.ChannelId);
+        Logger.Write(LogLevel.DEBUG, "_OnEditPremissionChanged " + _voipInfo.ChannelId);
         if (JsonUtil.TryParseJson(strData, out EditPermission editPermission))
         {
             // Editing is only re-enabled when the page grants it and the local state already
@@ -706,7 +703,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private void _HandleSave(string strData)
     {
-        Logger.Write(LogLevel.TRACE, "_HandleSave " + _voipInfo.ChannelId);
+        Logger.Write(LogLevel.DEBUG, "_HandleSave " + _voipInfo.ChannelId);
         if (JsonUtil.TryParseJson(strData, out SaveImage savedImage))
         {
             MessageManager.SendOnCurrentThread(
@@ -724,7 +721,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
     /// </summary>
     public async Task<string> _SetChangeHost()
     {
-        Logger.Write(LogLevel.TRACE, "_SetChangeHost");
+        Logger.Write(LogLevel.DEBUG, "_SetChangeHost");
 
         string strLongType = AppUtilities.GetWriterNo();
         string strLang = "";
@@ -745,14 +742,14 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private string _OnRequestMyInfo(string strData)
     {
-        Logger.Write(LogLevel.TRACE, "_OnRequestMyInfo $" + strData);
+        Logger.Write(LogLevel.DEBUG, "_OnRequestMyInfo $" + strData);
         return System.Text.Json.JsonSerializer.Serialize(
             whiteBoardInfo, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
     }
 
     private string GetContactLangKey(string Language)
     {
-        Logger.Write(LogLevel.TRACE, "GetContactLangKey " + _voipInfo.ChannelId);
+        Logger.Write(LogLevel.DEBUG, "GetContactLangKey " + _voipInfo.ChannelId);
         return Utilities.ConvertToWebLanguage(Language);
     }
 
@@ -774,7 +771,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         );
 
         var ret = await SendJavaScript(strLang);
-        Logger.Write(LogLevel.TRACE, "_SetEditStatus ret: " + ret);
+        Logger.Write(LogLevel.DEBUG, "_SetEditStatus ret: " + ret);
         return ret;
     }
 
@@ -790,14 +787,14 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
         var ret = await SendJavaScript(strLang);
 
-        Logger.Write(LogLevel.TRACE, "_SetZoomBarVisibility: " + ret);
+        Logger.Write(LogLevel.DEBUG, "_SetZoomBarVisibility: " + ret);
 
         return ret;
     }
 
     public void SetParentWindow(WindowEx wnd)
     {
-        Logger.Write(LogLevel.TRACE, "SetParentWindow");
+        Logger.Write(LogLevel.DEBUG, "SetParentWindow");
 
         wnd.Closed += (o, e) => {
             Release();
@@ -806,13 +803,13 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
 
     private async Task<string> _SetLanguage()
     {
-        Logger.Write(LogLevel.TRACE, "_SetLanguage");
+        Logger.Write(LogLevel.DEBUG, "_SetLanguage");
         string strLang = String.Format("window._boardBridge.setLanguage(\"{0}\")",
             GetContactLangKey(AppLanguage.CurrentLanguage)
         );
 
         var ret = await SendJavaScript(strLang);
-        Logger.Write(LogLevel.TRACE, "_SetLanguage: " + ret);
+        Logger.Write(LogLevel.DEBUG, "_SetLanguage: " + ret);
         return ret;
     }
 
@@ -822,7 +819,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
     /// </summary>
     public void Release()
     {
-        Logger.Write(LogLevel.TRACE, "Release whiteboard");
+        Logger.Write(LogLevel.DEBUG, "Release whiteboard");
 
         if (whiteboard == null)
         {

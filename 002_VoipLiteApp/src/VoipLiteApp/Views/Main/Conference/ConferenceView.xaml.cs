@@ -18,28 +18,20 @@ using VoipLiteApp.ViewModels.VOIP;
 using VoipLiteApp.Views.Main.SShare;
 using VoipLiteApp.Views.Sub;
 using VoipLiteApp.Services;
-using VoipLiteApp.Views.Main.SSPlayer;
-using VoipLiteApp.Services.CustomControl;
 using VoipLiteApp.Models.ChatRoom;
-using VoipLiteApp.Services.CustomControl.WBD;
 using Voip.Services.VOIP;
 using Windows.Foundation;
 using Windows.Graphics;
 using Microsoft.UI;
-using VoipLiteApp.Converter.MainLayout;
-using VoipLiteApp.Views.Light;
-using VoipLiteApp.Views.InviteLink;
-using VoipLiteApp.Converter.CounterLayout;
 using Microsoft.UI.Dispatching;
 using static VoipLiteApp.Services.Messages.WindowMessageHandler;
 using static Voip.Services.VOIP.VoipService;
 using static VoipAppUtilities.AppUtilities;
-using DialogBox = VoipLiteApp.ViewModels.DialogBox;
-using DialogResult = VoipLiteApp.ViewModels.DialogResult;
+using DialogBox = VoipLiteApp.Views.Main.DialogBox;
+using DialogResult = VoipLiteApp.Views.Main.DialogResult;
 using VoipLiteApp.Models.ClovaNote;
 using VoipLiteUtilities.Models;
 using VoipLiteUtilities.LogUtil;
-using VoipLiteUtilities.Frontend;
 using Windows.System;
 using Windows.UI.Input.Preview.Injection;
 using VoipLiteApp.Views;
@@ -161,7 +153,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 // The strings "KeyDown" and "KeyUp" must match HandleSpacebarPressing exactly; any
                 // other value is ignored there.
                 MessageManager.Send(new VoipEventMessage() { EventType = VoipEventType.SpacebarPressing, Message = "KeyDown" });
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Debug, "VoipView_PreviewKeyDown to enable micro");                
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.DEBUG, "VoipView_PreviewKeyDown to enable micro");                
                 // Marking Space as handled stops it from also clicking the focused button or
                 // toggling a control.
                 e.Handled = true;
@@ -173,7 +165,7 @@ namespace VoipLiteApp.Views.Main.Conference
             if (e.Key == VirtualKey.Space)
             {
                 MessageManager.Send(new VoipEventMessage() { EventType = VoipEventType.SpacebarPressing, Message = "KeyUp" });
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Debug, "VoipView_PreviewKeyUp to disable micro");               
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.DEBUG, "VoipView_PreviewKeyUp to disable micro");               
                 e.Handled = true;
             }
         }
@@ -226,7 +218,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 _participants.UserDictChanged += ShowUserInOutToast;
             });
             bool isCNoteRecording = VoipService.Instance.IsCNoteRecording();
-            viewModel?.UpdateCNoteRecordStatus(isCNoteRecording);
+            viewModel?.UpdateCNoteRecordStatus(isCNoteRecording, false, false);
         }
 
         public void EnableVideoInConference() {
@@ -262,7 +254,7 @@ namespace VoipLiteApp.Views.Main.Conference
  
             });
             bool isCNoteRecording = VoipService.Instance.IsCNoteRecording();
-            viewModel?.UpdateCNoteRecordStatus(isCNoteRecording, true);
+            viewModel?.UpdateCNoteRecordStatus(isCNoteRecording, true, false);
         }
 
         private void CopyMeetingInfoBtn_Click(object sender, RoutedEventArgs e)
@@ -346,7 +338,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
             await dialog.ShowAsync();
 
-            if (dialog.Result == DialogResult.OK)
+            if (dialog.Result == DialogResult.Confirm)
             {
                 MessageManager.Send(new VoipViewMessage()
                 {
@@ -363,16 +355,16 @@ namespace VoipLiteApp.Views.Main.Conference
 
             // Guests get no extra selection box, so for them EndAllParticipant is ignored below
             // and the meeting always ends with EndMeetingForAll.
-            DialogBox.Style style = _voipInfo.IsGuestLogin ? DialogBox.Style.ConfirmAndCancel : DialogBox.Style.ConfirmAndCancelAndSelection;
+            DialogBox.Style style = _voipInfo.IsGuestLogin ? DialogBox.Style.ConfirmAndCancel : DialogBox.Style.WarningEndMeeting;
 
             var dialog = new DialogBox(this, style, contentText, SSMediaViewUtils.IsShareHostMediaView(), false, true);
             await dialog.ShowAsync();
 
-            if (dialog.Result == DialogResult.OK)
+            if (dialog.Result == DialogResult.Confirm)
             {
                 // The kick-all type is sent only for a logged-in user who ticked the selection;
                 // otherwise the meeting simply ends for all.
-                MessageManager.Send(new VoipViewMessage(!_voipInfo.IsGuestLogin && dialog.EndAllParticipant ? VoipViewMessage.MessageType.KickAllParticipantsAndEndMeeting : VoipViewMessage.MessageType.EndMeetingForAll));                
+                MessageManager.Send(new VoipViewMessage(!_voipInfo.IsGuestLogin && dialog.EndAllParticipant ? VoipViewMessage.MessageType.SendEndMeetingAllParticipant : VoipViewMessage.MessageType.CloseVoipView));                
             }
         }
         private async Task HandleSwitchToVideoCall()
@@ -391,7 +383,7 @@ namespace VoipLiteApp.Views.Main.Conference
             await dialog.ShowAsync();
 
             //Confirm Button result
-            if (dialog.Result != DialogResult.OK) return;
+            if (dialog.Result != DialogResult.Confirm) return;
 
             this.viewModel.OnSwitchToVideoByMe();
 
@@ -410,7 +402,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
             await dialog.ShowAsync();
 
-            if (dialog.Result == DialogResult.OK)
+            if (dialog.Result == DialogResult.Confirm)
             {
                 this.viewModel.HandleRemoveParticipant(userId);
             }
@@ -570,7 +562,7 @@ namespace VoipLiteApp.Views.Main.Conference
                     case WindowMessage.Active:
                         // On activation, the full-screen placement is applied again only while
                         // this window is full screen.
-                        if (_windowMng.ActiveWindow<InviteView>() == true && __isFullScreen == true)
+                        if (_windowMng.ActiveWindow<InviteView>() != null && __isFullScreen == true)
                         {
                             SetInvitePDFWindow();
                         }
@@ -699,7 +691,7 @@ namespace VoipLiteApp.Views.Main.Conference
             var result = await _conferenceAlert.ShowAsync();
             // Settings open only after a real button choice. A result of Nothing, for example when
             // the dialog was dismissed, skips them.
-            if (subTask != SubTask.None && _conferenceAlert.Result != DialogResult.Nothing)
+            if (subTask != SubTask.DoNothing && _conferenceAlert.Result != DialogResult.Nothing)
             {
                 if (subTask == SubTask.AskMicPermisson)
                     await Windows.System.Launcher.LaunchUriAsync(new Uri("ms-settings:privacy-microphone"));
@@ -932,7 +924,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 //enable micro when space press
                 viewModel.PressSpacebar();
 
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Debug, "HandleSpacebarPressing KeyDown to enable micro");
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.DEBUG, "HandleSpacebarPressing KeyDown to enable micro");
 
             }
             else if (spacebarPressing == "KeyUp")
@@ -940,7 +932,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 //disable micro when space release
                 viewModel.ReleaseSpacebar();
 
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Debug, "HandleSpacebarPressing KeyUp to disable micro");
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.DEBUG, "HandleSpacebarPressing KeyUp to disable micro");
             }
         }
 
@@ -967,9 +959,9 @@ namespace VoipLiteApp.Views.Main.Conference
 
             await dialog.ShowAsync();
 
-            if (dialog.Result != DialogResult.OK)
+            if (dialog.Result != DialogResult.Confirm)
             {
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Info, "ShowRecordMeetingPopup user canceled.");
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.INFO, "ShowRecordMeetingPopup user canceled.");
                 return;
             }
 
@@ -986,7 +978,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 }
             }
 
-            VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Info, "ShowRecordMeetingPopup user confirmed, selectedLang:" + tmpSelectLang + ".");
+            VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.INFO, "ShowRecordMeetingPopup user confirmed, selectedLang:" + tmpSelectLang + ".");
             viewModel.StartCNoteRecord(tmpSelectLang);      
         }
 
@@ -1010,7 +1002,7 @@ namespace VoipLiteApp.Views.Main.Conference
             // the user in the meeting.
             if (dialog.Result == DialogResult.Cancel)
             {
-                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Info, "HandleCNoteRecordStarted user leave meeting.");
+                VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.INFO, "HandleCNoteRecordStarted user leave meeting.");
                 MessageManager.Send(new VoipViewMessage(VoipViewMessage.MessageType.CloseVoipView));
             }
         }

@@ -15,9 +15,7 @@ using Microsoft.Xaml.Interactivity;
 using TransparentDragControl;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.EventCenter;
-using VoipLiteApp.Services.LogController;
 using VoipLiteUtilities;
-using Voip.Services.Log;
 using Voip.Services.VOIP;
 using Voip.Services.VOIP.SShare;
 
@@ -144,7 +142,7 @@ namespace VoipLiteApp.Views.Main.Conference
                 _setLangPopup.Init(false);
                 _setLangPopup.XamlRoot = Content.XamlRoot;
                 await _setLangPopup.ShowDialogAsync();
-                if (_setLangPopup.Result == SetLangPopup.DoResult.Yes)
+                if (_setLangPopup.Result == DialogResult.Confirm)
                 {
                     ViewModel.ParticipantDataMgr.AddInterpreter(userId, _setLangPopup.SelectedLangPair);
                     WinUIEx.WindowExtensions.Hide(this);

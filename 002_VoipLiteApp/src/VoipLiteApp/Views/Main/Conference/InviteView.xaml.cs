@@ -43,7 +43,7 @@ namespace VoipLiteApp.Views.Main.Conference
             ViewModel.Release();
             ((InviteView)sender).Closed -= InviteView_Closed;
 
-            LogUtil.Logger.Write(LogUtil.LogLevel.DEV, "InviteView_Closed handle later");
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, "InviteView_Closed handle later");
         }
 
         private void ShowPersonalProfile(object sender, RoutedEventArgs e)
@@ -76,11 +76,11 @@ namespace VoipLiteApp.Views.Main.Conference
 
         private void ParticipantListView_ItemClick(object sender, ItemClickEventArgs e)
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.DEV, "ParticipantListView_ItemClick");
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, "ParticipantListView_ItemClick");
 
             if (e.ClickedItem is ProfileUserInfoViewModel profileSelected)
             {
-                LogUtil.Logger.Write(LogUtil.LogLevel.DEV, "profileSelected Name: " + profileSelected.Name);
+                LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG, "profileSelected Name: " + profileSelected.Name);
                 // SelectionMode is None, so the list keeps no selection of its own; each click
                 // flips IsSelected on the item instead.
                 profileSelected.IsSelected = !profileSelected.IsSelected;

@@ -7,7 +7,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using RelayCommand = CommunityToolkit.Mvvm.Input.RelayCommand;
 using VoipLiteApp.Services;
-using VoipLiteApp.ViewModel;
 using VoipLiteApp.Services.Messages;
 using Microsoft.UI.Xaml.Controls;
 using WinUIEx;
@@ -18,7 +17,6 @@ using VoipLiteApp.Services.EventCenter;
 using NeLo2API;
 using VoipLiteUtilities;
 using VoipLiteUtilities.LogUtil;
-using static VoipLiteUtilities.LogUtil.LogUtil;
 using EventMessageType = VoipLiteApp.Services.EventCenter.EventMessageType;
 using VoipLiteApp.Views.Main.Conference;
 
@@ -168,7 +166,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
         private async void OnClosedPreviewView(object sender, WindowEventArgs args)
         {
-            Logger.Write(LogLevel.Info, $"Preview View OnClosedPreviewView");
+            Logger.Write(LogLevel.INFO, $"Preview View OnClosedPreviewView");
             // Waits for init so the view model's close handling never runs before its setup.
             await _isVMInit.Task;
             dragArea.Dettach();
@@ -180,7 +178,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
         public async Task CloseDueToVoipStarted()
         {
-            Logger.Write(LogLevel.Info, $"Preview View CloseDueToVoipStarted");
+            Logger.Write(LogLevel.INFO, $"Preview View CloseDueToVoipStarted");
             await _isVMInit.Task;
             viewModel.CloseDueToVoipStarted();
         }
@@ -294,7 +292,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
             // Privacy settings open only when a task was requested and the dialog returned a
             // result other than Nothing.
-            if (subTask != SubTask.None && _previewAlert.Result != DialogResult.Nothing)
+            if (subTask != SubTask.DoNothing && _previewAlert.Result != DialogResult.Nothing)
             {
                 if (subTask == SubTask.AskMicPermisson)
                 {

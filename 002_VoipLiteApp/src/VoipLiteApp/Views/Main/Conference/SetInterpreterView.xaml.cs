@@ -123,7 +123,7 @@ public sealed partial class SetInterpreterView
             Services.ResourceManager.GetValueByUid("interpreter_edit_not_save_alert"));
         await dialog.ShowAsync();
         // Any result other than the primary button keeps the window open with its unsaved edits.
-        if (dialog.Result != DialogResult.Primary)
+        if (dialog.Result != DialogResult.Confirm)
         {
             return;
         }
@@ -163,8 +163,8 @@ public sealed partial class SetInterpreterView
         // An unknown user number logs the tag and returns without opening the language popup.
         if (!ViewModel.GetLanguage((long)item.Tag, out var defaultLang))
         {
-            LogUtil.Logger.Write(LogUtil.LogLevel.Debug,
-                $"Invalid languages pair from user {item.Tag}", ENeloErrorCode.Invalid_Param);
+            LogUtil.Logger.Write(LogUtil.LogLevel.DEBUG,
+                $"Invalid languages pair from user {item.Tag}", ENeloErrorCode.APIERR_CODE_WRONGAPIUSE);
             return;
         }
 
@@ -173,7 +173,7 @@ public sealed partial class SetInterpreterView
         _setLangPopup.Init(true, defaultLang);
         _setLangPopup.XamlRoot = this.Content.XamlRoot;
         await _setLangPopup.ShowDialogAsync();
-        if (_setLangPopup.Result != DialogResult.Primary)
+        if (_setLangPopup.Result != DialogResult.Confirm)
         {
             return;
         }
@@ -213,7 +213,7 @@ public sealed partial class SetInterpreterView
         await dialog.ShowAsync();
         // The confirmation comes before reading the tag, so cancelling never touches the
         // interpreter list.
-        if (dialog.Result != DialogResult.Primary)
+        if (dialog.Result != DialogResult.Confirm)
         {
             return;
         }
@@ -284,7 +284,7 @@ public sealed partial class SetInterpreterView
         // below.
         foreach (KeyValuePair<long, Tuple<string, string>> keyValue in ViewModel.ParticipantDataMgr.InterpreterDictTemp)
         {
-            SShare.IVoipShare shareInstance = VoipService.Instance.GetSShareModule();
+            global::Voip.Services.VOIP.SShare.IVoipShare shareInstance = VoipService.Instance.GetSShareModule();
             if (shareInstance.IsSharing() && shareInstance.IsShareHost(keyValue.Key))
             {
                 var dialog = new DialogBox(this, DialogBox.Style.ConfirmOnly,
@@ -297,7 +297,7 @@ public sealed partial class SetInterpreterView
         var saveSettingDialog = new DialogBox(this, DialogBox.Style.ConfirmAndCancelWithAlert,
             Services.ResourceManager.GetValueByUid("interpreter_save_setting"));
         await saveSettingDialog.ShowAsync();
-        if (saveSettingDialog.Result != DialogResult.Primary)
+        if (saveSettingDialog.Result != DialogResult.Confirm)
         {
             return;
         }
@@ -306,7 +306,7 @@ public sealed partial class SetInterpreterView
         // confirmation is still blocked before FinishInterpreterSetting commits the list.
         foreach (KeyValuePair<long, Tuple<string, string>> keyValue in ViewModel.ParticipantDataMgr.InterpreterDictTemp)
         {
-            SShare.IVoipShare shareInstance = VoipService.Instance.GetSShareModule();
+            global::Voip.Services.VOIP.SShare.IVoipShare shareInstance = VoipService.Instance.GetSShareModule();
             if (shareInstance.IsSharing() && shareInstance.IsShareHost(keyValue.Key))
             {
                 var dialog = new DialogBox(this, DialogBox.Style.ConfirmOnly,

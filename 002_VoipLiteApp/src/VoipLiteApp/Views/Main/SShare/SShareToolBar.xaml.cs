@@ -24,6 +24,7 @@ using VoipLiteUtilities.LogUtil;
 using Windows.Foundation;
 using Windows.Graphics;
 using Windows.System;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 using WinUIEx;
 using Point = Windows.Foundation.Point;
 
@@ -581,7 +582,7 @@ namespace VoipLiteApp.Views.Main.SShare
                 }
             }
 
-            Logger.Write(LogLevel.Warn, "CheckValidTopLeftPos invalid top left - sshare name: " + viewModel.SShareName);
+            Logger.Write(LogLevel.WARN, "CheckValidTopLeftPos invalid top left - sshare name: " + viewModel.SShareName);
         }
 
         private void CheckValidBottomRightPos(ref bool isValid, int b, int r, MonitorInfo monitorInfo, int gap = 0)
@@ -601,7 +602,7 @@ namespace VoipLiteApp.Views.Main.SShare
                 }
             }
 
-            Logger.Write(LogLevel.Warn, "CheckValidBottomRightPos invalid bottom right - sshare name: " + viewModel.SShareName);
+            Logger.Write(LogLevel.WARN, "CheckValidBottomRightPos invalid bottom right - sshare name: " + viewModel.SShareName);
         }
 
         private void Element_PointerMoved(object sender, PointerRoutedEventArgs e)
@@ -686,7 +687,7 @@ namespace VoipLiteApp.Views.Main.SShare
                     Message = "KeyDown"
                 });
 
-                Logger.Write(LogLevel.Warn, "Toolbar_PreviewKeyDown to enable micro");
+                Logger.Write(LogLevel.WARN, "Toolbar_PreviewKeyDown to enable micro");
                 e.Handled = true;
             }
         }
@@ -701,7 +702,7 @@ namespace VoipLiteApp.Views.Main.SShare
                     Message = "KeyUp"
                 });
 
-                Logger.Write(LogLevel.Warn, "Toolbar_PreviewKeyDown to disable micro");
+                Logger.Write(LogLevel.WARN, "Toolbar_PreviewKeyDown to disable micro");
                 e.Handled = true;
             }
         }

@@ -7,11 +7,8 @@ using Microsoft.UI.Xaml;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Media;
 using TransparentDragControl;
-using Voip.Services.PlanetKitImpl;
 using Voip.Services.Messages;
-using Voip.Views.Main.ThreadSafeContext;
 using System;
-using VoipLite.Api;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.EventCenter;
 using Windows.Foundation;
@@ -143,12 +140,12 @@ namespace VoipLiteApp.Views.Main.ScreenShare
                 // still attached elsewhere. The flag then stays false, and a later Loaded event
                 // retries the attach.
                 _wbGrid.Children.Add(wbView);
-                Logger.Write(LogLevel.Debug, $"AttachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
+                Logger.Write(LogLevel.DEBUG, $"AttachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
                 _isAttachWhiteBoard = true;
             }
             catch
             {
-                Logger.Write(LogLevel.Debug, $"Cannot AttachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
+                Logger.Write(LogLevel.DEBUG, $"Cannot AttachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
             }
         }
 
@@ -168,7 +165,7 @@ namespace VoipLiteApp.Views.Main.ScreenShare
             // logged.
             if (_wbGrid.Children.Remove(wbView))
             {
-                Logger.Write(LogLevel.Debug, $"DetachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
+                Logger.Write(LogLevel.DEBUG, $"DetachWhiteBoardView", ENeloErrorCode.LOG_ERR_RECORD_VOIP_CONFIG_COMMON);
             }
         }
 

@@ -13,19 +13,18 @@ using System;
 using System.Threading.Tasks;
 using VoipLiteApp.ViewModels;
 
-using static VoipLiteUtilities.LogUtil;
+using VoipLiteUtilities.LogUtil;
 using System.Collections.Concurrent;
 using VoipLiteApp.Services.Voip;
-using VoipLiteApp.Services.Voip.Call;
 using VoipLiteApp.Services;
 using VoipLiteApp.Services.Messages;
 using VoipLiteUtilities;
 using VoipLiteApp.Services.Converters;
 using System.Runtime.InteropServices;
 using Microsoft.Graphics.Canvas.UI.Xaml;
-using VoipLiteUtilities.Effects;
 using Windows.Foundation;
 using Windows.System;
+using DispatcherQueuePriority = Microsoft.UI.Dispatching.DispatcherQueuePriority;
 using WinUIEx;
 using Microsoft.UI;
 
@@ -210,8 +209,8 @@ public sealed partial class AudioSingleLaunchView : SinglePreviewBase
     {
 
         
-        VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.Info,
-            $"ReportVOIPDisconnectedParam channel id {this.audioViewModel!.ChannelId()}", ENeloErrorCode.CommonNeloCode);
+        VoipLiteUtilities.LogUtil.Logger.Write(LogLevel.INFO,
+            $"ReportVOIPDisconnectedParam channel id {this.audioViewModel!.ChannelId()}", ENeloErrorCode.ErrCode_None);
         
         // The discard drops the converter's extra output; only the text resource is sent on.
         string stringResource = VoipCodeConverter.ConvertVOIPCode(endReason, out _, false);

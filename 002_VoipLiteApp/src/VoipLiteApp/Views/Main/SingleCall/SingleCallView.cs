@@ -19,44 +19,22 @@ using CustomWindowLib;
 using CommunityToolkit.Mvvm.Messaging;
 using WinRT.Interop;
 using WinUIEx;
-using VoipLiteApp.Helpers;
 using NeLo2API;
 using VoipLiteApp.Models.Participant;
 using VoipLiteApp.Services;
-using VoipLiteApp.Services.Menus;
-using VoipLiteApp.Services.Navigator;
 using VoipLiteApp.Services.Messages;
 using VoipLiteApp.ViewModels;
 using VoipLiteApp.ViewModels.VOIP;
-using VoipLiteApp.Views.Main.Group;
-using VoipLiteApp.Views.Main.GroupCall;
-using VoipLiteApp.Extension;
 using VoipLiteApp.Views.Sub;
 using Voip.Services.VOIP;
-using NeLo2API.VoipMeet;
 using Windows.UI.WindowManagement;
 using VoipLiteApp.Views.Main.SingleCall;
-using VoipLiteApp.ViewModels.Account.Feedback;
-using LogHelperAPI.Defines;
-using VoipLiteApp.Extension.EventComponents;
 using Windows.UI.Notifications;
-using VoipLiteApp.Views.Sub.DesktopShare;
 using VoipLiteApp.Views.Main.SShare;
-using VoipLiteUtilities.Cs.自家用Interop;
-using VoipLiteUtilities.Cs.自家用Interop.Desktops;
-using VoipLiteUtilities.ETC;
-using VoipLiteUtilities.Extensions;
 using VoipLiteUtilities.LogUtil;
-using VoipLiteUtilities.Notifications;
-using VoipLiteUtilities.Stringers;
-using VoipLiteUtilities.Task.ThreadUtil;
-using VoipLiteUtilities.Input.Mouses;
 using CommunityToolkit.WinUI.UI;
-using CommunityToolkit.WinUI.UI.Media;
 using Windows.Storage;
-using VoipLiteUtilities.Win;
 using Windows.Storage.Streams;
-using Microsoft.Xaml.Interactions.Media;
 using VoipLiteApp.Views.Main;
 using Microsoft.Windows.AppNotifications;
 using System.ComponentModel.Design;
@@ -144,7 +122,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
             if (e.Key == VirtualKey.Space)
             {
                 viewModel.PressSpacebar();
-                Logger.Write(LogLevel.Info, $"SingleCallView_PreviewKeyDown to enable micro", NeLoLogId.TalkView);
+                Logger.Write(LogLevel.INFO, $"SingleCallView_PreviewKeyDown to enable micro", ENeloErrorCode.ErrCode_None);
                 e.Handled = true;
             }
         }
@@ -154,7 +132,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
             if (e.Key == VirtualKey.Space)
             {
                 viewModel.ReleaseSpacebar();
-                Logger.Write(LogLevel.Info, $"SingleCallView_PreviewKeyUp to disable micro", NeLoLogId.TalkView);
+                Logger.Write(LogLevel.INFO, $"SingleCallView_PreviewKeyUp to disable micro", ENeloErrorCode.ErrCode_None);
                 e.Handled = true;
             }
         }
@@ -198,7 +176,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
                 // toasts cannot outlive the mode. The host-mode manager is built with no window,
                 // and the call-mode manager is built with this one.
                 _toastManager?.Release();
-                _toastManager = new();
+                _toastManager = new(null);
                 _toastManager.ScreenShareStart();
             });
         }
@@ -261,7 +239,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
 
             switch (dialog.Result)
             {
-                case DialogResult.Confirmed:
+                case DialogResult.Confirm:
                     VoipService.Instance.EnableVideoSend();
                     break;
                 default:
@@ -303,7 +281,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                if (VoipMonitorViewHandlerType.ActivateVoipMonitorView == message.Type)
+                if (WindowMessageHandler.WindowMessage.Active == message.Type)
                 {
                     _windowMng.ActiveWindow<VoipMonitorView>();
                     // In host mode the monitor is centered on the screen; otherwise it opens at
@@ -412,7 +390,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
             _ = await _singleCallAlert.ShowAsync();
             // The settings page opens only for a real answer; a dialog that closes with Nothing,
             // or a NoTask alert, leaves the settings page closed.
-            if ((subTask is not SubTask.NoTask) && (_singleCallAlert.Result is not Views.Main.DialogResult.Nothing))
+            if ((subTask is not SubTask.DoNothing) && (_singleCallAlert.Result is not Views.Main.DialogResult.Nothing))
             {
                 if (subTask is SubTask.AskMicPermisson)
                 {
@@ -440,12 +418,12 @@ namespace VoipLiteApp.Views.Main.SingleCall
             if ("KeyDown" == spacebarPressing)
             {
                 viewModel.PressSpacebar();
-                Logger.Write(LogLevel.Info, $"HandleSpacebarPressing KeyDown to enable micro", NeLoLogId.TalkView);
+                Logger.Write(LogLevel.INFO, $"HandleSpacebarPressing KeyDown to enable micro", ENeloErrorCode.ErrCode_None);
             }
             else if ("KeyUp" == spacebarPressing)
             {
                 viewModel.ReleaseSpacebar();
-                Logger.Write(LogLevel.Info, $"HandleSpacebarPressing KeyUp to disable micro", NeLoLogId.TalkView);
+                Logger.Write(LogLevel.INFO, $"HandleSpacebarPressing KeyUp to disable micro", ENeloErrorCode.ErrCode_None);
             }
         }
 

@@ -22,12 +22,10 @@ using VoipLiteUtilities.Models;
 using WinRT.Interop;
 using WinUIEx;
 using TransparentDragControl;
-using static VoipLiteApp.ViewModels.Media.SurfaceToScreenMapper;
 using Microsoft.UI.Xaml.Controls;
 using Microsoft.UI.Xaml.Controls.Primitives;
 using Microsoft.UI.Xaml;
-using VoipLiteApp.Utilities;
-using VoipLiteUtilities.Helpers;
+using VoipAppUtilities;
 
 // To learn more about WinUI, the WinUI project structure,
 // and more about our project templates, see: http://aka.ms/winui-project-info.
@@ -209,7 +207,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
 
         protected override void ReportVOIPDisconnectedParam(EDisconnectReason endReason)
         {
-            LogUtil.Logger.Write(LogLevel.WARN, "ReportVOIPDisconnectedParam " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.Ok);
+            LogUtil.Logger.Write(LogLevel.WARN, "ReportVOIPDisconnectedParam " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.ErrCode_None);
             bool isShow;
             string toastText = VoipCodeConverter.ConvertVOIPCode(endReason, out isShow, false);
             MessageManager.Send(new MainViewMessage(MainViewActionType.ReceivePlanetKitVideoSingleCallDisconnected, endReason, toastText));
@@ -217,20 +215,20 @@ namespace VoipLiteApp.Views.Main.SingleCall
 
         private void HandleVideoCallResult(EStartFailReason failedReason)
         {
-            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallResult " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.Ok);
+            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallResult " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.ErrCode_None);
             string toast = VoipCodeConverter.ConvertVOIPCode(failedReason);
             MessageManager.Send(new MainViewMessage(MainViewActionType.ReceivePlanetKitVideoSingleCallFailed, failedReason, toast));
         }
 
         private void HandleVideoCallError(string error)
         {
-            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallError " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.Ok);
+            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallError " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.ErrCode_None);
             MessageManager.Send(new MainViewMessage(MainViewActionType.ReceiveVideoSingleCallError, error));
         }
 
         private void HandleVideoCallEventMessage(object recipient, VoipEventMessage message)
         {
-            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallEventMessage " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.Ok);
+            LogUtil.Logger.Write(LogLevel.WARN, "HandleVideoCallEventMessage " + videoViewModel.ChannelId(), NeLo2API.ENeloErrorCode.ErrCode_None);
             if(message.EventType == VoipEventType.VOIPSingleCallResult)
             {
                 HandleVideoCallResult(message.Reason);
@@ -326,7 +324,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
             result = await _callLaunchAlert.ShowAsync();
             // System privacy settings open only when a follow-up task was requested and the dialog
             // ended with a result other than Nothing.
-            if (subTask != SubTask.Nothing && _callLaunchAlert.Result != DialogResult.Nothing)
+            if (subTask != SubTask.DoNothing && _callLaunchAlert.Result != DialogResult.Nothing)
             {
                 if (subTask == SubTask.AskMicPermisson)
                 {

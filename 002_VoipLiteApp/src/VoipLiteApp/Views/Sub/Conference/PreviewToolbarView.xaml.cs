@@ -18,7 +18,7 @@ public sealed partial class PreviewToolbarView: UserControl
     public PreviewToolbarView()
     {
         this.InitializeComponent();
-        this.Content.Loaded += PreviewToolbarView_Loaded;
+        (this.Content as FrameworkElement).Loaded += PreviewToolbarView_Loaded;
     }
 
     public void Init(bool disableAlert = false)
@@ -35,7 +35,7 @@ public sealed partial class PreviewToolbarView: UserControl
 
     public async Task Release()
     {
-        this.Content.Loaded -= PreviewToolbarView_Loaded;
+        (this.Content as FrameworkElement).Loaded -= PreviewToolbarView_Loaded;
         // Waits for Init so the handler removal and Release never race the queued setup; if Init
         // was never called this await never completes.
         await _isVMInit.Task;
