@@ -1,5 +1,8 @@
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 
 namespace VoipLite.Tests
@@ -7,6 +10,8 @@ namespace VoipLite.Tests
     /// <summary>
     /// A one-shot HTTP server on 127.0.0.1 for tests: answers each request with the body that
     /// <paramref name="respond"/> gives for the request line, and records the request lines.
+    /// Used as the program's proxy, it also takes CONNECT tunnels for https hosts and answers
+    /// inside them with a self-signed certificate (the program accepts any in stage and alpha).
     /// </summary>
     public sealed class LocalHttp : IDisposable
     {
@@ -36,10 +41,22 @@ namespace VoipLite.Tests
             }
         }
 
+        private static readonly Lazy<X509Certificate2> _certificate = new(() =>
+        {
+            using var rsa = RSA.Create(2048);
+            var request = new CertificateRequest("CN=localhost", rsa, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+            return request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddDays(1));
+        });
+
         private void Serve(TcpClient client)
         {
             using (client)
-            using (var stream = client.GetStream())
+                Serve(client.GetStream());
+        }
+
+        private void Serve(Stream stream)
+        {
+            using (stream)
             {
                 var reader = new StreamReader(stream, Encoding.ASCII);
                 string requestLine = reader.ReadLine() ?? "";
@@ -48,6 +65,14 @@ namespace VoipLite.Tests
                 while (!string.IsNullOrEmpty(line = reader.ReadLine()))
                     if (line.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
                         contentLength = int.Parse(line[15..].Trim());
+                if (requestLine.StartsWith("CONNECT"))
+                {
+                    stream.Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 Connection established\r\n\r\n"));
+                    var tunnel = new SslStream(stream);
+                    tunnel.AuthenticateAsServer(_certificate.Value);
+                    Serve(tunnel);
+                    return;
+                }
                 var body = new char[contentLength];
                 for (int read = 0; read < contentLength;)
                     read += reader.Read(body, read, contentLength - read);
