@@ -85,6 +85,20 @@ namespace VoipLite.Tests
             }
         }
 
+        /// <summary>Makes this server the program's HTTP proxy until the result is disposed.</summary>
+        public IDisposable AsProgramProxy()
+        {
+            var saved = VoipLiteUtilities.Models.Network.HttpRequest.ProxyInfomation;
+            VoipLiteUtilities.Models.Network.HttpRequest.ProxyInfomation = new VoipLiteTransport.Services.ProxyInfo
+                { ProxyServer = Url, ProxyType = VoipLiteTransport.Services.ProxyInfo.ProxyTypeEnum.HTTP };
+            return new Restore(() => VoipLiteUtilities.Models.Network.HttpRequest.ProxyInfomation = saved);
+        }
+
+        private sealed class Restore(Action restore) : IDisposable
+        {
+            public void Dispose() => restore();
+        }
+
         public void Dispose() => _listener.Stop();
     }
 }

@@ -79,9 +79,7 @@ namespace VoipLite.Tests
             TestIoc.Ensure();
             using var server = new LocalHttp(line => (200, Encoding.UTF8.GetBytes(line.Contains("/listById")
                 ? "[{\"userId\":1001,\"domainId\":5,\"name\":\"Kim\",\"email\":\"kim@example.com\"}]" : "{}")));
-            var saved = HttpRequest.ProxyInfomation;
-            HttpRequest.ProxyInfomation = new ProxyInfo { ProxyServer = server.Url, ProxyType = ProxyInfo.ProxyTypeEnum.HTTP };
-            try
+            using (server.AsProgramProxy())
             {
                 var participants = Ioc.Default.GetService<ParticipantDataMgr>();
                 participants.ClearAllParticipantData();
@@ -106,9 +104,79 @@ namespace VoipLite.Tests
                 participants.ClearAllParticipantData();
                 Assert.Equal("Kim", participants.GetProfileUserInfo("1001").Name);
             }
-            finally
+        }
+
+        [Fact]
+        public void StickerManager_StoresTheCatalogueFromTheServerAndLoadsItFromTheDb()
+        {
+            TestIoc.Ensure();
+            string catalogue = "{\"proxies\":[{\"sticker\":\"https://proxy.example\"}],\"stickerPackages\":["
+                + "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"endDate\":\"20991231000000\"},"
+                + "{\"id\":\"200\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\"}]}";
+            using var server = new LocalHttp(line => (200, Encoding.UTF8.GetBytes(
+                line.Contains("/v7/sticker/categories") ? catalogue
+                : line.Contains("/100/PC/productInfo.meta") ? "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"endDate\":\"20991231000000\",\"services\":[{\"message\":[\"works\"]}],\"stickers\":[{\"id\":\"1\",\"width\":80,\"height\":80}],\"title\":{\"en\":\"Cats\"}}"
+                // A detail that its parser refuses is not stored.
+                : line.Contains("/200/PC/productInfo.meta") ? "{\"id\":\"200\",\"required\":\"yes\"}"
+                : "x")));
+            using (server.AsProgramProxy())
             {
-                HttpRequest.ProxyInfomation = saved;
+                Ioc.Default.GetService<VoipInfo>().UserId = "1001";
+                DBAPI.StoreHelperAdapter.RemoveStickerPackage("100", (int)VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package);
+                var stickers = Ioc.Default.GetService<StickerManager>();
+                stickers.SetDataPath(Directory.CreateTempSubdirectory().FullName);
+                stickers.Init();
+
+                List<DBAPI.StickerPackageDataAdt> stored = null;
+                for (int i = 0; i < 100 && !(stored?.Any(p => p.strPkgID == "100") ?? false); i++, Thread.Sleep(100))
+                    DBAPI.StoreHelperAdapter.GetStickerPackageList(out stored);
+                var package = Assert.Single(stored, p => p.strPkgID == "100");
+                Assert.Equal("1000001", package.strVersion);
+                Assert.Equal(9, package.iService);
+                Assert.DoesNotContain(stored, p => p.strPkgID == "200");
+
+                // A later start reads the catalogue back from the DB, for a room the works service shows it in.
+                var chatRooms = Ioc.Default.GetService<ChatRoomManager>();
+                chatRooms.InsertChatRoom(555, new ChatRoomInfo { ChannelNo = 555 });
+                var later = new StickerManager();
+                later.Init();
+                var category = Assert.Single(later.GetAllStickerCategory(555, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
+                Assert.Equal("100", category.Id);
+                Assert.Empty(later.GetAllStickerCategory(556, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
+            }
+        }
+
+        [Fact]
+        public void ClovaNoteAPI_AsksPermissionAndRequestsRecording()
+        {
+            using var server = new LocalHttp(line => line.Contains("/permission")
+                ? (200, Encoding.UTF8.GetBytes("{\"code\":0,\"contents\":{\"userPreferenceLanguage\":\"ko\",\"recognitionLanguage\":[{\"lang\":\"ko\"},{\"lang\":\"en\"}]}}"))
+                : line.Contains("meet.example") ? (200, Encoding.UTF8.GetBytes("{\"code\":4002106}"))
+                : (403, Encoding.UTF8.GetBytes("{\"code\":403}")));
+            using (server.AsProgramProxy())
+            {
+                var voipInfo = new VoipInfo { DomainId = "10", UserId = "1001", MeetingUrl = "https://meet.example/m/1" };
+                var api = new VoipLiteApp.Services.ClovaNoteAPI(voipInfo);
+                var permission = new TaskCompletionSource<(bool, List<VoipLiteApp.Models.ClovaNote.RecognitionLanguage>, string)>();
+                api.CheckRecordPermission((ok, languages, preferred) => permission.TrySetResult((ok, languages, preferred)));
+                Assert.True(permission.Task.Wait(10000));
+                var (permitted, languages, preferred) = permission.Task.Result;
+                Assert.True(permitted);
+                Assert.Equal(new[] { "ko", "en" }, languages.Select(l => l.Lang));
+                Assert.Equal("ko", preferred);
+                Assert.Contains(server.RequestLines, l => l.StartsWith("GET ") && l.Contains("/clovanote/domains/10/users/1001/permission?") && l.Contains("provider=WORKS"));
+
+                var code = new TaskCompletionSource<int>();
+                api.RequestRecord("ko", c => code.TrySetResult(c));
+                Assert.True(code.Task.Wait(10000));
+                Assert.Equal(4002106, code.Task.Result);
+
+                // A refusal still reports the service's code.
+                voipInfo.MeetingUrl = "";
+                code = new TaskCompletionSource<int>();
+                api.RequestRecord("ko", c => code.TrySetResult(c));
+                Assert.True(code.Task.Wait(10000));
+                Assert.Equal(403, code.Task.Result);
             }
         }
     }
