@@ -85,8 +85,12 @@ namespace PlanetKit.Sdk
             });
         }
 
+        /// <summary>The media path takes a moment to come up, as it does over a network.</summary>
+        private const int ConnectDelayMs = 300;
+
         private bool Connect(string peerId)
         {
+            Thread.Sleep(ConnectDelayMs);
             lock (m_lock)
             {
                 if (m_ended)
