@@ -14,12 +14,21 @@ namespace VoipLite.Tests
 
         public static void Ensure() => _ = _configured.Value;
 
-        /// <summary>The UI thread's queue, run at once on the calling thread.</summary>
+        /// <summary>
+        /// The UI thread's queue, run at once on the calling thread; one callback at a time, as on
+        /// the one UI thread.
+        /// </summary>
         private sealed class InlineDispatcherQueue : IDispatcherQueue
         {
-            public void TryEnqueue(DispatcherQueueHandler callback) => callback();
-            public void TryEnqueue(DispatcherQueuePriority priority, DispatcherQueueHandler callback) => callback();
-            public void RunOnUIThread(DispatcherQueueHandler callback, DispatcherQueuePriority priority = DispatcherQueuePriority.Normal) => callback();
+            private readonly object _uiThread = new();
+
+            public void TryEnqueue(DispatcherQueueHandler callback) => RunOnUIThread(callback);
+            public void TryEnqueue(DispatcherQueuePriority priority, DispatcherQueueHandler callback) => RunOnUIThread(callback);
+            public void RunOnUIThread(DispatcherQueueHandler callback, DispatcherQueuePriority priority = DispatcherQueuePriority.Normal)
+            {
+                lock (_uiThread)
+                    callback();
+            }
         }
     }
 }

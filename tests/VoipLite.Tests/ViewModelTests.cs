@@ -1,0 +1,106 @@
+using System.Text.Json;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using VoipLiteApp.Models.ChatRoom;
+using VoipLiteApp.Models.Participant;
+using VoipLiteApp.ViewModels;
+using VoipLiteTransport.Services;
+using VoipLiteUtilities.Models;
+using Xunit;
+
+namespace VoipLite.Tests
+{
+    /// <summary>
+    /// View models whose jobs run without WinUI. MainViewModel starts Windows' network-list COM
+    /// server in its constructor, and the call view models name things through ResourceManager,
+    /// whose static WinUI DependencyProperty needs Windows; neither runs on Linux.
+    /// </summary>
+    public class ViewModelTests
+    {
+        [Fact]
+        public void InviteViewModel_SendsTheSelectedMembersToTheHost()
+        {
+            TestIoc.Ensure();
+            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
+            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            var voipInfo = Ioc.Default.GetService<VoipInfo>();
+            voipInfo.ChannelNo = 901;
+            var room = new ChatRoomInfo { ChannelNo = 901 };
+            room.ProfileMembersDict[2002] = new ProfileUserInfo { UserNo = 2002, Name = "Lee", IsJoin = true };
+            room.ProfileMembersDict[2003] = new ProfileUserInfo { UserNo = 2003, Name = "Park", IsJoin = false };
+            Ioc.Default.GetService<ChatRoomManager>().InsertChatRoom(901, room);
+
+            var invite = new InviteViewModel();
+            try
+            {
+                // Members who have not joined the channel are not offered.
+                Assert.Equal(new long[] { 2002 }, invite.ProfileUserVMDict.Keys);
+                Assert.False(invite.IsSendInviteEnable);
+                invite.ProfileUserVMDict[2002].IsSelected = true;
+                Assert.True(invite.IsSendInviteEnable);
+
+                var message = ServiceTests.HostReceives(pipe, invite.SendInvite);
+                Assert.Equal("send_group_call_message", message.Action);
+                var data = JsonDocument.Parse(message.Data).RootElement;
+                Assert.Equal(901, data.GetProperty("ChannelId").GetInt64());
+                var extra = JsonDocument.Parse(data.GetProperty("ExtraJson").GetString()).RootElement;
+                Assert.Equal("invite", extra.GetProperty("Type").GetString());
+                var user = Assert.Single(extra.GetProperty("UserInfoList").EnumerateArray());
+                Assert.Equal(2002, user.GetProperty("UserNo").GetInt64());
+            }
+            finally
+            {
+                invite.Release();
+            }
+        }
+
+        [Fact]
+        public void ParticipantsViewModel_ListsPeopleByNameThenBots()
+        {
+            TestIoc.Ensure();
+            using var server = LocalHttp.Json("[{\"userId\":3001,\"name\":\"Yoon\"},{\"userId\":3002,\"name\":\"Ahn\"}]");
+            using var proxy = server.AsProgramProxy();
+            var participants = Ioc.Default.GetService<ParticipantDataMgr>();
+            participants.ClearAllParticipantData();
+            // Profiles met before are in the DB cache; one not cached would be named through ResourceManager.
+            new ProfileUserInfo { UserNo = 3001, Name = "Yoon" }.CacheToLocalData();
+            new ProfileUserInfo { UserNo = 3002, Name = "Ahn" }.CacheToLocalData();
+            var list = new ParticipantsViewModel();
+            try
+            {
+                var updated = new ManualResetEventSlim();
+                participants.ProfileUsersUpdate += _ => updated.Set();
+                participants.AddParticipantDataList(new List<UserData>
+                {
+                    new("3009") { VoipType = VoipType.GroupCall, IsCNoteBot = true, UserName = "Bot" },
+                    new("3001") { VoipType = VoipType.GroupCall },
+                    new("3002") { VoipType = VoipType.GroupCall },
+                });
+                Assert.True(updated.Wait(10000));
+                Assert.Equal(new[] { "Ahn", "Yoon", "Bot" }, Names(list, 3));
+
+                participants.DelUserData("3002", VoipType.GroupCall);
+                Assert.Equal(new[] { "Yoon", "Bot" }, Names(list, 2));
+            }
+            finally
+            {
+                list.Release();
+                participants.ClearAllParticipantData();
+            }
+        }
+
+        /// <summary>
+        /// The list as shown once it holds <paramref name="count"/> rows: ParticipantDataMgr posts
+        /// its changes to the thread that built it, so they reach the list a moment later.
+        /// </summary>
+        private static string[] Names(ParticipantsViewModel list, int count)
+        {
+            string[] names = null;
+            for (int i = 0; i < 100 && names?.Length != count; i++, Thread.Sleep(50))
+            {
+                try { names = list.AdvancedParticipantView.Cast<ParticipantItemViewModel>().Select(p => p.Name).ToArray(); }
+                catch (InvalidOperationException) { }
+            }
+            return names;
+        }
+    }
+}
