@@ -52,6 +52,60 @@ namespace VoipLite.Tests
         }
 
         [Fact]
+        public void VoipInfo_KeepsEachUsersSettingsAndReadsThePlanAsSent()
+        {
+            var saved = new VoipInfo { UserId = "4001" };
+            saved.BackgroundSetting.BackgroundType = PlanetKitAPI.BackgroundVirtualStyle.Img_Blur;
+            saved.BackgroundSetting.BackgroundImagePath = "/tmp/beach.png";
+            saved.BackgroundSetting.IsMirror = true;
+            saved.SaveVOIPSetting();
+
+            var loaded = new VoipInfo { UserId = "4001" };
+            loaded.LoadVOIPSetting(VoipSettingType.UI);
+            Assert.Equal(PlanetKitAPI.BackgroundVirtualStyle.Img_Blur, loaded.BackgroundSetting.BackgroundType);
+            Assert.Equal("/tmp/beach.png", loaded.BackgroundSetting.BackgroundImagePath);
+            Assert.True(loaded.BackgroundSetting.IsMirror);
+            Assert.Equal(BackgroundSettingConfig.Type.BackgroundEffect, loaded.BackgroundSetting.SeletedType);
+
+            var other = new VoipInfo { UserId = "4002" };
+            other.LoadVOIPSetting(VoipSettingType.UI);
+            Assert.Equal(PlanetKitAPI.BackgroundVirtualStyle.BK_Default, other.BackgroundSetting.BackgroundType);
+            Assert.Equal(BackgroundSettingConfig.Type.None, other.BackgroundSetting.SeletedType);
+
+            // Paid only on a plan code the host sent that is not the free plan.
+            Assert.False(new VoipInfo().IsPaidUser());
+            Assert.False(new VoipInfo { DomainPlanCode = { "FREE" } }.IsPaidUser());
+            Assert.False(new VoipInfo { DomainPlanCode = { " " } }.IsPaidUser());
+            Assert.True(new VoipInfo { DomainPlanCode = { "STANDARD" } }.IsPaidUser());
+        }
+
+        [Fact]
+        public void DeviceManager_RemembersTheCameraTurnAndTellsTheHostOfAChoice()
+        {
+            TestIoc.Ensure();
+            Ioc.Default.GetService<VoipInfo>().SelectedCameraId = "standin-camera-0";
+            VoipLiteApp.Services.Voip.DeviceManager.Init();
+            var camera = VoipLiteApp.Services.Voip.DeviceManager.VideoDeviceManager().GetSelectCameraInfo();
+            Assert.Equal("standin-camera-0", camera.GetDeviceUid());
+
+            // Each turn is 90 degrees, kept per camera for the next session, and wraps at 360.
+            VoipLiteApp.Services.Voip.DeviceManager.ResetCameraRotation(ref camera);
+            Assert.True(VoipLiteApp.Services.Voip.DeviceManager.RotateCamera());
+            Assert.True(VoipLiteApp.Services.Voip.DeviceManager.RotateCamera());
+            Assert.Equal(180, VoipLiteApp.Models.StoreHelper.GetCameraDeviceInfo(ref camera).Rotation);
+            VoipLiteApp.Services.Voip.DeviceManager.RotateCamera();
+            VoipLiteApp.Services.Voip.DeviceManager.RotateCamera();
+            Assert.Equal(0, VoipLiteApp.Models.StoreHelper.GetCameraDeviceInfo(ref camera).Rotation);
+
+            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
+            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            var message = HostReceives(pipe, () => VoipLiteApp.Services.Voip.DeviceManager.NotifyCallSettingUpdate("Mic", "standin-mic-0"));
+            Assert.Equal("update_device", message.Action);
+            var device = JsonSerializer.Deserialize<DeviceInfo>(message.Data, new JsonSerializerOptions { IncludeFields = true });
+            Assert.Equal(("Mic", "standin-mic-0"), (device.DeviceType, device.DeviceId));
+        }
+
+        [Fact]
         public void ChatRoomInfo_ParsesChannelInfoAndKeepsStateOnBadInput()
         {
             var room = new ChatRoomInfo();
