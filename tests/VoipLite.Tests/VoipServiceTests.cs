@@ -67,5 +67,42 @@ namespace VoipLite.Tests
             Expect(VoipEventType.End + ":" + EStartFailReason.PLNK_START_FAIL_REASON_NONE);
             Expect("view:" + VoipViewMessage.MessageType.Disconnected + ":" + EDisconnectReason.PLNK_DISCONNECT_REASON_NORMAL);
         }
+
+        [Fact]
+        public void ScreenShare_StartAndStopDuringACall()
+        {
+            var voipInfo = Ioc.Default.GetService<VoipInfo>();
+            voipInfo.UserId = "1001";
+            voipInfo.PeerId = "2002";
+            // The share engine starts for the call's room, which the program knows from the channel info.
+            voipInfo.ChannelNo = 7001;
+            Ioc.Default.GetService<VoipLiteApp.Models.ChatRoom.ChatRoomManager>().InsertChatRoom(7001, new VoipLiteApp.Models.ChatRoom.ChatRoomInfo { ChannelNo = 7001 });
+            var codes = new ConcurrentQueue<WmeetAdapter.WmeetCallBackCodeAdt>();
+            try
+            {
+                Assert.True(VoipService.Instance.MakeCall(AudioOn()));
+                Expect("connected");
+                var share = VoipService.Instance.GetSShareModule();
+                share.WmeetCallBackEvent += (code, message) => codes.Enqueue(code);
+                var screen = Assert.Single(share.GetAllShareList());
+
+                share.StartShareScreen(screen, false, WmeetAdapter.SSQualityAdt.SSQualityHigh);
+                for (int i = 0; i < 100 && !codes.Contains(WmeetAdapter.WmeetCallBackCodeAdt.CALLBACK_CODE_SHARE_RESULT_SUCCESS); i++)
+                    Thread.Sleep(50);
+                Assert.Contains(WmeetAdapter.WmeetCallBackCodeAdt.CALLBACK_CODE_SHARE_RESULT_SUCCESS, codes);
+                Assert.True(share.IsSharing());
+                Assert.True(share.IsScreenShareMode());
+
+                share.StopShare();
+                for (int i = 0; i < 100 && share.IsSharing(); i++)
+                    Thread.Sleep(50);
+                Assert.False(share.IsSharing());
+            }
+            finally
+            {
+                VoipService.Instance.EndCall();
+            }
+            Expect(VoipEventType.End + ":" + EStartFailReason.PLNK_START_FAIL_REASON_NONE);
+        }
     }
 }
