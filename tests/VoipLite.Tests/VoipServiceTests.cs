@@ -69,6 +69,27 @@ namespace VoipLite.Tests
         }
 
         [Fact]
+        public void SingleCall_IncomingIsVerifiedThenAccepted()
+        {
+            var voipInfo = Ioc.Default.GetService<VoipInfo>();
+            voipInfo.UserId = "1001";
+            voipInfo.PeerId = "2002";
+            try
+            {
+                Assert.True(VoipService.Instance.VerifyCall(AudioOn(), "cc-param-from-host", "2002"));
+                Thread.Sleep(200); // the user answers a moment later
+                Assert.True(VoipService.Instance.AcceptCall(AudioOn()));
+                Expect("connected");
+                Assert.Equal(VoipStates.InProgress, VoipService.Instance.GetCallState());
+            }
+            finally
+            {
+                VoipService.Instance.EndCall();
+            }
+            Expect(VoipEventType.End + ":" + EStartFailReason.PLNK_START_FAIL_REASON_NONE);
+        }
+
+        [Fact]
         public void ScreenShare_StartAndStopDuringACall()
         {
             var voipInfo = Ioc.Default.GetService<VoipInfo>();
