@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Microsoft.Data.Sqlite;
 using VoipLiteUtilities;
 using VoipLiteUtilities.Models;
@@ -28,14 +29,23 @@ namespace DBAPI
 
         private static string DatabasePath => Path.Combine(Utilities.GetDataRootDir(), DatabaseParam.DEFAULT_DB_FILENAME);
 
+        /// <summary>The store files whose folder and tables this process has already made (the data folder follows the service type).</summary>
+        private static readonly ConcurrentDictionary<string, bool> s_preparedPaths = new();
+
         /// <summary>Opens the store, creating the file and its tables on first use.</summary>
         private static SqliteConnection Open()
         {
             string path = DatabasePath;
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            bool prepared = s_preparedPaths.ContainsKey(path);
+            if (!prepared)
+                Directory.CreateDirectory(Path.GetDirectoryName(path));
             var connection = new SqliteConnection(new SqliteConnectionStringBuilder { DataSource = path }.ToString());
             connection.Open();
-            Execute(connection, Schema);
+            if (!prepared)
+            {
+                Execute(connection, Schema);
+                s_preparedPaths[path] = true;
+            }
             return connection;
         }
 

@@ -1,5 +1,6 @@
 using DBAPI;
 using PlanetKitAPI;
+using VoipLiteUtilities.Models;
 
 namespace VoipLiteApp.Models
 {
@@ -12,14 +13,12 @@ namespace VoipLiteApp.Models
     /// <summary>Per-camera settings kept in the local store, by the camera's device id.</summary>
     public static class StoreHelper
     {
-        private const long CommonMetaUser = 0;
-
         private static string Key(CameraInfo camera) => "camera_rotation/" + (camera?.GetDeviceUid() ?? "");
 
         /// <summary>The camera's saved rotation; 0 for a camera never rotated (or none).</summary>
         public static CameraDeviceInfo GetCameraDeviceInfo(ref CameraInfo camera)
         {
-            int.TryParse(StoreHelperAdapter.GetUserMeta(CommonMetaUser, Key(camera)), out int rotation);
+            int.TryParse(StoreHelperAdapter.GetUserMeta(VoipInfo.CommonMetaUser, Key(camera)), out int rotation);
             return new CameraDeviceInfo { Rotation = rotation };
         }
 
@@ -27,7 +26,7 @@ namespace VoipLiteApp.Models
         {
             if (camera == null)
                 return;
-            StoreHelperAdapter.SetUserMeta(CommonMetaUser, Key(camera), rotation.ToString());
+            VoipInfo.SetMeta(Key(camera), rotation.ToString());
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Text.Json;
 using DBAPI;
 using PlanetKitAPI;
 using VoipLiteApp.Models;
@@ -87,7 +86,7 @@ namespace VoipLiteUtilities.Models
         }
 
         /// <summary>The meta values of no particular user are kept under user number 0.</summary>
-        private const long CommonMetaUser = 0;
+        internal const long CommonMetaUser = 0;
 
         // Session and user
         public string UserId { get; set; } = "";
