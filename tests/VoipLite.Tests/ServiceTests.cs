@@ -16,6 +16,14 @@ namespace VoipLite.Tests
     /// <summary>The program's models and services, joined through its own Ioc registration.</summary>
     public class ServiceTests
     {
+        /// <summary>Points the program's pipe to the host at a new pipe of this machine and gives its name.</summary>
+        internal static string ConnectProgramToTestHost()
+        {
+            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
+            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            return pipe;
+        }
+
         /// <summary>Plays the host: takes one framed message from the program on a pipe of this machine.</summary>
         internal static VoipMessage HostReceives(string pipeName, Action send)
         {
@@ -31,8 +39,7 @@ namespace VoipLite.Tests
         public void MeetingStateManager_TellsTheHostEachState()
         {
             TestIoc.Ensure();
-            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
-            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            string pipe = ConnectProgramToTestHost();
             var voipInfo = Ioc.Default.GetService<VoipInfo>();
             voipInfo.ChannelId = "777";
             voipInfo.IsVideo = true;
@@ -97,8 +104,7 @@ namespace VoipLite.Tests
             VoipLiteApp.Services.Voip.DeviceManager.RotateCamera();
             Assert.Equal(0, VoipLiteApp.Models.StoreHelper.GetCameraDeviceInfo(ref camera).Rotation);
 
-            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
-            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            string pipe = ConnectProgramToTestHost();
             var message = HostReceives(pipe, () => VoipLiteApp.Services.Voip.DeviceManager.NotifyCallSettingUpdate("Mic", "standin-mic-0"));
             Assert.Equal("update_device", message.Action);
             var device = JsonSerializer.Deserialize<DeviceInfo>(message.Data, new JsonSerializerOptions { IncludeFields = true });

@@ -46,9 +46,7 @@ namespace VoipLite.Tests
                 : line.Contains("/denied") ? (200, Encoding.UTF8.GetBytes("{\"code\":\"unauthorized\"}"))
                 : (200, Encoding.UTF8.GetBytes("{\"result\":\"ok\"}")));
             TestIoc.Ensure();
-            var saved = HttpRequest.ProxyInfomation;
-            HttpRequest.ProxyInfomation = new ProxyInfo { ProxyServer = server.Url, ProxyType = ProxyInfo.ProxyTypeEnum.HTTP };
-            try
+            using (server.AsProgramProxy())
             {
                 string Send(string path, HttpHead.VerbTypes verb, out HttpHead.RequestStatus? status)
                 {
@@ -74,10 +72,6 @@ namespace VoipLite.Tests
                 Assert.Contains(server.RequestLines, l => l.StartsWith("GET http://api.voiplite.test/get"));
                 Assert.Contains(server.RequestLines, l => l.StartsWith("POST http://api.voiplite.test/post") && l.Contains("\"k\":\"v\""));
             }
-            finally
-            {
-                HttpRequest.ProxyInfomation = saved;
-            }
         }
 
         [Fact]
@@ -85,8 +79,7 @@ namespace VoipLite.Tests
         {
             var payload = Enumerable.Range(0, 100).Select(i => (byte)i).ToArray();
             using var server = new LocalHttp(_ => (200, payload));
-            var saved = HttpRequest.ProxyInfomation;
-            HttpRequest.ProxyInfomation = new ProxyInfo { ProxyServer = server.Url };
+            using var proxy = server.AsProgramProxy();
             string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bin");
             try
             {
@@ -101,7 +94,6 @@ namespace VoipLite.Tests
             }
             finally
             {
-                HttpRequest.ProxyInfomation = saved;
                 File.Delete(path);
             }
         }

@@ -20,8 +20,7 @@ namespace VoipLite.Tests
         public void InviteViewModel_SendsTheSelectedMembersToTheHost()
         {
             TestIoc.Ensure();
-            string pipe = "OneAppHost_test_" + Guid.NewGuid().ToString("N");
-            Ioc.Default.GetService<NamedPipeClient>().Connect(pipe);
+            string pipe = ServiceTests.ConnectProgramToTestHost();
             var voipInfo = Ioc.Default.GetService<VoipInfo>();
             voipInfo.ChannelNo = 901;
             var room = new ChatRoomInfo { ChannelNo = 901 };
