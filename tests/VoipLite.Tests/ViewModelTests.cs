@@ -37,12 +37,16 @@ namespace VoipLite.Tests
                 invite.ProfileUserVMDict[2002].IsSelected = true;
                 Assert.True(invite.IsSendInviteEnable);
 
+                // In a video meeting the invite tells the host mode "v".
+                voipInfo.IsVideo = true;
+                ServiceTests.HostReceives(pipe, Ioc.Default.GetService<VoipLiteApp.Services.MeetingStateManager>().JoiningConference);
                 var message = ServiceTests.HostReceives(pipe, invite.SendInvite);
                 Assert.Equal("send_group_call_message", message.Action);
                 var data = JsonDocument.Parse(message.Data).RootElement;
                 Assert.Equal(901, data.GetProperty("ChannelId").GetInt64());
                 var extra = JsonDocument.Parse(data.GetProperty("ExtraJson").GetString()).RootElement;
                 Assert.Equal("invite", extra.GetProperty("Type").GetString());
+                Assert.Equal("v", extra.GetProperty("Mode").GetString());
                 var user = Assert.Single(extra.GetProperty("UserInfoList").EnumerateArray());
                 Assert.Equal(2002, user.GetProperty("UserNo").GetInt64());
             }

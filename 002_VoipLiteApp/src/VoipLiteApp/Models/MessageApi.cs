@@ -12,14 +12,14 @@ namespace VoipLiteUtilities.Models
         public static string GetMeetingLinkApi => ServerConfig.ApiServer + "/voip/getMeetingLink";
         public static string ListByIdApi => ServerConfig.ContactServer + "/listById";
         public static string MyContactInfoApi => ServerConfig.ContactServer + "/getMyContactInfo";
-        public static string DownloadUserPhotoApi => ServerConfig.ContactPhotoServer + "/photo/download";
+        public static string DownloadUserPhotoApi => ServerConfig.ContactPhotoServer + "/download";
         public static string StickerCategoryInfoAPIv7 => ServerConfig.StickerServer + "/v7/sticker/categories";
 
         public static string ClovaNoteRecordPermissionApi(string domainId, string userId) =>
-            $"{ServerConfig.CommonServer}/clovanote/domains/{Uri.EscapeDataString(domainId ?? "")}/users/{Uri.EscapeDataString(userId ?? "")}/permission";
+            $"{ServerConfig.ClovaNoteServer}/domains/{Uri.EscapeDataString(domainId ?? "")}/users/{Uri.EscapeDataString(userId ?? "")}/permission";
 
         public static string ClovaNoteRecordRequestApi(string domainId, string userId) =>
-            $"{ServerConfig.CommonServer}/clovanote/domains/{Uri.EscapeDataString(domainId ?? "")}/users/{Uri.EscapeDataString(userId ?? "")}/record";
+            $"{ServerConfig.ClovaNoteServer}/domains/{Uri.EscapeDataString(domainId ?? "")}/users/{Uri.EscapeDataString(userId ?? "")}/record";
     }
 
     /// <summary>The program's UI language: one of the LangMessage* names of Utilities.ConvertLanguageString.</summary>

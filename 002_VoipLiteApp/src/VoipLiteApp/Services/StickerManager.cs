@@ -91,7 +91,7 @@ namespace VoipLiteApp.Services
                         UpdateProxiesMetaData(value);
 
                         // The loop starts at 1, which skips the value 0 of StickerPackageType, and
-                        // stops before Total_Package_Size.
+                        // stops before End_Package.
                         for (int i = 1; i < (int)StickerPackageType.End_Package; i++)
                         {
                             UpdateStickerCategoryMetaData(value, (StickerPackageType)i);
@@ -530,7 +530,7 @@ namespace VoipLiteApp.Services
 
         public string GetStickerPhotoPath(Sticker sticker)
         {
-            // Values at or past Total_Package_Size would index past the extension and type-name
+            // Values at or past End_Package would index past the extension and type-name
             // tables.
             if (sticker.PackageType >= StickerPackageType.End_Package) { return ""; }
 

@@ -181,7 +181,7 @@ namespace VoipLiteApp.ViewModels
             var mode = "";
             if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.PLNK_MEDIA_TYPE_AUDIO)
                 mode = "a";
-            else if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.PLNK_MEDIA_TYPE_AUDIOVIDEO)
+            else if (this._meetingStateMgr.MediaType == PlanetKitAPI.EMediaType.PLNK_MEDIA_TYPE_VIDEO)
                 mode = "v";
             if (this._meetingStateMgr.IsSharing)
                 mode += "s";

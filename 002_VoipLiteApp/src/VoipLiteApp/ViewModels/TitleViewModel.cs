@@ -329,7 +329,7 @@ public class TitleViewModel : MediaManagerBase
     {
         _dispatcherQueue.RunOnUIThread(() =>
         {
-            // View types ordered at or after SShareCallEdit count as shares, so the sharer is
+            // View types ordered at or after ScreenShare count as shares, so the sharer is
             // recorded even when the tile already exists and the add is skipped.
             if (viewType >= VideoViewType.ScreenShare)
             {

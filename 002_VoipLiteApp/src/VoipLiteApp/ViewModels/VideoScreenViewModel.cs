@@ -193,8 +193,8 @@ namespace VoipLiteApp.ViewModels
         {
             get {
                 int screen_type = 3;
-                // Relies on the enum order: every view type at or after Speaker counts as the
-                // speaker group.
+                // Relies on the enum order: every view type at or after ScreenShare counts as the
+                // share group.
                 if(this.ViewType >= VideoViewType.ScreenShare)
                 {
                     screen_type = 0;

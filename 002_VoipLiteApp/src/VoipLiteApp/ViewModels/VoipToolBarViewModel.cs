@@ -365,8 +365,6 @@ namespace VoipLiteApp.ViewModels
                 // Raising the change notification without changing the value resyncs a
                 // two-way-bound toggle button to the unchanged IsVideoOn.
                 OnPropertyChanged(nameof(IsVideoOn));
-                // The bool chooses between rejoining the audio conference and the video
-                // conference.
                 MessageManager.SendOnCurrentThread(new VoipEventMessage(VoipEventType.SwitchToVideoCall));
             }
         }

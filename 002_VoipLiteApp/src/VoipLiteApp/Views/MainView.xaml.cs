@@ -217,6 +217,7 @@ namespace VoipLiteApp.Views
             _handleMessageActions.Add(MainViewActionType.ReceivePlanetKitVideoSingleCallDisconnected, ReceiveSingleCallEvent);
             _handleMessageActions.Add(MainViewActionType.JoinInvalidRoom, ReceiveJoinRoomEvent);
             _handleMessageActions.Add(MainViewActionType.ReceiveVideoSingleCallError, ReceiveSingleCallEvent);
+            _handleMessageActions.Add(MainViewActionType.ReceiveAudioSingleCallError, ReceiveSingleCallEvent);
             _handleMessageActions.Add(MainViewActionType.ReceiveNetworkWorking, ReceiveNetworkStatusEvent);
             _handleMessageActions.Add(MainViewActionType.ReceiveNetworkError, ReceiveNetworkStatusEvent);
             _handleMessageActions.Add(MainViewActionType.HangUpAllVoip, HangUpAllVoip);

@@ -15,8 +15,6 @@ public class WindowMessageHandler : MessageBase
         Close,
         Delete,
         Other,
-        Toggle,
-        Active,
     }
 }
 

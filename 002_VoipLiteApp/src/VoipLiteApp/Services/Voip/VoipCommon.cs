@@ -116,6 +116,7 @@ public abstract class VoipCommon : IVoipCommon
                 copyFmt = copyFmt.Replace("%s", voipInfo.MeetingUrl);
             }
             dataPackage.SetText(copyFmt);
+            voipInfo.CurrentCallInfo = copyFmt;
             if (clipboard)
             {
                 Clipboard.SetContent(dataPackage);

@@ -354,7 +354,7 @@ namespace VoipLiteApp.Views.Main.Conference
             string contentText = ResourceManager.GetValueByUid("v2_group_call_all_end_alert_title");
 
             // Guests get no extra selection box, so for them EndAllParticipant is ignored below
-            // and the meeting always ends with EndMeetingForAll.
+            // and the meeting always ends with CloseVoipView.
             DialogBox.Style style = _voipInfo.IsGuestLogin ? DialogBox.Style.ConfirmAndCancel : DialogBox.Style.WarningEndMeeting;
 
             var dialog = new DialogBox(this, style, contentText, SSMediaViewUtils.IsShareHostMediaView(), false, true);
@@ -363,7 +363,7 @@ namespace VoipLiteApp.Views.Main.Conference
             if (dialog.Result == DialogResult.Confirm)
             {
                 // The kick-all type is sent only for a logged-in user who ticked the selection;
-                // otherwise the meeting simply ends for all.
+                // otherwise the view simply closes (CloseVoipView).
                 MessageManager.Send(new VoipViewMessage(!_voipInfo.IsGuestLogin && dialog.EndAllParticipant ? VoipViewMessage.MessageType.SendEndMeetingAllParticipant : VoipViewMessage.MessageType.CloseVoipView));                
             }
         }
@@ -505,7 +505,7 @@ namespace VoipLiteApp.Views.Main.Conference
         private void HandleVoipMonitorViewMessage(object recipient, VoipMonitorViewHandler message)
         {
             _dispatcherQueue.RunOnUIThread(() => {
-                if (message.Type == WindowMessage.Toggle)
+                if (message.Type == WindowMessage.Open)
                 {
                     _windowMng.ActiveWindow<VoipMonitorView>();
 
@@ -530,7 +530,7 @@ namespace VoipLiteApp.Views.Main.Conference
             {
                 switch (message.Type)
                 {
-                    case WindowMessage.Toggle:
+                    case WindowMessage.Open:
                         // Sizing and filling happen only when the toggle opened the window; a
                         // toggle that closed it does nothing more.
                         if (_windowMng.ToggleWindow<InviteView>() == true)
@@ -541,6 +541,7 @@ namespace VoipLiteApp.Views.Main.Conference
                             window.SetCursor(WindowManager.WindowCursorType.SizeWestEast);
 
                             window.SetContentVisibility((Visibility)InviteViewContentVisibilityConverter.Convert(message.SS, null, null, null));
+                            viewModel.CopyMeetingInfo(false);
                             window.SetVoipIdAndPasscode(viewModel.voipInfo.CurrentCallInfo);
 
                             window.SetShareInfo(_voipInfo.CurrentCallInfo, SSMediaViewUtils.IsShareHostMediaView());
@@ -557,15 +558,6 @@ namespace VoipLiteApp.Views.Main.Conference
                             }
                         }
 
-                        break;
-
-                    case WindowMessage.Active:
-                        // On activation, the full-screen placement is applied again only while
-                        // this window is full screen.
-                        if (_windowMng.ActiveWindow<InviteView>() != null && __isFullScreen == true)
-                        {
-                            SetInvitePDFWindow();
-                        }
                         break;
 
                     case WindowMessage.Close:
@@ -710,7 +702,7 @@ namespace VoipLiteApp.Views.Main.Conference
         private void HandleSetInterpreterViewMessage(object recipient, SetInterpreterViewHandler message)
         {
             _dispatcherQueue.RunOnUIThread(() => {
-                if (message.Type == WindowMessageHandler.WindowMessage.Toggle)
+                if (message.Type == WindowMessageHandler.WindowMessage.Open)
                 {
                     // While sharing, this window is centered; otherwise it opens at this window's
                     // position.
@@ -734,7 +726,7 @@ namespace VoipLiteApp.Views.Main.Conference
 
         private void HandleInterpreterListViewMessage(object recipient, InterpreterListViewHandler message)
         {
-            if (message.Type == WindowMessageHandler.WindowMessage.Toggle)
+            if (message.Type == WindowMessageHandler.WindowMessage.Open)
             {
                 _dispatcherQueue.RunOnUIThread(() =>
                 {

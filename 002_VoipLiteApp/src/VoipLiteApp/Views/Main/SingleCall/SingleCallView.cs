@@ -281,7 +281,7 @@ namespace VoipLiteApp.Views.Main.SingleCall
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
-                if (WindowMessageHandler.WindowMessage.Active == message.Type)
+                if (WindowMessageHandler.WindowMessage.Open == message.Type)
                 {
                     _windowMng.ActiveWindow<VoipMonitorView>();
                     // In host mode the monitor is centered on the screen; otherwise it opens at
