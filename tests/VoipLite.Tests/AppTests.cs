@@ -62,12 +62,42 @@ namespace VoipLite.Tests
             Assert.Equal("u1", config.UserInfo.UserNo);
         }
 
-        private static IEnumerable<string> StringKeysTheCodeAsksFor()
+        [Fact]
+        public void EveryCImageHasASourceThatTheBuildShips()
+        {
+            // CImage reads its Source path when it loads, relative to the program's folder.
+            string code = string.Concat(Directory.EnumerateFiles(ProgramSources(), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
+            var images = Directory.EnumerateFiles(ProgramSources(), "*.xaml", SearchOption.AllDirectories)
+                .SelectMany(f => Regex.Matches(File.ReadAllText(f), @"<\w+:CImage\b[^>]*>").Select(m => Path.GetFileName(f) + ": " + m.Value)).ToList();
+            Assert.True(images.Count > 30);
+            foreach (var image in images)
+            {
+                var source = Regex.Match(image, @"\sSource=""([^""]*)""");
+                if (!source.Success)
+                {
+                    string name = Regex.Match(image, @"x:Name=""(\w+)""").Groups[1].Value;
+                    Assert.True(name != "" && code.Contains(name + ".Source ="), image);
+                }
+                else if (!source.Groups[1].Value.StartsWith("{"))
+                {
+                    string path = source.Groups[1].Value.TrimStart('/');
+                    // An image_%d_dpi path is read from the folder of the nearest DPI shipped.
+                    Assert.True(Enumerable.Range(1, 960).Any(dpi => File.Exists(Path.Combine(AppContext.BaseDirectory, path.Replace("%d", dpi.ToString())))), image);
+                }
+            }
+        }
+
+        private static string ProgramSources()
         {
             var root = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(root.FullName, "VoipLite.sln")))
                 root = root.Parent;
-            var files = Directory.EnumerateFiles(Path.Combine(root.FullName, "002_VoipLiteApp", "src"), "*.*", SearchOption.AllDirectories)
+            return Path.Combine(root.FullName, "002_VoipLiteApp", "src");
+        }
+
+        private static IEnumerable<string> StringKeysTheCodeAsksFor()
+        {
+            var files = Directory.EnumerateFiles(ProgramSources(), "*.*", SearchOption.AllDirectories)
                 .Where(f => f.EndsWith(".cs") || f.EndsWith(".xaml"));
             var keys = files.SelectMany(f => Regex.Matches(File.ReadAllText(f), @"GetValueByUid\(\s*['""]([A-Za-z0-9_]+)['""]\s*\)").Select(m => m.Groups[1].Value))
                 .Distinct().ToList();
