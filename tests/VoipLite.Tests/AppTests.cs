@@ -31,7 +31,15 @@ namespace VoipLite.Tests
                 Assert.NotNull(Ioc.Default.GetService(type));
             // MainViewModel's constructor starts Windows' network-list COM server, which Linux lacks.
             Assert.True(Ioc.Default.GetService<IServiceProviderIsService>().IsService(typeof(MainViewModel)));
-            Assert.NotNull(Ioc.Default.GetService<BackgroundSettingViewModel>());
+            // BackgroundSettingViewModel asks the CDN for the background list when it is made; a server of
+            // this machine answers, and the request is waited for so that it does not outlive the test.
+            using var cdn = LocalHttp.Json("{}");
+            using (cdn.AsProgramProxy())
+            {
+                Assert.NotNull(Ioc.Default.GetService<BackgroundSettingViewModel>());
+                for (int i = 0; i < 100 && cdn.RequestLines.Count == 0; i++)
+                    Thread.Sleep(50);
+            }
         }
 
         [Fact]

@@ -35,6 +35,21 @@ namespace VoipLite.Tests
             return JsonSerializer.Deserialize<VoipMessage>(Utilities.DecryptLogStr(received.ToArray()));
         }
 
+        /// <summary>
+        /// Inserts a chat room as the program does: the member request that follows goes to a server
+        /// of this machine and is waited for, so that it does not outlive the test.
+        /// </summary>
+        internal static void InsertChatRoom(ChatRoomInfo room)
+        {
+            using var server = LocalHttp.Json("{}");
+            using (server.AsProgramProxy())
+            {
+                Ioc.Default.GetService<ChatRoomManager>().InsertChatRoom(room.ChannelNo, room);
+                for (int i = 0; i < 100 && server.RequestLines.Count == 0; i++)
+                    Thread.Sleep(50);
+            }
+        }
+
         [Fact]
         public void MeetingStateManager_TellsTheHostEachState()
         {
@@ -182,7 +197,9 @@ namespace VoipLite.Tests
             using (server.AsProgramProxy())
             {
                 Ioc.Default.GetService<VoipInfo>().UserId = "1001";
-                DBAPI.StoreHelperAdapter.RemoveStickerPackage("100", (int)VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package);
+                // The DB file outlives the run, and a detail request still open when a run ends may be stored by then.
+                foreach (string id in new[] { "100", "200" })
+                    DBAPI.StoreHelperAdapter.RemoveStickerPackage(id, (int)VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package);
                 var stickers = Ioc.Default.GetService<StickerManager>();
                 stickers.SetDataPath(Directory.CreateTempSubdirectory().FullName);
                 stickers.Init();
@@ -203,6 +220,12 @@ namespace VoipLite.Tests
                 var category = Assert.Single(later.GetAllStickerCategory(555, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
                 Assert.Equal("100", category.Id);
                 Assert.Empty(later.GetAllStickerCategory(556, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
+
+                // The later start's catalogue and detail requests and the room's member request run on; they end here,
+                // not after the proxy is gone.
+                int Requests(string path) { lock (server.RequestLines) return server.RequestLines.Count(l => l.Contains(path)); }
+                for (int i = 0; i < 100 && (Requests("/200/PC/productInfo.meta") < 2 || Requests("/getChannelMembers") < 1); i++)
+                    Thread.Sleep(100);
             }
         }
 

@@ -26,7 +26,7 @@ namespace VoipLite.Tests
             var room = new ChatRoomInfo { ChannelNo = 901 };
             room.ProfileMembersDict[2002] = new ProfileUserInfo { UserNo = 2002, Name = "Lee", IsJoin = true };
             room.ProfileMembersDict[2003] = new ProfileUserInfo { UserNo = 2003, Name = "Park", IsJoin = false };
-            Ioc.Default.GetService<ChatRoomManager>().InsertChatRoom(901, room);
+            ServiceTests.InsertChatRoom(room);
 
             var invite = new InviteViewModel();
             try

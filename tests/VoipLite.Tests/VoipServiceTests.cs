@@ -97,7 +97,7 @@ namespace VoipLite.Tests
             voipInfo.PeerId = "2002";
             // The share engine starts for the call's room, which the program knows from the channel info.
             voipInfo.ChannelNo = 7001;
-            Ioc.Default.GetService<VoipLiteApp.Models.ChatRoom.ChatRoomManager>().InsertChatRoom(7001, new VoipLiteApp.Models.ChatRoom.ChatRoomInfo { ChannelNo = 7001 });
+            ServiceTests.InsertChatRoom(new VoipLiteApp.Models.ChatRoom.ChatRoomInfo { ChannelNo = 7001 });
             var codes = new ConcurrentQueue<WmeetAdapter.WmeetCallBackCodeAdt>();
             try
             {
