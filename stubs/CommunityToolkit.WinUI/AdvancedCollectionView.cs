@@ -4,7 +4,6 @@
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Reflection;
 using Windows.Foundation.Collections;
 
@@ -13,42 +12,35 @@ namespace CommunityToolkit.WinUI.UI
     public enum SortDirection
     {
         Ascending,
-        Descending,
     }
 
-    /// <summary>Sorts by the named property of the items, in the given direction.</summary>
+    /// <summary>Sorts by the named property of the items, ascending: the one direction the program asks for.</summary>
     public class SortDescription
     {
         public SortDescription(string propertyName, SortDirection direction)
         {
             PropertyName = propertyName;
-            Direction = direction;
         }
 
         public string PropertyName { get; }
-        public SortDirection Direction { get; }
     }
 
     /// <summary>
     /// A view of the source list sorted by SortDescriptions. It follows the source's collection
-    /// changes and, with live shaping, the sort properties of its items, and reports each change
-    /// of the view as a vector change (insert, remove, or reset).
+    /// changes and reports each change of the view as a vector change (insert, remove, or reset);
+    /// a change of an item's sort property shows after RefreshSorting (no caller turns live shaping on).
     /// </summary>
     public class AdvancedCollectionView : IObservableVector<object>, INotifyCollectionChanged
     {
         private readonly IList _source;
-        private readonly bool _isLiveShaping;
         private readonly List<object> _view = new List<object>();
 
         public AdvancedCollectionView(IList source, bool isLiveShaping = false)
         {
             _source = source;
-            _isLiveShaping = isLiveShaping;
             SortDescriptions.CollectionChanged += (s, e) => RefreshSorting();
             if (source is INotifyCollectionChanged observable)
                 observable.CollectionChanged += OnSourceChanged;
-            foreach (object item in _source)
-                Track(item, true);
             Rebuild();
         }
 
@@ -83,7 +75,7 @@ namespace CommunityToolkit.WinUI.UI
         public void RemoveAt(int index) => Remove(_view[index]);
         public void Clear() => _source.Clear();
 
-        /// <summary>Sorts the view again, e.g. after a sort property changed without live shaping.</summary>
+        /// <summary>Sorts the view again, e.g. after a sort property changed.</summary>
         public void RefreshSorting() => Rebuild();
 
         private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -95,7 +87,6 @@ namespace CommunityToolkit.WinUI.UI
             }
             foreach (object item in e.OldItems ?? Array.Empty<object>())
             {
-                Track(item, false);
                 int index = _view.IndexOf(item);
                 if (index >= 0)
                 {
@@ -104,10 +95,7 @@ namespace CommunityToolkit.WinUI.UI
                 }
             }
             foreach (object item in e.NewItems ?? Array.Empty<object>())
-            {
-                Track(item, true);
                 InsertSorted(item);
-            }
         }
 
         private void InsertSorted(object item)
@@ -117,27 +105,6 @@ namespace CommunityToolkit.WinUI.UI
                 index++;
             _view.Insert(index, item);
             Raise(CollectionChange.ItemInserted, index, NotifyCollectionChangedAction.Add, item);
-        }
-
-        private void Track(object item, bool track)
-        {
-            if (!_isLiveShaping || item is not INotifyPropertyChanged notify)
-                return;
-            notify.PropertyChanged -= OnItemPropertyChanged;
-            if (track)
-                notify.PropertyChanged += OnItemPropertyChanged;
-        }
-
-        private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (!SortDescriptions.Any(d => d.PropertyName == e.PropertyName))
-                return;
-            int index = _view.IndexOf(sender);
-            if (index < 0)
-                return;
-            _view.RemoveAt(index);
-            Raise(CollectionChange.ItemRemoved, index, NotifyCollectionChangedAction.Remove, sender);
-            InsertSorted(sender);
         }
 
         private void Rebuild()
@@ -157,7 +124,7 @@ namespace CommunityToolkit.WinUI.UI
             {
                 int result = Comparer.Default.Compare(Value(x, description.PropertyName), Value(y, description.PropertyName));
                 if (result != 0)
-                    return description.Direction == SortDirection.Ascending ? result : -result;
+                    return result;
             }
             return 0;
         }

@@ -10,14 +10,8 @@ namespace CommunityToolkit.WinUI.UI.Controls
     {
         public static readonly DependencyProperty RowsProperty = Register(nameof(Rows), typeof(int), 0);
         public static readonly DependencyProperty ColumnsProperty = Register(nameof(Columns), typeof(int), 0);
-        public static readonly DependencyProperty FirstColumnProperty = Register(nameof(FirstColumn), typeof(int), 0);
-        public static readonly DependencyProperty OrientationProperty = Register(nameof(Orientation), typeof(Orientation), Orientation.Horizontal);
         public static readonly DependencyProperty ColumnSpacingProperty = Register(nameof(ColumnSpacing), typeof(double), 0.0);
         public static readonly DependencyProperty RowSpacingProperty = Register(nameof(RowSpacing), typeof(double), 0.0);
-
-        /// <summary>Whether a child was placed by the panel (true) or by its own Grid.Row/Column (false).</summary>
-        public static readonly DependencyProperty AutoLayoutProperty = DependencyProperty.RegisterAttached(
-            "AutoLayout", typeof(bool?), typeof(UniformGrid), new PropertyMetadata(null));
 
         private static DependencyProperty Register(string name, Type type, object defaultValue)
         {
@@ -27,24 +21,18 @@ namespace CommunityToolkit.WinUI.UI.Controls
 
         public int Rows { get => (int)GetValue(RowsProperty); set => SetValue(RowsProperty, value); }
         public int Columns { get => (int)GetValue(ColumnsProperty); set => SetValue(ColumnsProperty, value); }
-        public int FirstColumn { get => (int)GetValue(FirstColumnProperty); set => SetValue(FirstColumnProperty, value); }
-        public Orientation Orientation { get => (Orientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
         public double ColumnSpacing { get => (double)GetValue(ColumnSpacingProperty); set => SetValue(ColumnSpacingProperty, value); }
         public double RowSpacing { get => (double)GetValue(RowSpacingProperty); set => SetValue(RowSpacingProperty, value); }
 
-        public static bool? GetAutoLayout(DependencyObject element) => (bool?)element.GetValue(AutoLayoutProperty);
-        public static void SetAutoLayout(DependencyObject element, bool? value) => element.SetValue(AutoLayoutProperty, value);
-
         /// <summary>
         /// Rows and columns as set, or else the smallest square-ish grid that holds the visible
-        /// children after the first-row offset.
+        /// children.
         /// </summary>
         private (int rows, int columns) Dimensions(int count)
         {
-            int first = Math.Max(0, FirstColumn);
-            int columns = Columns > 0 ? Columns : Rows > 0 ? (int)Math.Ceiling((count + first) / (double)Rows) : (int)Math.Ceiling(Math.Sqrt(count + first));
+            int columns = Columns > 0 ? Columns : Rows > 0 ? (int)Math.Ceiling(count / (double)Rows) : (int)Math.Ceiling(Math.Sqrt(count));
             columns = Math.Max(1, columns);
-            int rows = Rows > 0 ? Rows : Math.Max(1, (int)Math.Ceiling((count + first) / (double)columns));
+            int rows = Rows > 0 ? Rows : Math.Max(1, (int)Math.Ceiling(count / (double)columns));
             return (rows, columns);
         }
 
@@ -77,13 +65,12 @@ namespace CommunityToolkit.WinUI.UI.Controls
             List<UIElement> children = Visible();
             var (rows, columns) = Dimensions(children.Count);
             Size cell = Cell(finalSize, rows, columns);
-            int position = Math.Max(0, FirstColumn);
+            int position = 0;
             foreach (UIElement child in children)
             {
-                int row = Orientation == Orientation.Horizontal ? position / columns : position % rows;
-                int column = Orientation == Orientation.Horizontal ? position % columns : position / rows;
+                int row = position / columns;
+                int column = position % columns;
                 child.Arrange(new Rect(column * (cell.Width + ColumnSpacing), row * (cell.Height + RowSpacing), cell.Width, cell.Height));
-                SetAutoLayout(child, true);
                 position++;
             }
             return finalSize;

@@ -10,13 +10,11 @@ namespace Microsoft.Graphics.Canvas
     public enum CanvasAlphaMode
     {
         Premultiplied,
-        Straight,
         Ignore,
     }
 
     public enum CanvasImageInterpolation
     {
-        NearestNeighbor,
         Linear,
     }
 
@@ -28,15 +26,11 @@ namespace Microsoft.Graphics.Canvas
         Rotate270,
     }
 
-    public sealed class CanvasDevice : IDisposable
+    public sealed class CanvasDevice
     {
         private static readonly CanvasDevice s_shared = new CanvasDevice();
 
         public static CanvasDevice GetSharedDevice() => s_shared;
-
-        public void Dispose()
-        {
-        }
     }
 
     public sealed class CanvasSwapChain : IDisposable

@@ -138,22 +138,17 @@ namespace Microsoft.Xaml.Interactions.Core
 {
     using Microsoft.Xaml.Interactivity;
 
-    /// <summary>Runs its actions when the named event of the source (or the associated element) is raised.</summary>
+    /// <summary>Runs its actions when the named event of the associated element is raised.</summary>
     public sealed class EventTriggerBehavior : Trigger
     {
         public static readonly DependencyProperty EventNameProperty = DependencyProperty.Register(
             nameof(EventName), typeof(string), typeof(EventTriggerBehavior), new PropertyMetadata("Loaded", (d, e) => ((EventTriggerBehavior)d).Resubscribe()));
-
-        public static readonly DependencyProperty SourceObjectProperty = DependencyProperty.Register(
-            nameof(SourceObject), typeof(object), typeof(EventTriggerBehavior), new PropertyMetadata(null, (d, e) => ((EventTriggerBehavior)d).Resubscribe()));
 
         private object _source;
         private EventInfo _event;
         private Delegate _handler;
 
         public string EventName { get => (string)GetValue(EventNameProperty); set => SetValue(EventNameProperty, value); }
-
-        public object SourceObject { get => GetValue(SourceObjectProperty); set => SetValue(SourceObjectProperty, value); }
 
         protected override void OnAttached() => Resubscribe();
 
@@ -162,7 +157,7 @@ namespace Microsoft.Xaml.Interactions.Core
         private void Resubscribe()
         {
             Unsubscribe();
-            _source = SourceObject ?? AssociatedObject;
+            _source = AssociatedObject;
             if (_source == null || string.IsNullOrEmpty(EventName))
                 return;
             _event = _source.GetType().GetEvent(EventName)
@@ -223,14 +218,9 @@ namespace Microsoft.Xaml.Interactions.Core
     public enum ComparisonConditionType
     {
         Equal,
-        NotEqual,
-        LessThan,
-        LessThanOrEqual,
-        GreaterThan,
-        GreaterThanOrEqual,
     }
 
-    /// <summary>Runs its actions when the bound value compares to Value as the condition says.</summary>
+    /// <summary>Runs its actions when the bound value equals Value (the one condition the program uses).</summary>
     public sealed class DataTriggerBehavior : Trigger
     {
         public static readonly DependencyProperty BindingProperty = DependencyProperty.Register(
@@ -254,33 +244,16 @@ namespace Microsoft.Xaml.Interactions.Core
 
         private void Evaluate()
         {
-            if (AssociatedObject != null && Compare(Binding, ComparisonCondition, Value))
+            if (AssociatedObject != null && AreEqual(Binding, Value))
                 Invoke(null);
         }
 
-        internal static bool Compare(object left, ComparisonConditionType condition, object right)
+        /// <summary>A XAML Value ("1") is converted to the bound value's type before they are compared.</summary>
+        private static bool AreEqual(object left, object right)
         {
-            int order;
-            if (left is IComparable comparable && left != null && right != null)
-            {
-                object converted = right.GetType() == left.GetType() ? right : XamlBindingHelper.ConvertValue(left.GetType(), right);
-                order = comparable.CompareTo(converted);
-            }
-            else
-            {
-                order = Equals(left?.ToString(), right?.ToString()) ? 0 : 1;
-                if (condition != ComparisonConditionType.Equal && condition != ComparisonConditionType.NotEqual)
-                    return false;
-            }
-            return condition switch
-            {
-                ComparisonConditionType.Equal => order == 0,
-                ComparisonConditionType.NotEqual => order != 0,
-                ComparisonConditionType.LessThan => order < 0,
-                ComparisonConditionType.LessThanOrEqual => order <= 0,
-                ComparisonConditionType.GreaterThan => order > 0,
-                _ => order >= 0,
-            };
+            if (left is IComparable comparable && right != null)
+                return comparable.CompareTo(right.GetType() == left.GetType() ? right : XamlBindingHelper.ConvertValue(left.GetType(), right)) == 0;
+            return Equals(left?.ToString(), right?.ToString());
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the NeLo2 logging SDK (not served by any registry here).
-// A small working replacement for its local logger: SendLog appends each line to the local log file
-// that EnabledLocalLogger names, and global fields are kept. Sending to the log server is a plain
-// stand-in: nothing leaves this machine.
+// A small working replacement for its local logger: SendLog appends each line meant for the local file
+// to the log file that EnabledLocalLogger names, and the global fields AddGlobalField sets are kept.
+// Sending to the log server is a plain stand-in: nothing leaves this machine.
 using System.Text;
 
 namespace NeLo2API
@@ -38,15 +38,8 @@ namespace NeLo2API
 
         public void Init(string server, string token, string buildVersion, string processName, string appVersion, string appEnv, string proxyServer)
         {
-            lock (_sync)
-            {
-                _globalFields["projectName"] = token;
-                _globalFields["projectVersion"] = appVersion;
-                _globalFields["buildVersion"] = buildVersion;
-                _globalFields["processName"] = processName;
-                _globalFields["appEnv"] = appEnv;
-                _isInit = true;
-            }
+            // The server, project and process go to the log server, which this stand-in does not reach.
+            _isInit = true;
         }
 
         public bool IsInit() => _isInit;
@@ -77,7 +70,8 @@ namespace NeLo2API
         {
             lock (_sync)
             {
-                if (string.IsNullOrEmpty(_logFilePath))
+                // A line not meant for the local file goes to the log server only.
+                if (!toLocal || string.IsNullOrEmpty(_logFilePath))
                     return;
                 File.AppendAllText(_logFilePath, $"{DateTime.Now:yyyy/MM/dd HH:mm:ss.fff} [{level}] [{errorCode}] {msg}{Environment.NewLine}", Encoding.UTF8);
             }

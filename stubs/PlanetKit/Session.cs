@@ -16,19 +16,18 @@ namespace PlanetKit.Sdk
 
         private readonly object m_lock = new();
         private readonly HashSet<string> m_peers = new();
+        private readonly string m_myId;
+        private string m_peerId;
         private bool m_verified;
         private bool m_connected;
         private bool m_ended;
 
         public Session(string myId)
         {
-            MyId = myId;
+            m_myId = myId;
         }
 
-        public string MyId { get; }
-        public string PeerId { get; private set; }
-        public string RoomId { get; private set; }
-        public bool IsConnected { get { lock (m_lock) return m_connected; } }
+        private bool IsConnected { get { lock (m_lock) return m_connected; } }
 
         public event Action WaitAnswer;
         public event Action Verified;
@@ -37,15 +36,10 @@ namespace PlanetKit.Sdk
         /// <summary>Peer ids that joined and left the room.</summary>
         public event Action<string[], string[]> PeersUpdated;
 
-        public IReadOnlyCollection<string> Peers
-        {
-            get { lock (m_lock) return m_peers.ToArray(); }
-        }
-
         /// <summary>Dials the peer: the cloud accepts the call, the peer answers.</summary>
         public void Dial(string peerId)
         {
-            PeerId = peerId;
+            m_peerId = peerId;
             Post(() => WaitAnswer?.Invoke());
             Post(() => Connect(peerId));
         }
@@ -53,7 +47,7 @@ namespace PlanetKit.Sdk
         /// <summary>Verifies an incoming call from the peer, with the call parameter the host got.</summary>
         public void Verify(string peerId)
         {
-            PeerId = peerId;
+            m_peerId = peerId;
             Post(() =>
             {
                 lock (m_lock) m_verified = true;
@@ -69,19 +63,18 @@ namespace PlanetKit.Sdk
                 if (!m_verified || m_ended)
                     return false;
             }
-            Post(() => Connect(PeerId));
+            Post(() => Connect(m_peerId));
             return true;
         }
 
         /// <summary>Joins a room in which the local user is the only peer.</summary>
         public void Join(string roomId)
         {
-            RoomId = roomId;
             Post(() =>
             {
-                if (!Connect(MyId))
+                if (!Connect(m_myId))
                     return;
-                PeersUpdated?.Invoke(new[] { MyId }, Array.Empty<string>());
+                PeersUpdated?.Invoke(new[] { m_myId }, Array.Empty<string>());
             });
         }
 

@@ -12,7 +12,7 @@ namespace WinUIEx
     /// <summary>A Window with size limits and presenter switches as properties.</summary>
     public class WindowEx : Window
     {
-        private double _minWidth, _minHeight, _maxWidth = double.MaxValue, _maxHeight = double.MaxValue;
+        private double _minWidth, _minHeight;
         private PointInt32 _lastPosition;
 
         public WindowEx()
@@ -31,9 +31,6 @@ namespace WinUIEx
         }
 
         public event EventHandler<PointInt32> PositionChanged;
-
-        /// <summary>An id under which the window's placement is kept; set by the program, not persisted here.</summary>
-        public string PersistenceId { get; set; }
 
         private OverlappedPresenter Presenter => AppWindow.Presenter as OverlappedPresenter;
 
@@ -54,20 +51,18 @@ namespace WinUIEx
 
         public double MinWidth { get => _minWidth; set { _minWidth = value; ApplySizeLimits(); } }
         public double MinHeight { get => _minHeight; set { _minHeight = value; ApplySizeLimits(); } }
-        public double MaxWidth { get => _maxWidth; set { _maxWidth = value; ApplySizeLimits(); } }
-        public double MaxHeight { get => _maxHeight; set { _maxHeight = value; ApplySizeLimits(); } }
+        /// <summary>The widest the window may be: unlimited, as the program sets no limit (SShareToolBar's XAML reads it).</summary>
+        public double MaxWidth => double.MaxValue;
 
         private void ApplySizeLimits()
         {
-            double width = Math.Clamp(Width, _minWidth, Math.Max(_minWidth, _maxWidth));
-            double height = Math.Clamp(Height, _minHeight, Math.Max(_minHeight, _maxHeight));
+            double width = Math.Max(Width, _minWidth);
+            double height = Math.Max(Height, _minHeight);
             if (Math.Abs(width - Width) > 0.5 || Math.Abs(height - Height) > 0.5)
                 this.SetWindowSize(width, height);
         }
 
         public bool IsAlwaysOnTop { get => Presenter?.IsAlwaysOnTop ?? false; set { if (Presenter != null) Presenter.IsAlwaysOnTop = value; } }
-        public bool IsMinimizable { get => Presenter?.IsMinimizable ?? false; set { if (Presenter != null) Presenter.IsMinimizable = value; } }
-        public bool IsMaximizable { get => Presenter?.IsMaximizable ?? false; set { if (Presenter != null) Presenter.IsMaximizable = value; } }
         public bool IsResizable { get => Presenter?.IsResizable ?? false; set { if (Presenter != null) Presenter.IsResizable = value; } }
         public bool IsShownInSwitchers { get => AppWindow.IsShownInSwitchers; set => AppWindow.IsShownInSwitchers = value; }
 

@@ -162,7 +162,7 @@ namespace VoipLite.Tests
             string folder = Path.Combine(Path.GetTempPath(), "voiplite-log-" + Guid.NewGuid().ToString("N"));
             Logger.LogPath = folder;
             Logger.InitNelo();
-            Logger.SendLog2Nelo("hello nelo", ENelo_Log_Level.NELO_LOG_INFO, ENeloErrorCode.ErrCode_None);
+            Logger.SendLog2Nelo("hello nelo", ENelo_Log_Level.NELO_LOG_INFO, ENeloErrorCode.ErrCode_None, true);
             string file = Directory.GetFiles(folder).Single();
             Assert.Contains("hello nelo", File.ReadAllText(file));
         }

@@ -18,6 +18,8 @@ namespace PlanetKitAPI
         private const int ActionDisableVideo = 5;
         private const int ActionResumeMyVideo = 6;
         private const int ActionPauseMyVideo = 7;
+        private const int ActionMutePeerAudioSend = 8;
+        private const int ActionMuteAllPeerAudioSend = 9;
         private const int ActionAudioTagSubGroup = 14;
         private const int ActionAudioSendSubGroup = 15;
         private const int ActionAudioSendMainRoom = 16;
@@ -289,15 +291,13 @@ namespace PlanetKitAPI
             return true;
         }
 
+        /// <summary>A host asks a peer of the room to mute; the SDK answers through the result callback.</summary>
         public bool RequestMutePeerAudioSend(string peerId, bool mute)
         {
-            return m_session != null && !string.IsNullOrEmpty(peerId) && m_peers.ContainsKey(peerId);
+            return !string.IsNullOrEmpty(peerId) && m_peers.ContainsKey(peerId) && Request(ActionMutePeerAudioSend);
         }
 
-        public bool RequestMuteAllPeerAudioSend(bool mute)
-        {
-            return m_session != null && m_session.IsConnected;
-        }
+        public bool RequestMuteAllPeerAudioSend(bool mute) => Request(ActionMuteAllPeerAudioSend);
 
         public bool SendShortDataToAllPeers(string data)
         {
