@@ -9,7 +9,7 @@ namespace PlanetKit.Sdk
     public sealed unsafe class Session
     {
         /// <summary>EDisconnectReason.PLNK_DISCONNECT_REASON_NORMAL.</summary>
-        public const int DisconnectReasonNormal = 1001;
+        private const int DisconnectReasonNormal = 1001;
 
         private static readonly object s_queueLock = new();
         private static Task s_queueTail = Task.CompletedTask;
