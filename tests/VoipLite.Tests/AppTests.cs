@@ -37,8 +37,7 @@ namespace VoipLite.Tests
             using (cdn.AsProgramProxy())
             {
                 Assert.NotNull(Ioc.Default.GetService<BackgroundSettingViewModel>());
-                for (int i = 0; i < 100 && cdn.RequestLines.Count == 0; i++)
-                    Thread.Sleep(50);
+                cdn.WaitForRequests("/voip_bg/metaInfo");
             }
         }
 

@@ -85,6 +85,18 @@ namespace VoipLite.Tests
             }
         }
 
+        /// <summary>
+        /// Waits (10 s at most) until <paramref name="count"/> requests whose line names the path have
+        /// come in, so that a request the program sends on its own ends before the test does.
+        /// </summary>
+        public void WaitForRequests(string path, int count = 1)
+        {
+            for (int i = 0; i < 100; i++, Thread.Sleep(100))
+                lock (RequestLines)
+                    if (RequestLines.Count(l => l.Contains(path)) >= count)
+                        return;
+        }
+
         /// <summary>Makes this server the program's HTTP proxy until the result is disposed.</summary>
         public IDisposable AsProgramProxy()
         {

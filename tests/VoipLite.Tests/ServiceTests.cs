@@ -45,8 +45,7 @@ namespace VoipLite.Tests
             using (server.AsProgramProxy())
             {
                 Ioc.Default.GetService<ChatRoomManager>().InsertChatRoom(room.ChannelNo, room);
-                for (int i = 0; i < 100 && server.RequestLines.Count == 0; i++)
-                    Thread.Sleep(50);
+                server.WaitForRequests("/getChannelMembers");
             }
         }
 
@@ -223,9 +222,8 @@ namespace VoipLite.Tests
 
                 // The later start's catalogue and detail requests and the room's member request run on; they end here,
                 // not after the proxy is gone.
-                int Requests(string path) { lock (server.RequestLines) return server.RequestLines.Count(l => l.Contains(path)); }
-                for (int i = 0; i < 100 && (Requests("/200/PC/productInfo.meta") < 2 || Requests("/getChannelMembers") < 1); i++)
-                    Thread.Sleep(100);
+                server.WaitForRequests("/200/PC/productInfo.meta", 2);
+                server.WaitForRequests("/getChannelMembers");
             }
         }
 
