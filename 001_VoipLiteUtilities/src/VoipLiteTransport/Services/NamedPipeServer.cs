@@ -15,7 +15,7 @@ namespace VoipLiteTransport.Services
     {
         private readonly IVoipEvent _eventDelegate;
 
-        private readonly Thread _processingThread;
+        private Thread _processingThread;
 
         private string _pipeName = "";
 
@@ -68,6 +68,10 @@ namespace VoipLiteTransport.Services
 			serviceStarted = true;
 			if (!_processingThread.IsAlive)
 			{
+				if (_processingThread.ThreadState != ThreadState.Unstarted)
+				{
+					_processingThread = new Thread(() => ServerProcessing()) { IsBackground = true };
+				}
 				_processingThread.Start();
 			}
 		}
@@ -155,8 +159,16 @@ namespace VoipLiteTransport.Services
 				}
                 catch (Exception e)
                 {
-                    // Failures are only logged and the loop goes on to wait for the next client.
+                    // Failures are logged, the stream is disconnected, and the loop goes on to wait
+                    // for the next client.
                     Logger.Write(LogLevel.DEBUG, $"Exception: NamedPipeServer; Content: {e}");
+                    try
+                    {
+                        _pipeStream.Disconnect();
+                    }
+                    catch (Exception)
+                    {
+                    }
                 }
             }
         }
