@@ -42,7 +42,9 @@ namespace VoipLite.Tests
         [Fact]
         public void HttpRequest_ProxyPath_ReportsSuccessAndServerErrors()
         {
+            using var unanswered = new ManualResetEventSlim();
             using var server = new LocalHttp(line => line.Contains("/fail") ? (500, Array.Empty<byte>())
+                : line.Contains("/unanswered") && unanswered.Wait(30000) ? (200, Array.Empty<byte>())
                 : line.Contains("/denied") ? (200, Encoding.UTF8.GetBytes("{\"code\":\"unauthorized\"}"))
                 : (200, Encoding.UTF8.GetBytes("{\"result\":\"ok\"}")));
             TestIoc.Ensure();
@@ -69,6 +71,14 @@ namespace VoipLite.Tests
                 Assert.Equal(HttpHead.RequestStatus.Request_Failed, s3);
                 Send("/denied", HttpHead.VerbTypes.VERB_TYPE_GET, out var s4);
                 Assert.Equal(HttpHead.RequestStatus.Request_Complete, s4);
+
+                // A server that takes the request and never answers: the call ends after its timeout.
+                var unansweredHead = new HttpHead { VerbType = HttpHead.VerbTypes.VERB_TYPE_GET };
+                Assert.True(unansweredHead.TryCreateUri("http://api.voiplite.test/unanswered"));
+                var watch = System.Diagnostics.Stopwatch.StartNew();
+                HttpRequest.SendApiRequestSync(unansweredHead, new MessageApiHandler(r => { }, (s, r) => { }), 1, 500);
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 5000);
+                unanswered.Set();
                 Assert.Contains(server.RequestLines, l => l.StartsWith("GET http://api.voiplite.test/get"));
                 Assert.Contains(server.RequestLines, l => l.StartsWith("POST http://api.voiplite.test/post") && l.Contains("\"k\":\"v\""));
             }

@@ -107,8 +107,7 @@ namespace VoipLiteUtilities.Models.Network
 
             using (Windows.Web.Http.HttpClient httpClient = new Windows.Web.Http.HttpClient(filter))
             {
-                // The timeout value is only passed on for logging; SendRequest never applies it to
-                // the call.
+                // SendRequest applies the timeout value to each attempt.
                 var response = await SendRequest(() => httpClient.GetAsync(new Uri(uri)), uri, maxRetries, timeout);
                 var location = response?.RequestMessage?.RequestUri;
 
@@ -365,7 +364,7 @@ namespace VoipLiteUtilities.Models.Network
             var skipCookie = PrepareCookies2(header, ref handler);
             PrepareProxy(ref handler);
             // The client owns the handler, but the client itself is never disposed here.
-            var client = new System.Net.Http.HttpClient(handler, disposeHandler: true);
+            var client = new System.Net.Http.HttpClient(handler, disposeHandler: true) { Timeout = TimeSpan.FromMilliseconds(timeout) };
             if (!skipCookie)
             {
                 PrepareHeader2(ref client, header);
@@ -506,7 +505,7 @@ namespace VoipLiteUtilities.Models.Network
 
             var skipCookie = PrepareCookies2(header, ref handler);
             PrepareProxy(ref handler);
-            var client = new System.Net.Http.HttpClient(handler, disposeHandler: true);
+            var client = new System.Net.Http.HttpClient(handler, disposeHandler: true) { Timeout = TimeSpan.FromMilliseconds(timeout) };
             if (!skipCookie)
             {
                 PrepareHeader2(ref client, header);
@@ -639,7 +638,8 @@ namespace VoipLiteUtilities.Models.Network
             {
                 try
                 {
-                    var response = await sendRequest();
+                    using var cts = new CancellationTokenSource(timeout);
+                    var response = await sendRequest().AsTask(cts.Token);
                     resp = response;
                     break;
                 }
@@ -660,8 +660,8 @@ namespace VoipLiteUtilities.Models.Network
         }
 
         /// <summary>
-        /// Same retry rules as SendRequest, for System.Net.Http. The timeout is only used in the
-        /// log text.
+        /// Same retry rules as SendRequest, for System.Net.Http. The caller's client applies the
+        /// timeout to each attempt.
         /// </summary>
         private static async Task<System.Net.Http.HttpResponseMessage?> SendRequest2(Func<Task<System.Net.Http.HttpResponseMessage>> sendRequest, string uri, int maxRetries = 5, int timeout = 5000)
         {
