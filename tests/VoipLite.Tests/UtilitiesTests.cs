@@ -146,6 +146,16 @@ namespace VoipLite.Tests
             Assert.True(done.Task.Wait(10000));
             Assert.Equal(new[] { 0, 1, 2, 3, 4 }, order);
             Assert.Same(queue, TaskQueue.GetInstance("test-order"));
+
+            // A job runs outside the queue's lock: while it works, another thread can queue the next job.
+            var other = TaskQueue.GetInstance("test-lock");
+            var queuedMeanwhile = new TaskCompletionSource<bool>();
+            other.EnqueueTask(() =>
+            {
+                queuedMeanwhile.SetResult(Task.Run(() => other.EnqueueTask(() => Task.CompletedTask)).Wait(5000));
+                return Task.CompletedTask;
+            });
+            Assert.True(queuedMeanwhile.Task.Wait(10000) && queuedMeanwhile.Task.Result);
         }
 
         [Fact]

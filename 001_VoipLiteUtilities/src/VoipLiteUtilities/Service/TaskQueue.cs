@@ -60,13 +60,18 @@ namespace VoipLiteUtilities.Service
                 // never blocks.
                 Task.Run(() =>
                 {
+                    bool start = false;
                     lock (queueLock)
                     {
                         if (!isProcessing)
                         {
                             isProcessing = true;
-                            ProcessQueueAsync(); // Start processing
+                            start = true;
                         }
+                    }
+                    if (start)
+                    {
+                        ProcessQueueAsync(); // Start processing
                     }
                 });
             }
