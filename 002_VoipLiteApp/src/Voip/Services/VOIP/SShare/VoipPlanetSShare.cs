@@ -67,11 +67,11 @@ namespace Voip.Services.VOIP.SShare
             // arrives.
             _hasStartShareResult = false;
 
-            // Whiteboard mode is entered here before the lookup, so the mode changes even if the
+            // Whiteboard mode is left here before the lookup, so the mode changes even if the
             // capture source is then not found.
             if (_currentShareMode == PKShareMode.WhiteBoardSharing)
             {
-                StartWhiteBoard();
+                StopWhiteBoard();
             }
 
             if (!ProcessCaptureInfoListWhenStartSS(out captureSource, captureId))
