@@ -364,24 +364,24 @@ namespace Voip.Services.VOIP.SShare
         }
 
         /// <summary>
-        /// Decides from Wmeet's recorded start result, not from the callback code: Wmeet is stopped
-        /// only when that recorded result is a failure.
+        /// Decides from PlanetKit's recorded start result, not from the callback code: Wmeet is
+        /// stopped only when that recorded result is a failure.
         /// </summary>
         private void HandleStartSShareSuccess()
         {
             _dispatcherQueue.RunOnUIThread(() =>
             {
                 LogPlanetKitShareStatus();
-                if (_voipWmeetSShare != null && _voipWmeetSShare.HasStartShareResult() && !_voipWmeetSShare.IsStartShareSuccess())
+                if (_voipPlanetSShare != null && _voipPlanetSShare.HasStartShareResult() && !_voipPlanetSShare.IsStartShareSuccess())
                 {
                     Logger.Write(LogLevel.WARN, $"[wmeet]wmeet start share screen success, but planetkit-ss start share fail");
-                    _voipWmeetSShare.StopWmeetSDK();
+                    _voipWmeetSShare?.StopWmeetSDK();
                 }
             });
         }
 
         /// <summary>
-        /// Stops PlanetKit only when Wmeet's recorded start result is success, whatever the
+        /// Stops PlanetKit only when its recorded start result is success, whatever the
         /// callback code says.
         /// </summary>
         private void HandleStartSShareFail()
@@ -389,7 +389,7 @@ namespace Voip.Services.VOIP.SShare
             _dispatcherQueue.RunOnUIThread(() =>
             {
                 LogPlanetKitShareStatus();
-                if (_voipWmeetSShare != null && _voipWmeetSShare.HasStartShareResult() && _voipWmeetSShare.IsStartShareSuccess())
+                if (_voipPlanetSShare != null && _voipPlanetSShare.HasStartShareResult() && _voipPlanetSShare.IsStartShareSuccess())
                 {
                     Logger.Write(LogLevel.WARN, $"[wmeet]wmeet start share screen fail, but planetkit-ss start share success");
                     _voipPlanetSShare?.StopPlanetKitShare();
@@ -405,10 +405,10 @@ namespace Voip.Services.VOIP.SShare
             _dispatcherQueue.RunOnUIThread(() =>
             {
                 LogPlanetKitShareStatus();
-                if (_voipWmeetSShare != null && _voipWmeetSShare.HasStartShareResult() && !_voipWmeetSShare.IsStartShareSuccess())
+                if (_voipPlanetSShare != null && _voipPlanetSShare.HasStartShareResult() && !_voipPlanetSShare.IsStartShareSuccess())
                 {
                     Logger.Write(LogLevel.WARN, $"[wmeet]wmeet start whiteboard success, but planetkit-ss start share fail");
-                    _voipWmeetSShare.StopWmeetSDK();
+                    _voipWmeetSShare?.StopWmeetSDK();
                 }
             });
         }
@@ -419,7 +419,7 @@ namespace Voip.Services.VOIP.SShare
         private void HandleWhiteboardStartFail()
         {
             LogPlanetKitShareStatus();
-            if (_voipWmeetSShare != null && _voipWmeetSShare.HasStartShareResult() && _voipWmeetSShare.IsStartShareSuccess())
+            if (_voipPlanetSShare != null && _voipPlanetSShare.HasStartShareResult() && _voipPlanetSShare.IsStartShareSuccess())
             {
                 Logger.Write(LogLevel.WARN, $"[wmeet]wmeet start whiteboard fail, but planetkit-ss start share success");
                 _voipPlanetSShare?.StopPlanetKitShare();
