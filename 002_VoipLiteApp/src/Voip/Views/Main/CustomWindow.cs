@@ -256,7 +256,7 @@ public partial class CustomWindow
 
             case WM_SYSCOMMAND:
                 // if the window is not maximizable and trying to restore or maximize the window, just ignore the event
-                if (!IsMaximizable && (wParam.ToInt64() == SC_RESTORE || wParam.ToInt64() == SC_MAXIMIZE))
+                if (!IsMaximizable && ((wParam.ToInt64() & 0xFFF0) == SC_RESTORE || (wParam.ToInt64() & 0xFFF0) == SC_MAXIMIZE))
                     return IntPtr.Zero;
 
                 goto default;
