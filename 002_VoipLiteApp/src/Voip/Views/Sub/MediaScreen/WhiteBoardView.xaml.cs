@@ -67,6 +67,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
         Ioc.Default.GetService<ChatRoomManager>();
 
     private Voip.Services.Messages.WhiteBoardFrame _targetSub = new Voip.Services.Messages.WhiteBoardFrame();
+    private readonly object _snapshotLock = new object();
 
     /// <summary>
     /// Constructor order: the invoke list must be filled before any web message can arrive, because
@@ -622,6 +623,7 @@ public sealed partial class WhiteBoardView : Microsoft.UI.Xaml.Controls.UserCont
             {
                 Bitmap temp = new Bitmap(new MemoryStream(image));
 
+                lock (_snapshotLock)
                 try {
                     BitmapData bitmapData = temp.LockBits(
                         new Rectangle(0, 0, temp.Width, temp.Height),
