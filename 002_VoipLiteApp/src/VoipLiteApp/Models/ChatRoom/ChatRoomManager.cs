@@ -207,13 +207,13 @@ namespace VoipLiteApp.Models.ChatRoom
             string meetingTitle = GetStringForTitle(ref chatRoomInfo, customTitle);
             // Titles over 50 characters keep 48 plus "...", 51 characters in all; titles of
             // exactly 50 stay whole.
-            if (meetingTitle.Length > 50)
+            if (meetingTitle != null && meetingTitle.Length > 50)
             {
                 meetingTitle = meetingTitle.Substring(0, 48);
                 meetingTitle += "...";
             }
 
-            // Runs after Length above, so a null title would already have thrown there.
+            // Runs after the length check above, which skips a null title.
             if (string.IsNullOrEmpty(meetingTitle))
             {
                 Logger.Write(LogUtil.LogLevel.ERROR, $"GetTimeStringForTitle meetingTitle is empty, number of room: {_chatRoomInfo.Count}");
