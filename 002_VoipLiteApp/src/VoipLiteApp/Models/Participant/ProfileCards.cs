@@ -313,13 +313,13 @@ namespace VoipLiteApp.Models.Participant
         }
         /// <summary>
         /// Treated as external only when the first user has WorksAtUserNo 0. That user's
-        /// ChannelServiceType is read without being parsed here, so it reflects only an earlier
-        /// parse.
+        /// ChannelServiceType is parsed here before it is read.
         /// </summary>
         private ChatRoom.ChatRoomInfo.ChannelServiceType GetExtern()
         {
             // 外部送受信テーブル復元にてソートされているので１件目の情報で表示を判断する
             WorksAtUser worksAt = GetWorksAtInfo();
+            worksAt?.ParseChannelServiceType();
             return (worksAt != null &&
                 0 == worksAt.WorksAtUserNo)
                 ? worksAt.ChannelServiceType
