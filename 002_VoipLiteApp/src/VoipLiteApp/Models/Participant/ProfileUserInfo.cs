@@ -461,9 +461,9 @@ public class ProfileUserInfo : ObservableObject
         //退社メンバーは「脱退済みユーザー」にする
         if (!disableDecorate)
         {
-            // A forbidden member who is not retired is shown with the withdrawn-user label,
+            // A retired or forbidden member is shown with the withdrawn-user label,
             // replacing the real name.
-            if (!_isRetired && _isForbidden)
+            if (_isRetired || _isForbidden)
             {
                 is1v1Unknown = true;
                 resultName = ResourceManager.GetValueByUid("profile_linewm_withdraw_name");
