@@ -43,7 +43,7 @@ namespace VoipLiteApp.Models.ScreenCapturer
             {
                 // A minimised or zero-sized window gives a zero dimension, which throws
                 // ArgumentException and returns null.
-                itemBmp = new Bitmap(rect.Right - rect.Left, (rect.Bottom - rect.Top), PixelFormat.Format16bppRgb555);
+                itemBmp = new Bitmap(rect.Right - rect.Left, (rect.Bottom - rect.Top), PixelFormat.Format32bppArgb);
                 graphics = Graphics.FromImage(itemBmp);
                 memDC = graphics.GetHdc();
             }
@@ -81,6 +81,8 @@ namespace VoipLiteApp.Models.ScreenCapturer
                 graphics.Clear(Color.Transparent);
             }
 
+            region.ReleaseHrgn(regionPtr);
+            region.Dispose();
             graphics.Dispose();
 
             return itemBmp;
