@@ -189,7 +189,8 @@ namespace VoipLite.Tests
                 + "{\"id\":\"200\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\"}]}";
             using var server = new LocalHttp(line => (200, Encoding.UTF8.GetBytes(
                 line.Contains("/v7/sticker/categories") ? catalogue
-                : line.Contains("/100/PC/productInfo.meta") ? "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"endDate\":\"20991231000000\",\"services\":[{\"message\":[\"works\"]}],\"stickers\":[{\"id\":\"1\",\"width\":80,\"height\":80}],\"title\":{\"en\":\"Cats\"}}"
+                // A detail without an end date is valid for a year from now; its flags reach its stickers.
+                : line.Contains("/100/PC/productInfo.meta") ? "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"hasAnimation\":true,\"services\":[{\"message\":[\"works\"]}],\"stickers\":[{\"id\":\"1\",\"width\":80,\"height\":80}],\"title\":{\"en\":\"Cats\"}}"
                 // A detail that its parser refuses is not stored.
                 : line.Contains("/200/PC/productInfo.meta") ? "{\"id\":\"200\",\"required\":\"yes\"}"
                 : "x")));
@@ -218,6 +219,7 @@ namespace VoipLite.Tests
                 later.Init();
                 var category = Assert.Single(later.GetAllStickerCategory(555, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
                 Assert.Equal("100", category.Id);
+                Assert.True(category.Stickers[0].IsAnimation());
                 Assert.Empty(later.GetAllStickerCategory(556, VoipLiteApp.Models.Sticker.StickerPackageType.Sticker_Package));
 
                 // The later start's catalogue and detail requests and the room's member request run on; they end here,

@@ -76,10 +76,6 @@ namespace VoipLiteApp.Models.Sticker
             try
             {
                 ParseCommon(value);
-                // Stickers are parsed before the hasAnimation, hasSound and hasPopup flags are
-                // read, so they take the flag values held at that moment.
-                ParseStickers(value);
-
                 if (value.ContainsKey("isLimitedEdition"))
                     Limit = (bool)value["isLimitedEdition"];
                 if (value.ContainsKey("validDays"))
@@ -96,6 +92,9 @@ namespace VoipLiteApp.Models.Sticker
                     Sound = (bool)value["hasSound"];
                 if (value.ContainsKey("hasPopup"))
                     Popup = (bool)value["hasPopup"];
+                // Stickers are parsed after the hasAnimation, hasSound and hasPopup flags are
+                // read, so they take the flag values from this metadata.
+                ParseStickers(value);
                 return true;
             }
             catch (Exception e)
@@ -118,9 +117,8 @@ namespace VoipLiteApp.Models.Sticker
             }
             else
             {
-                // Without an endDate, one year is added to the current EndDate, which for a new
-                // category is DateTime.MinValue.
-                EndDate += new TimeSpan(365, 0, 0, 0, 0);
+                // Without an endDate, EndDate is set to one year from now.
+                EndDate = DateTime.Now + new TimeSpan(365, 0, 0, 0, 0);
             }
             if (value.ContainsKey("startDate"))
             {
@@ -428,8 +426,12 @@ namespace VoipLiteApp.Models.Sticker
             try
             {
                 ParseCommon(value);
-                // Emojis are built before stickerPkgId and stickerPkgVersion are read here, so
-                // they only get mapped values set earlier by ParseCommon or a previous parse.
+                if (value.ContainsKey("stickerPkgId"))
+                    MappedStickerPkgId = value["stickerPkgId"].ToString();
+                if (value.ContainsKey("stickerPkgVersion"))
+                    MappedStickerPkgVersion = value["stickerPkgVersion"].ToString();
+                // Emojis are built after stickerPkgId and stickerPkgVersion are read, so they get
+                // the mapped values from this metadata.
                 ParseEmojis(value);
 
                 // Keywords are stored after the emojis are built, so Title only holds keywords
@@ -440,10 +442,6 @@ namespace VoipLiteApp.Models.Sticker
                     foreach (var key in keys)
                         AddName(key, keywordsObj[key].ToString());
                 }
-                if (value.ContainsKey("stickerPkgId"))
-                    MappedStickerPkgId = value["stickerPkgId"].ToString();
-                if (value.ContainsKey("stickerPkgVersion"))
-                    MappedStickerPkgVersion = value["stickerPkgVersion"].ToString();
 
                 return true;
             }
