@@ -82,7 +82,7 @@ namespace VoipLiteApp.Services
                     // − 0. SWP_FRAMECHANGED makes the changed styles take effect.
                     SetWindowPosW(m_hwnd, IntPtr.Zero,
                            monitorRect.Left, monitorRect.Top, monitorRect.Right - monitorRect.Left, monitorRect.Bottom - monitorRect.Top,
-                           SWP_SHOWWINDOW | SWP_NOOWNERZORDER | SWP_FRAMECHANGED | SWP_NOSIZE);
+                           SWP_SHOWWINDOW | SWP_NOOWNERZORDER | SWP_FRAMECHANGED);
                 }
             }
             else
@@ -94,7 +94,7 @@ namespace VoipLiteApp.Services
 
                 SetWindowPosW(m_hwnd, IntPtr.Zero,
                     m_SavedWndRect.Left, m_SavedWndRect.Top, m_SavedWndRect.Right - m_SavedWndRect.Left, m_SavedWndRect.Bottom - m_SavedWndRect.Top,
-                    SWP_SHOWWINDOW | SWP_NOOWNERZORDER | SWP_FRAMECHANGED | SWP_NOSIZE);
+                    SWP_SHOWWINDOW | SWP_NOOWNERZORDER | SWP_FRAMECHANGED);
             }
         }
 
