@@ -75,9 +75,9 @@ namespace VoipLiteApp.Services {
             _participantMgr.ProfileUsersUpdate += ProfileUsersUpdated;
 
             // The corner reaction windows and the reaction-enable subscription are only created
-            // without a parent; with a parent, reactions go into the collection the caller passes
-            // to ShowReactionToast.
-            if (parent == null) {
+            // without a parent or with a separate toast window; otherwise, reactions go into the
+            // collection the caller passes to ShowReactionToast.
+            if (parent == null || _useToastWindow) {
                 for(int i = 0; i < MaxReactionToastCount; i++) {
                     _reactionToasts.Add(new Toast(ToastType.kReaction));
                 }
@@ -305,6 +305,7 @@ namespace VoipLiteApp.Services {
         /// </summary>
         private bool CheckOldToastItem(string userId, ReactionData reactionData, ObservableCollection<ReactionToastItem>? collection) { 
             var haveOld = false; 
+            if (collection == null) { return haveOld; }
             
             // The foreach needs a non-null collection; the removal inside is queued, so it does
             // not change the list while the loop runs, and the loop breaks after the first match.
