@@ -854,7 +854,7 @@ public sealed class VoipConference : VoipCommon
         else
         {
             participantData.IsMicOn = !peerInfo.IsAudioMuted();
-            participantData.IsVideoOn = !(peerInfo.videoStatusResult.videoStatus.eVideoState ==
+            participantData.IsVideoOn = !(peerInfo.videoStatusResult?.videoStatus?.eVideoState ==
                                           EVideoState.PLNK_VIDEO_STATE_PAUSED);
 
             // Video counts as on only for AudioVideoSend or VideoOnly media. Any other media type
