@@ -48,6 +48,7 @@ namespace VoipLiteApp.ViewModels
         BackgroundImage _currentFilterSelectedItem = null;
         int _typeIndex = 0;
         bool _isSavedSettingByJoin = false;
+        bool _isClosed = false;
         double _bgTapHeight = 220;
         private readonly double _ftTapHeight = 380;
         
@@ -141,6 +142,8 @@ namespace VoipLiteApp.ViewModels
             }
             _isSavedSettingByJoin = false;
             MessageManager.Unregister<SaveBackgoundSetting>(this); 
+            NVEffectManager.Ins().OnNvidiaEnableChangedEvent -= OnNvidiaEnableChanged;
+            _isClosed = true;
         }
 
         private void HandleSaveBackgoundSetting(object recipient, SaveBackgoundSetting message)
@@ -482,17 +485,28 @@ namespace VoipLiteApp.ViewModels
                     // ParseSystemMeta clears the collections, which removes the user images and
                     // the plus tile. The reload queued next on the UI thread adds them back after
                     // it.
+                    var mirror = Mirror;
+                    var nvidia = Nvidia;
+                    var bgItem = _currentBackGroundSelectedItem;
+                    var filterItem = _currentFilterSelectedItem;
                     ParseSystemMeta(value, true);
                     _dispatcherQueue.RunOnUIThread(() =>
                     {
                         ReloadUserImageBackground();
+                        LoadSetting();
+                        Mirror = mirror;
+                        Nvidia = nvidia;
+                        var bg = bgItem == null ? null : BackgroundCollection.FirstOrDefault(i => i.GetType() == bgItem.GetType() && i.OriginImagePath == bgItem.OriginImagePath);
+                        if (bg != null) BackgroundItemSelected(bg);
+                        var ft = filterItem == null ? null : FiltersCollection.FirstOrDefault(i => i.GetType() == filterItem.GetType() && i.OriginImagePath == filterItem.OriginImagePath);
+                        if (ft != null) FilterItemSelected(ft);
                     });
                 }
                 // The next fetch is scheduled 86400000 ms later, which is 24 hours. This only
                 // happens on the success path. The fail callback does not reschedule.
                 Utilities.Execute(() =>
                 {
-                    RequestSystemMetaFile();
+                    if (!_isClosed) RequestSystemMetaFile();
                 }, 86400000);
             });
 
