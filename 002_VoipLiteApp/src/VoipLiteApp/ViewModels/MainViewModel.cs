@@ -940,7 +940,13 @@ namespace VoipLiteApp.ViewModels
 
             Action<string> successDelegate = (string result) =>
             {
-                SetMyContactInfo(result);
+                Logger.Write(LogLevel.DEBUG, "My contact info: " + result);
+                if (JsonUtil.TryParseJson<VoipLiteApp.Models.Participant.ProfileCard>(result, out var profile))
+                {
+                    _myProfile?.CopyData(profile);
+                    return;
+                }
+                Logger.Write(LogLevel.ERROR, "RequestMyProfileCard parse fail");
             };
 
             Action<HttpHead.RequestStatus, string> errorDelegate = (HttpHead.RequestStatus status, string result) =>
