@@ -415,7 +415,7 @@ public class SShareViewModel : MediaManagerBase
         {
             // The sharer's own screen lives outside SpeakerView, so removal only touches speaker
             // screens and then falls back to the first remaining one.
-            if (userId != SShareView.UserId)
+            if (userId != SShareView?.UserId)
             {
                 SpeakerView.RemoveScreen(userId);
 
