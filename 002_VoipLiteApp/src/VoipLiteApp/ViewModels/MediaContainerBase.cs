@@ -261,7 +261,7 @@ public abstract class MediaContainerBase : CommunityToolkit.Mvvm.ComponentModel.
     {
         if (ScreenDict.TryGetValue(userId, out var mediaScreen))
         {
-            if (mediaScreen.ViewType != VideoViewType.ScreenShare)
+            if (mediaScreen.ViewType < VideoViewType.ScreenShare)
             {
                 // A non-numeric userId leaves no at 0, and that value is passed to IsInterpreter.
                 // Interpreters are never shown as speaking.
