@@ -81,6 +81,16 @@ namespace VoipLite.Tests
                 Assert.True(updated.Wait(10000));
                 Assert.Equal(new[] { "Ahn", "Yoon", "Bot" }, Names(list, 3));
 
+                // In a joined link meeting with others present, Invite is hidden and Copy shows in its place.
+                var voipInfo = Ioc.Default.GetService<VoipInfo>();
+                voipInfo.ChannelNo = 7101;
+                voipInfo.IsChatRoomVisible = true;
+                var link = new LinkMeeting();
+                link.SetCategory((long)LinkMeeting.LinkCategory.Internal);
+                ServiceTests.InsertChatRoom(new ChatRoomInfo { ChannelNo = 7101, IsJoined = true, LinkMeetingCtx = link });
+                Assert.Equal(Microsoft.UI.Xaml.Visibility.Collapsed, list.InviteBtnVisibility);
+                Assert.Equal(Microsoft.UI.Xaml.Visibility.Visible, list.CopyBtnVisibility);
+
                 participants.DelUserData("3002", VoipType.GroupCall);
                 Assert.Equal(new[] { "Yoon", "Bot" }, Names(list, 2));
             }

@@ -118,7 +118,7 @@ namespace VoipLiteApp.ViewModels
                 if (chatroom == null || chatroom.IsSingleRoom()) return Microsoft.UI.Xaml.Visibility.Collapsed;
                 // Copy is hidden when Invite can show (joined, room visible, others present) and
                 // shown in every other case with a group room.
-                if (chatroom.IsJoined && this.voipInfo.IsChatRoomVisible && this.ParticipantItemDict.Values.Count > 1) return Microsoft.UI.Xaml.Visibility.Collapsed;
+                if (!chatroom.IsLinkMeeting() && chatroom.IsJoined && this.voipInfo.IsChatRoomVisible && this.ParticipantItemDict.Values.Count > 1) return Microsoft.UI.Xaml.Visibility.Collapsed;
 
                 return Microsoft.UI.Xaml.Visibility.Visible;
             }
