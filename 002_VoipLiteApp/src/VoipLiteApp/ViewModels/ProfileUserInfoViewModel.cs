@@ -157,7 +157,7 @@ namespace VoipLiteApp.ViewModels
                 // the model's "PhotoPath" change back into this view model.
                 _profileManagerImpl.DownloadProfilePhoto(model, (isSuccess, filePath) =>
                 {
-                    if (isSuccess)
+                    if (isSuccess && ReferenceEquals(_model, model))
                     {
                         PhotoPath = filePath;
                         _model.PhotoPath = filePath;
