@@ -162,8 +162,13 @@ namespace VoipLiteApp.ViewModels.ScreenShare
 
         public void UpdateProfileUser(ProfileUserInfo profileUserModel)
         {
-            // Updates the existing view model in place; ProfileUser must already be set, which
-            // Init does only for numeric ids.
+            // Updates the existing view model in place, or creates one when Init left it unset
+            // for a non-numeric id.
+            if (ProfileUser is null)
+            {
+                ProfileUser = new ProfileUserInfoViewModel(profileUserModel);
+                return;
+            }
             ProfileUser.ChangeModelData(profileUserModel);
         }
 
