@@ -305,9 +305,9 @@ namespace VoipLiteApp.ViewModels
             {
                 pVideoFrame.userId = VoipAppUtilities.AppUtilities.GetWriterNo();
             }
-            // Only frames for the index-0 user go to the main tile. This assumes the main
+            // Only frames for the index-0 user go to the main tile, when the main
             // collection is not empty. Every frame also goes to the list.
-            if (pVideoFrame.userId == SpeakerView.ScreenCollection[0].UserId)
+            if (SpeakerView.ScreenCollection.Count > 0 && pVideoFrame.userId == SpeakerView.ScreenCollection[0].UserId)
             {
                 SpeakerView.WriteFrame(
                     pVideoFrame.userId,
@@ -333,7 +333,7 @@ namespace VoipLiteApp.ViewModels
             var userId = $"{ShareVideoScreenViewModel.SShareIDPrefix}{hostNo}";
             // Share frames reach the main tile only while a screen share holds it. The main tile
             // passes rotation 0 while the list passes the frame's own rotation.
-            if (SpeakerView.ScreenCollection[0].ViewType == VideoViewType.ScreenShare)
+            if (SpeakerView.ScreenCollection.Count > 0 && SpeakerView.ScreenCollection[0].ViewType == VideoViewType.ScreenShare)
             {
                 SpeakerView.WriteFrame(
                         userId,
