@@ -71,8 +71,9 @@ public class TitleViewModel : MediaManagerBase
         set
         {
             // The old page is saved before the new value is set, so FocusPage can stop the peer
-            // videos on the page being left after it requests the new one.
-            _previousPage = _currentPage;
+            // videos on the page being left after it requests the new one. Setting the same page
+            // leaves no earlier page to stop.
+            _previousPage = _currentPage == value ? -1 : _currentPage;
             SetProperty(ref _currentPage, value);
             MediaScreenContainer.CurrentPage = value;
             FocusPage();
@@ -118,9 +119,8 @@ public class TitleViewModel : MediaManagerBase
         _mediaScreenContainer = new MediaGalleryViewModel(0);
         UserIdList = new List<string>();
         CurrentPage = 0;
-        // This runs after the CurrentPage assignment above, because that setter copies the
-        // starting 0 into _previousPage. Setting -1 here means the first real page change has no
-        // earlier page to stop.
+        // This runs after the CurrentPage assignment above, so that setter cannot overwrite it.
+        // Setting -1 here means the first real page change has no earlier page to stop.
         _previousPage = -1;
         // The container calls back into this presenter to request videos, so its page changes use
         // the same resolution rule and active-view check.
