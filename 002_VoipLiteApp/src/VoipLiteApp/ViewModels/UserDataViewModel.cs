@@ -338,7 +338,7 @@ namespace VoipLiteApp.ViewModels
                         if (_isShowingSticker)
                             return;
                         SetProperty(ref _reactionData, value);
-                        IsShowReaction = true;
+                        IsShowReaction = _voipInfo.IsVoipReactionEnable;
                         _emoticonTimer.Stop();
                         _emoticonTimer.Start();
 
@@ -348,7 +348,7 @@ namespace VoipLiteApp.ViewModels
                     else if (value.Type == ReactionType.Sticker)
                     {
                         SetProperty(ref _reactionData, value);
-                        IsShowReaction = value.IsOn;
+                        IsShowReaction = value.IsOn && _voipInfo.IsVoipReactionEnable;
                         _isShowingSticker = value.IsOn;
                         _isShowingEmoticon = false;
                     }
