@@ -280,7 +280,7 @@ namespace VoipLiteApp.Views.Main
             // them, so the dialog stays above both. _hwndChild is zero when the parent was not
             // disabled.
             NativeHelper.SetWindowPosW(_hwndParent, _hwndDialog, _parentRect.Left, _parentRect.Top,
-                0, 0, 0x0001 | 0x0010);
+                0, 0, 0x0002 | 0x0001 | 0x0010);
             NativeHelper.SetWindowPosW(_hwndChild, _hwndDialog, _parentRect.Left, _parentRect.Top,
                 0, 0, 0x0010);
         }
@@ -514,10 +514,9 @@ namespace VoipLiteApp.Views.Main
         public void SetLanguageSelection(string defaultLanguage, List<string> languageNames)
         {
             LanguageSelection.Visibility = Visibility.Visible;
-            // SelectedItem is set before ItemsSource is assigned. The combo box's handling of that
-            // order decides what appears selected.
-            LanguageComboBox.SelectedItem = defaultLanguage;
+            // ItemsSource is assigned before SelectedItem so the default can match an item.
             LanguageComboBox.ItemsSource = languageNames;
+            LanguageComboBox.SelectedItem = defaultLanguage;
         } 
 
         public string GetSelectedLanguage()
