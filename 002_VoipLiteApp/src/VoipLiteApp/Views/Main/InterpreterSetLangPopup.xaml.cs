@@ -99,8 +99,15 @@ namespace VoipLiteApp.Views.Main
             // again on every enumeration.
             if (_langStrList.Count > 1)
             {
-                FirstLangComboBox.ItemsSource = _langStrList.Where(lang => lang != _langStrList[1]);
-                SecondLangComboBox.ItemsSource = _langStrList.Where(lang => lang != _langStrList[0]);
+                string firstExcluded = _langStrList[1];
+                string secondExcluded = _langStrList[0];
+                if (isChangeLang && selected is not null)
+                {
+                    firstExcluded = _chatRoomMgr.GetAutoTranslateName(selected.Item2);
+                    secondExcluded = _chatRoomMgr.GetAutoTranslateName(selected.Item1);
+                }
+                FirstLangComboBox.ItemsSource = _langStrList.Where(lang => lang != firstExcluded);
+                SecondLangComboBox.ItemsSource = _langStrList.Where(lang => lang != secondExcluded);
                 FirstLangComboBox.SelectedIndex = 0;
                 SecondLangComboBox.SelectedIndex = 0;
 
