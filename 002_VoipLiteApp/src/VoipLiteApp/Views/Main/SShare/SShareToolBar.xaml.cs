@@ -227,7 +227,6 @@ namespace VoipLiteApp.Views.Main.SShare
                     _roundedCorner, _roundedCorner);
                 // Set hrgn to be the window's region.
                 NativeHelper.SetWindowRgnW(this.GetWindowHandle(), hrgn, true);
-                NativeHelper.DeleteObjectW(hrgn);
             }
             else
             {
@@ -244,7 +243,6 @@ namespace VoipLiteApp.Views.Main.SShare
                 // Set hrgn to be the window's region.
                 NativeHelper.SetWindowRgnW(this.GetWindowHandle(), hrgn, true);
 
-                NativeHelper.DeleteObjectW(hrgn);
                 NativeHelper.DeleteObjectW(hrgn1);
             }
         }
