@@ -33,9 +33,10 @@ namespace VoipLiteApp.Views.Resource
             vm.AttachWhiteBoard = AttachWhiteBoardView;
             vm.DetachWhiteBoard = DetachWhiteBoardView;
             vm.ViewModelReleased = Release;
-            // Replace the entry on each load with a fresh ViewData whose attach flag is false,
-            // tied to the current grid.
-            _viewData[vm] = new ViewData { WBGrid = grid };
+            // Replace the entry with a fresh ViewData whose attach flag is false, tied to the
+            // current grid, unless the entry already belongs to this grid.
+            if (!_viewData.TryGetValue(vm, out var existing) || existing.WBGrid != grid)
+                _viewData[vm] = new ViewData { WBGrid = grid };
 
             // Complete IsViewLoaded only once; the grid's Loaded can fire again when it re-enters
             // the tree, and a second SetResult would throw.
