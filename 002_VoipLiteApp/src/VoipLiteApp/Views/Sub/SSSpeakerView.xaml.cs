@@ -83,8 +83,8 @@ namespace VoipLiteApp.Views.Sub
         [SuppressMessage("Style", "IDE0060:未使用のパラメーターを削除します", Justification = "<保留中>")]
         private void Grid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            // Runs only while viewModel is set; a resize after Release would dereference null.
-            this.viewModel.SpeakerView.ListViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
+            // Runs only while viewModel is set; a resize after Release is ignored.
+            this.viewModel?.SpeakerView.ListViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
         }
     }
 }
