@@ -112,7 +112,7 @@ namespace VoipLiteApp.Views.Sub
 
         private void SpeakerViewGrid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            viewModel.SpeakerView.ListViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
+            viewModel?.SpeakerView.ListViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
         }
     }
 }
