@@ -99,7 +99,7 @@ namespace VoipLiteApp.Views.Sub
 
         private void Gallery_SizeChanged(object sender, Microsoft.UI.Xaml.SizeChangedEventArgs e)
         {
-            viewModel.ContainerSizeChanged(e.NewSize.Width, e.NewSize.Height);
+            viewModel?.ContainerSizeChanged(e.NewSize.Width, e.NewSize.Height);
         }
     }
 }
