@@ -63,7 +63,7 @@ namespace CustomWindowLib
         public string CloseBtnHoverSource { get; set; }
 
         // DependencyProperty
-        DependencyProperty SourceIconProperty =
+        static readonly DependencyProperty SourceIconProperty =
             DependencyProperty.Register("SourceIcon", typeof(ImageSource), typeof(TitleBarFull), new PropertyMetadata(null));
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace CustomWindowLib
         /// default, CloseMinMax, raises no change callback, so the buttons stay in their XAML
         /// layout.
         /// </summary>
-        DependencyProperty CaptionButtonsStyleProperty =
+        static readonly DependencyProperty CaptionButtonsStyleProperty =
             DependencyProperty.Register("CaptionButtonsStyle", typeof(CaptionButtonsType), typeof(TitleBarFull), new PropertyMetadata(CaptionButtonsType.CloseMinMax, OnCaptionButtonsStyleChanged));
 
         public TitleBarFull()
