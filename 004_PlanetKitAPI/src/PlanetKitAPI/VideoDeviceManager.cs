@@ -678,11 +678,15 @@ namespace PlanetKitAPI
 
                 // Only the removal of the selected camera releases it and picks another. Any other
                 // removal just reports DeviceRemoved with m_isUsingRemove false. Note that the
-                // list has already shrunk, so an index above the removed one now points at the
-                // next entry.
+                // list has already shrunk, so a selected index above the removed one is shifted
+                // down by one.
                 bool removOldDevice = (deviceIndex == m_selectedCameraIndex);
                 if (removOldDevice == false)
                 {
+                    if (deviceIndex < m_selectedCameraIndex)
+                    {
+                        m_selectedCameraIndex--;
+                    }
                     deviceChange.m_isUsingRemove = false;
                     onVideoDeviceChanged cb = OnVideoDeviceChangedEvent;
                     if (cb != default(onVideoDeviceChanged))
