@@ -77,12 +77,12 @@ namespace VoipLiteApp.Views.Sub.MediaScreen
 
         private void MainScreen_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            _viewModel.MainViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
+            _viewModel?.MainViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
         }
 
         private void SubVideoGrid_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            _viewModel.SubViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
+            _viewModel?.SubViewSizeChanged(e.NewSize.Width, e.NewSize.Height);
         }
 
     }
