@@ -173,8 +173,10 @@ namespace VoipLiteApp.Views.Main
 
         private void WindowClosed(object sender, WindowEventArgs args)
         {
-            // The drag area is detached before Release clears the view model.
+            // The drag area is detached, and the view model saves and lets go, before Release
+            // clears the view model.
             dragArea.Dettach();
+            viewModel.WindowClosed();
             Release();
         }
 
