@@ -1,5 +1,5 @@
 // Stand-in for the native media SDK and its cloud (not rebuilt): no network, no media.
-// It answers the wrapper (004 PlanetKitAPI) as a session on this machine would: a dialled call
+// It answers the wrapper (PlanetKitAPI) as a session on this machine would: a dialled call
 // waits for answer and connects; an incoming call is verified and connects on accept; a conference
 // joins with the local user as its only peer; requests succeed and report back through the
 // wrapper's native result callbacks; statistics are those of an idle session.

@@ -1,5 +1,5 @@
 // Small working replacement for the TransparentDragControl native library, written from its callers
-// (003's TitleBarFull and the program's windows): the caption strip laid over a window's top, by
+// (CustomWindowLib's TitleBarFull and the program's windows): the caption strip laid over a window's top, by
 // which the window is dragged, and that presses the window's caption buttons. The strip is the
 // window's caption area through the Windows App SDK's non-client regions
 // (InputNonClientPointerSource), less the rectangles the owner hands back through SetExclRect, which

@@ -99,7 +99,7 @@ namespace VoipLite.Tests
             var root = new DirectoryInfo(AppContext.BaseDirectory);
             while (!File.Exists(Path.Combine(root.FullName, "VoipLite.sln")))
                 root = root.Parent;
-            return Path.Combine(root.FullName, "002_VoipLiteApp", "src");
+            return Path.Combine(root.FullName, "VoipLiteApp", "src");
         }
 
         private static IEnumerable<string> StringKeysTheCodeAsksFor()

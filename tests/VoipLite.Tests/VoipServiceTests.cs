@@ -11,9 +11,9 @@ using Xunit;
 namespace VoipLite.Tests
 {
     /// <summary>
-    /// VoipService and its single call driving 004 over the media SDK stand-in. A conference join
+    /// VoipService and its single call driving PlanetKitAPI over the media SDK stand-in. A conference join
     /// can't run here: VoipConference names the user through ResourceManager, whose static
-    /// WinUI DependencyProperty needs Windows (004's own tests cover the join).
+    /// WinUI DependencyProperty needs Windows (PlanetKitAPI's own tests cover the join).
     /// </summary>
     public class VoipServiceTests
     {

@@ -1,5 +1,5 @@
 // Opaque native types of the DB layer's native half (32-bit layout), declared as
-// 004_PlanetKitAPI/src/PlanetKit/PlanetKit.cs declares such types.
+// PlanetKitAPI/src/PlanetKit/PlanetKit.cs declares such types.
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
