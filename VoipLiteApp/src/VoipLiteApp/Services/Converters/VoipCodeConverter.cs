@@ -154,7 +154,7 @@ namespace VoipLiteApp.Services.Converters
             // empty string은 alert하지 않음
             if (!string.IsNullOrEmpty(defMsg))
             {
-                // stage/alpha 에서는 원본 코드 출력 #12573
+                // stage/alpha 에서는 원본 코드 출력
                 if (LiteAppEnv.IsEnvStage() || LiteAppEnv.IsEnvAlpha())
                 {
                     // Appends the numeric reason code on stage and alpha environments, so a
