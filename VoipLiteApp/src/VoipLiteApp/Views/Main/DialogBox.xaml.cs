@@ -270,19 +270,19 @@ namespace VoipLiteApp.Views.Main
 
             if (_isTopMost)
             {
-                // 0x0002 | 0x0001 | 0x0010 (no move, no size, no activate) changes only the
-                // z-order, to topmost.
+                // With no move, no size and no activation, this changes only the z-order, to
+                // topmost.
                 NativeHelper.SetWindowPosW(_hwndDialog, NativeHelper.HWND_TOPMOST, _parentRect.Left, _parentRect.Top,
-                0, 0, 0x0002 | 0x0001 | 0x0010);
+                0, 0, NativeHelper.SWP_NOMOVE | NativeHelper.SWP_NOSIZE | NativeHelper.SWP_NOACTIVATE);
             }
 
             // Places the parent, then the overlay, behind the dialog in z-order without activating
             // them, so the dialog stays above both. _hwndChild is zero when the parent was not
             // disabled.
             NativeHelper.SetWindowPosW(_hwndParent, _hwndDialog, _parentRect.Left, _parentRect.Top,
-                0, 0, 0x0002 | 0x0001 | 0x0010);
+                0, 0, NativeHelper.SWP_NOMOVE | NativeHelper.SWP_NOSIZE | NativeHelper.SWP_NOACTIVATE);
             NativeHelper.SetWindowPosW(_hwndChild, _hwndDialog, _parentRect.Left, _parentRect.Top,
-                0, 0, 0x0010);
+                0, 0, NativeHelper.SWP_NOACTIVATE);
         }
 
         private void DisableParent()

@@ -67,10 +67,10 @@ namespace VoipLiteApp.Views.Main
             var hWnd = this.GetWindowHandle();
             // Reads the extended window style, flips one style bit with XOR and writes it back,
             // then sets the window alpha to 220 of 255 so the toast is semi-transparent.
-            var exstyle = (uint)NativeHelper.GetWindowLongPtr(hWnd, -20);
+            var exstyle = (uint)NativeHelper.GetWindowLongPtr(hWnd, NativeHelper.GWL_EXSTYLE);
             exstyle = exstyle ^ 0x80000;
-            NativeHelper.SetWindowLongPtr(new HandleRef(null, hWnd), -20, new IntPtr(exstyle));
-            NativeHelper.SetLayeredWindowAttributesW(hWnd, 0, 220, 2);
+            NativeHelper.SetWindowLongPtr(new HandleRef(null, hWnd), NativeHelper.GWL_EXSTYLE, new IntPtr(exstyle));
+            NativeHelper.SetLayeredWindowAttributesW(hWnd, 0, 220, NativeHelper.LWA_ALPHA);
 
             CustomWindow.IsResizable = false;
             CustomWindow.IsMaximizable = false;
@@ -203,10 +203,10 @@ namespace VoipLiteApp.Views.Main
             Width = 0;
             Height = 42; // 高度與其他提示相同
             var hWnd = this.GetWindowHandle();
-            var exstyle = (uint)NativeHelper.GetWindowLongPtr(hWnd, -20);
+            var exstyle = (uint)NativeHelper.GetWindowLongPtr(hWnd, NativeHelper.GWL_EXSTYLE);
             exstyle = exstyle ^ 0x80000;
-            NativeHelper.SetWindowLongPtr(new HandleRef(null, hWnd), -20, new IntPtr(exstyle));
-            NativeHelper.SetLayeredWindowAttributesW(hWnd, 0, 220, 2);
+            NativeHelper.SetWindowLongPtr(new HandleRef(null, hWnd), NativeHelper.GWL_EXSTYLE, new IntPtr(exstyle));
+            NativeHelper.SetLayeredWindowAttributesW(hWnd, 0, 220, NativeHelper.LWA_ALPHA);
 
             CustomWindow.IsResizable = false;
             CustomWindow.IsMaximizable = false;

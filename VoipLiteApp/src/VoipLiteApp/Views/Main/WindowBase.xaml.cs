@@ -92,7 +92,7 @@ namespace VoipLiteApp.Views.Main
                 return;
             }
 
-            nint nWnd = NativeHelper.MonitorFromWindowW(this.GetWindowHandle(), 2); //MONITOR_DEFAULTTONEAREST :2
+            nint nWnd = NativeHelper.MonitorFromWindowW(this.GetWindowHandle(), NativeHelper.MONITOR_DEFAULTTONEAREST);
             NativeHelper.MonitorInfoEx mi = new();
             mi.Size = Marshal.SizeOf(mi);
             NativeHelper.GetMonitorInfoW(nWnd, ref mi);
@@ -237,7 +237,7 @@ namespace VoipLiteApp.Views.Main
 			NativeHelper.MonitorInfoEx mi = new NativeHelper.MonitorInfoEx();
 			mi.Size = Marshal.SizeOf(mi);
 
-			nint nWnd = NativeHelper.MonitorFromWindowW(WinRT.Interop.WindowNative.GetWindowHandle(wParent), 2); //MONITOR_DEFAULTTONEAREST :2
+			nint nWnd = NativeHelper.MonitorFromWindowW(WinRT.Interop.WindowNative.GetWindowHandle(wParent), NativeHelper.MONITOR_DEFAULTTONEAREST);
 			NativeHelper.GetMonitorInfoW(nWnd, ref mi);
 			var rcWorkArea = new CRect(mi.WorkArea);
 
