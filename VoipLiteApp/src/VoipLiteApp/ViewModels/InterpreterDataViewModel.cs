@@ -84,7 +84,7 @@ namespace VoipLiteApp.ViewModels
             else
             {
                 ProfileUserInfo profileUserInfo = _profileManagerImpl.LoadProfileLocal(userId);
-                if (profileUserInfo != null && profileUserInfo != null)
+                if (profileUserInfo != null)
                 {
                     ProfileUser = new ProfileUserInfoViewModel(profileUserInfo);
                 }

@@ -197,7 +197,7 @@ namespace VoipLiteApp.ViewModels.ScreenShare
                 }
 
                 var userFromLocal = _profileManagerImpl.LoadProfileLocal(userId);
-                if (userFromLocal is not null && userFromLocal is not null)
+                if (userFromLocal is not null)
                 {
                     ProfileUser = new ProfileUserInfoViewModel(userFromLocal);
                     return;
