@@ -917,7 +917,11 @@ namespace VoipLiteApp.ViewModels
             }
         }
 
-        private void SetMyContactInfo(string msg)
+        /// <summary>
+        /// A card that does not parse is requested from the server, unless it is the server's own
+        /// answer (requestWhenUnparsed false), which is only logged.
+        /// </summary>
+        private void SetMyContactInfo(string msg, bool requestWhenUnparsed = true)
         {
             Logger.Write(LogLevel.DEBUG, "My contact info: " + msg);
             if (JsonUtil.TryParseJson<VoipLiteApp.Models.Participant.ProfileCard>(msg, out var profile))
@@ -926,7 +930,10 @@ namespace VoipLiteApp.ViewModels
                 return;
             }
 
-            RequestMyProfileCard();
+            if (requestWhenUnparsed)
+                RequestMyProfileCard();
+            else
+                Logger.Write(LogLevel.ERROR, "RequestMyProfileCard parse fail");
         }
 
         private void RequestMyProfileCard()
@@ -940,13 +947,7 @@ namespace VoipLiteApp.ViewModels
 
             Action<string> successDelegate = (string result) =>
             {
-                Logger.Write(LogLevel.DEBUG, "My contact info: " + result);
-                if (JsonUtil.TryParseJson<VoipLiteApp.Models.Participant.ProfileCard>(result, out var profile))
-                {
-                    _myProfile?.CopyData(profile);
-                    return;
-                }
-                Logger.Write(LogLevel.ERROR, "RequestMyProfileCard parse fail");
+                SetMyContactInfo(result, requestWhenUnparsed: false);
             };
 
             Action<HttpHead.RequestStatus, string> errorDelegate = (HttpHead.RequestStatus status, string result) =>
