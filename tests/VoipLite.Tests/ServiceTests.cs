@@ -190,7 +190,7 @@ namespace VoipLite.Tests
             using var server = new LocalHttp(line => (200, Encoding.UTF8.GetBytes(
                 line.Contains("/v7/sticker/categories") ? catalogue
                 // A detail without an end date is valid for a year from now; its flags reach its stickers.
-                : line.Contains("/100/PC/productInfo.meta") ? "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"hasAnimation\":true,\"services\":[{\"message\":[\"works\"]}],\"stickers\":[{\"id\":\"1\",\"width\":80,\"height\":80}],\"title\":{\"en\":\"Cats\"}}"
+                : line.Contains("/100/PC/productInfo.meta") ? "{\"id\":\"100\",\"version\":\"1000001\",\"lastUpdateDate\":\"20260101000000\",\"hasAnimation\":true,\"services\":[{\"message\":[\"works\"]},{\"message\":[\"worksat\"]}],\"stickers\":[{\"id\":\"1\",\"width\":80,\"height\":80}],\"title\":{\"en\":\"Cats\"}}"
                 // A detail that its parser refuses is not stored.
                 : line.Contains("/200/PC/productInfo.meta") ? "{\"id\":\"200\",\"required\":\"yes\"}"
                 : "x")));
@@ -209,7 +209,8 @@ namespace VoipLite.Tests
                     DBAPI.StoreHelperAdapter.GetStickerPackageList(out stored);
                 var package = Assert.Single(stored, p => p.strPkgID == "100");
                 Assert.Equal("1000001", package.strVersion);
-                Assert.Equal(9, package.iService);
+                // Two service entries: normal, works and works-at bits, and no LINE bit.
+                Assert.Equal(13, package.iService);
                 Assert.DoesNotContain(stored, p => p.strPkgID == "200");
 
                 // A later start reads the catalogue back from the DB, for a room the works service shows it in.

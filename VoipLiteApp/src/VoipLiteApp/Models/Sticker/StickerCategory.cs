@@ -144,9 +144,9 @@ namespace VoipLiteApp.Models.Sticker
                 {
                     if (array[i] is JsonObject service && service.ContainsKey("message"))
                     {
-                        // The counter goes up once for each service entry that has a "message"
-                        // key, before any service bits are added.
-                        MessageService ++;
+                        // A service entry that has a "message" key sets the normal-chat bit, before
+                        // any other service bits are added.
+                        MessageService |= (int)StickerMessageService.Message_Normal;
                         // A "message" value that is not an array, or an empty array, stops reading
                         // the remaining services.
                         if (service["message"] is not JsonArray msgValues) break;
