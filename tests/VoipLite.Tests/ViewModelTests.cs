@@ -1,4 +1,5 @@
 using System.Text.Json;
+using System.Text.Json.Nodes;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using VoipLiteApp.Models.ChatRoom;
 using VoipLiteApp.Models.Participant;
@@ -99,6 +100,29 @@ namespace VoipLite.Tests
                 list.Release();
                 participants.ClearAllParticipantData();
             }
+        }
+
+        [Fact]
+        public void SystemBackgroundImage_AFailedDownloadCanBeClickedAgain()
+        {
+            TestIoc.Ensure();
+            using var cdn = new LocalHttp(_ => (404, Array.Empty<byte>()));
+            using var proxy = cdn.AsProgramProxy();
+            // A tile as BackgroundSettingViewModel makes it from the CDN's list.
+            var tile = new SystemBackgroundImage();
+            tile.Init(JsonNode.Parse("{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"originPath\":\"http://cdn.voiplite.test/bg.png\"}").AsObject(), BackgroundImage.BackgroundType);
+            tile.DownloadClicked();
+            cdn.WaitForRequests("/bg.png");
+            for (int i = 0; i < 100 && tile.IsDownloading; i++)
+                Thread.Sleep(100);
+            Assert.False(tile.IsDownloading);
+            Assert.True(tile.NeedDownload);
+
+            // A tile whose origin is no URL ends its download at once.
+            var broken = new SystemBackgroundImage();
+            broken.Init(JsonNode.Parse("{\"id\":\"" + Guid.NewGuid().ToString("N") + "\",\"originPath\":\"bg.png\"}").AsObject(), BackgroundImage.BackgroundType);
+            broken.DownloadClicked();
+            Assert.False(broken.IsDownloading);
         }
 
         /// <summary>

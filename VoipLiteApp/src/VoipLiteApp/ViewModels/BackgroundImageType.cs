@@ -147,16 +147,17 @@ namespace VoipLiteApp.ViewModels
                     IsDownloading = false;
                 });
             };
-            // On failure IsDownloading stays true, so DownloadClicked ignores later clicks on this
-            // tile.
+            // On failure IsDownloading is cleared, so a later click on this tile tries again.
             Action<RequestStatus, string> failCallback = (status, result) =>
             {
                 Logger.Write(LogUtil.LogLevel.ERROR, "DownloadOriginal: download original failed !!!");
+                _dispatcherQueue.RunOnUIThread(() => IsDownloading = false);
             };
             var request = new HttpHead();
             if (!request.TryCreateUri(OriginImageUrl))
             {
                 Logger.Write(LogUtil.LogLevel.WARN, "DownloadOriginal: invalid uri " + OriginImageUrl);
+                IsDownloading = false;
                 return;
             }
             request.VerbType = VerbTypes.VERB_TYPE_GET;
@@ -364,7 +365,8 @@ namespace VoipLiteApp.ViewModels
                 var height = size.Item2;
 
                 // Draw
-                using (Bitmap bitmap = new (width, height, image.PixelFormat))
+                // 32-bit ARGB, since Graphics can't draw on an indexed (palette) format.
+                using (Bitmap bitmap = new (width, height, PixelFormat.Format32bppArgb))
                 {
                     using (Graphics graphics = Graphics.FromImage(bitmap))
                     {
@@ -416,10 +418,11 @@ namespace VoipLiteApp.ViewModels
                         var scaledPath = originImagePath + "scale";
                         ScaleImage(image, (width, height), scaledPath);
                         // The scaled file is now no larger than the target on either side, so this
-                        // call takes the crop branch and does not recurse again.
-                        ScaleImage(scaledPath, scaleImagePath);
+                        // call takes the crop branch and does not recurse again. Its result is
+                        // this one's: a missing scaled file fails it.
+                        var cropped = ScaleImage(scaledPath, scaleImagePath);
                         AppUtilities.DeleteFile(scaledPath);
-                        return true;
+                        return cropped;
                     }
                     // Smaller images are only cropped to the largest 1.5 region, never upscaled.
                     // Example: 1200x1000 gives 1200x800 with y offset 100.
