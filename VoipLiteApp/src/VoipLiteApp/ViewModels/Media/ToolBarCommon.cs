@@ -527,24 +527,27 @@ public abstract class ToolBarCommon : ObservableObject
     }
 
     /// <summary>
-    /// SUCCESS results also arrive through this event and are ignored.
+    /// SUCCESS results also arrive through this event and are ignored. The event comes from the
+    /// device manager's thread, so the rest runs on the UI thread.
     /// </summary>
     private void OnCameraError(ECameraControlResult result)
     {
         if (result == ECameraControlResult.PLNK_CAMERA_CONTROL_RESULT_NONE)
             return;
 
-        StopCamera();
-
-        // After stopping, the device id of the current selection is stored and broadcast so the
-        // settings and voipInfo stay in step.
-        CameraInfo cameraInfo = DeviceManager.VideoDeviceManager().GetSelectCameraInfo();
-        if (cameraInfo is not null)
+        _dispatcherQueue.RunOnUIThread(() =>
         {
-            voipInfo.SelectedCameraId = cameraInfo.GetDeviceUid();
-            DeviceManager.NotifyCallSettingUpdate("camera", voipInfo.SelectedCameraId);
-        }
+            StopCamera();
 
+            // After stopping, the device id of the current selection is stored and broadcast so the
+            // settings and voipInfo stay in step.
+            CameraInfo cameraInfo = DeviceManager.VideoDeviceManager().GetSelectCameraInfo();
+            if (cameraInfo is not null)
+            {
+                voipInfo.SelectedCameraId = cameraInfo.GetDeviceUid();
+                DeviceManager.NotifyCallSettingUpdate("camera", voipInfo.SelectedCameraId);
+            }
+        });
     }
 
     private void OnCameraUnsupportedAlert()
