@@ -90,8 +90,17 @@ namespace VoipLiteApp.Views
         }
         ~CImage()
         {
-            Loaded -= CImage_Loaded;
-            Unloaded -= CImage_Unloaded;
+            // A finalizer runs on the GC's thread, where WinUI refuses the removal with an error
+            // (wrong thread, or the native half already gone); an error let out of a finalizer
+            // ends the process. The handlers are this object's own and go with it anyway.
+            try
+            {
+                Loaded -= CImage_Loaded;
+                Unloaded -= CImage_Unloaded;
+            }
+            catch (Exception)
+            {
+            }
         }
         private void CImage_Loaded(object sender, RoutedEventArgs e)
         {
