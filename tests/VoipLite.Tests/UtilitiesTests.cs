@@ -37,6 +37,14 @@ namespace VoipLite.Tests
             Assert.Equal("{\"a\":1}", message.Data);
             Assert.Equal(json, Utilities.DecryptLogStr(frame));
             Assert.Equal("", Utilities.DecryptLogStr(new byte[] { 1, 0, 0, 0 }));
+
+            // With no host listening, a send gives up after its connect timeout and frees its thread.
+            var lonely = new NamedPipeClient();
+            lonely.Connect("OneAppHost_test_" + Guid.NewGuid().ToString("N"));
+            var send = Task.Run(() => lonely.SendMessage(new VoipMessage { Action = "voiplite_ready" }));
+            Assert.True(((IAsyncResult)send).AsyncWaitHandle.WaitOne(15000));
+            Assert.IsType<TimeoutException>(send.Exception?.InnerException);
+            lonely.CancelJoinTransportThread();
         }
 
         [Fact]

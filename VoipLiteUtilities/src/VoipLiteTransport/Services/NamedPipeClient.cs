@@ -20,6 +20,8 @@ namespace VoipLiteTransport.Services
 
         private readonly CancellationTokenSource cancel;
 
+        private const int ConnectTimeout = 5000; // milliseconds
+
         /// <summary>
         /// NamedPipeClient 생성자
         /// </summary>
@@ -83,9 +85,9 @@ namespace VoipLiteTransport.Services
         protected override void SendMessage(string msg)
         {
             using NamedPipeClientStream pipe = new NamedPipeClientStream(_pipeName);
-            // Connect with no timeout blocks the calling task until the server has a waiting
-            // instance.
-            pipe.Connect();
+            // A server with no waiting instance within the timeout fails this send with a
+            // TimeoutException, so a host that isn't running holds no thread for good.
+            pipe.Connect(ConnectTimeout);
 
             // The payload is encrypted as one buffer and written in a single call, so the server
             // reads it as one message.
