@@ -145,8 +145,9 @@ namespace VoipLiteUtilities.Models.Network
                     {
                         using (var fs = File.Open(head.SaveFilePath, FileMode.Create, FileAccess.Write, FileShare.None))
                         {
-                            // The stream is not rewound between attempts, so a retry after a
-                            // partial copy writes only the bytes that remain.
+                            // Rewound on each attempt, so a retry after a partial copy writes the
+                            // whole body again.
+                            result.Position = 0;
                             result.CopyTo(fs);
                         }
                         _responseDelegate?.Invoke(head.SaveFilePath);
